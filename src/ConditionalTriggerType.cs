@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Unity stores serialized enums by number, so append new members at the end.
+/// </summary>
+[System.Serializable]
+public enum ConditionalTriggerType 
+{
+	SendFlying,
+	SwitchLayers
+}
