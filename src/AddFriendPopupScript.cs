@@ -271,7 +271,7 @@ public class AddFriendPopupScript : MonoBehaviour
                             ShowAccountLinkedPopup();
                         });
                     }
-                    else if (state == GameHubState.None)
+                    else if (state == GameHubState.LoggedOut)
                     {
                         CloseButtonOnTap(null);
                     }

@@ -148,9 +148,9 @@ public class CharacterSelectCarouselItem : MonoBehaviour {
 		
 		m_CurrentColorFactor = colorFactor;
 		
-		m_Skeleton.skeleton.R = m_InitialColor.r * m_CurrentColorFactor;
-		m_Skeleton.skeleton.G = m_InitialColor.g * m_CurrentColorFactor;
-		m_Skeleton.skeleton.B = m_InitialColor.b * m_CurrentColorFactor;
+		m_Skeleton.skeleton.r = m_InitialColor.r * m_CurrentColorFactor;
+		m_Skeleton.skeleton.g = m_InitialColor.g * m_CurrentColorFactor;
+		m_Skeleton.skeleton.b = m_InitialColor.b * m_CurrentColorFactor;
 		
 		if(m_NewTag.gameObject.activeInHierarchy)
 		{

@@ -3011,7 +3011,7 @@ public class GameEvents
     /// Logs a failed store purchase under StorePurchaseFailed, with a Type label that tells offers
     /// and elements apart.
     /// </summary>
-    public static void LogPurchaseFailed(string inAppGameElementId, bool isOffer)
+    public static void LogPurchaseFailed(string inAppGameElementId, bool isOffer = false)
     {
         if (isOffer)
         {

@@ -779,7 +779,7 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		m_GameState = gameState;
 
-		if(gameState == GameState.MainMenu && !m_bIsMenuMusicPlaying)
+		if(gameState == GameState.Menu && !m_bIsMenuMusicPlaying)
 		{
 			StartMenuMusic();
 		}		

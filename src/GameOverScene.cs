@@ -1535,7 +1535,7 @@ public class GameOverScene : Photon.MonoBehaviour
 
 	void OnRateUsClick(GameObject go)
 	{
-		RateMeManager.ShowRateUs();
+		ShareManager.ShowRateUs();
 	}
 
 	void OnHomeClick(GameObject go)
@@ -1832,17 +1832,17 @@ public class GameOverScene : Photon.MonoBehaviour
 					resultItem.m_CardUsed_02.spriteName = string.Empty;
 					resultItem.m_CardUsed_03.spriteName = string.Empty;
 
-					if (item.m_SpecialPower_01 != SpecialPowerType.None) {
+					if (item.m_SpecialPower_01 != PowerUpType.None) {
 		                ci = CardManager.GetCardByPowerType(item.m_SpecialPower_01);
 						SetSpriteWithScale(resultItem.m_CardUsed_01, ci.Icon, 0.3f);
 		            }
 
-					if (item.m_SpecialPower_02 != SpecialPowerType.None) {
+					if (item.m_SpecialPower_02 != PowerUpType.None) {
 		                ci = CardManager.GetCardByPowerType(item.m_SpecialPower_02);
 						SetSpriteWithScale(resultItem.m_CardUsed_02, ci.Icon, 0.3f);
 		            }
 
-					if (item.m_SpecialPower_03 != SpecialPowerType.None) {
+					if (item.m_SpecialPower_03 != PowerUpType.None) {
 		                ci = CardManager.GetCardByPowerType(item.m_SpecialPower_03);
 						SetSpriteWithScale(resultItem.m_CardUsed_03, ci.Icon, 0.3f);
 		            }
@@ -2474,7 +2474,7 @@ public class GameOverScene : Photon.MonoBehaviour
 		}
 		GameEvents.LogEvent("Podium-ProfileEditConnect", new Dictionary<string, string>() {{"Pos", PlayerFinishedPosition.ToString()}}, false);
 		GameHubManager.Facebook.Login((state) => {
-			if (state != GameHubState.Failed && state != GameHubState.Undefined) {
+			if (state != GameHubState.Failed && state != GameHubState.LoggedOut) {
 				GameEvents.LogEvent("Podium-ProfileEditConnect-Success", new Dictionary<string, string>() {{"Pos", PlayerFinishedPosition.ToString()}}, false);
 				m_ChangeProfilePicButton.SetActive(false);
 				ProfileEditCloseButtonOnTap(null);
@@ -2539,7 +2539,7 @@ public class GameOverScene : Photon.MonoBehaviour
 		StoreItem offer = new StoreItem();
 		offer.Id = "OFF-007";
 		offer.Name = "Bonus Pack";
-		offer._DefaultPrice = 0.99d;
+		offer._DefaultPrice = 0.99f;
 		offer.ProductId = OFFER_CARD_PACK_ID;
 		offer.Quantity = 1;
 		GameEvents.ViaScreen = "Podium";

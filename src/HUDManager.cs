@@ -139,7 +139,7 @@ public class HUDManager :Photon.MonoBehaviour
 		}
 
 		//Set the GameStartTime and Start the counter.
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			StartCoroutine("StartGameCounter");
 			if (GameManager.Instance.m_IsPlayingTutorialMap)
@@ -308,7 +308,7 @@ public class HUDManager :Photon.MonoBehaviour
 	/// </summary>
 	private GameObject GetPowerIcon(PowerUpType power)
 	{
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			switch(power)
 			{
@@ -596,7 +596,7 @@ public class HUDManager :Photon.MonoBehaviour
 		// Sound is resumed before leaving, since AudioListener.pause would otherwise stay set in
 		// the next scene.
 		PauseAllSounds(false);
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			GameManager.Instance.m_LobbyPlayers.Clear();
 			// Time scale is restored before the scene changes because pausing set it to 0.
@@ -637,7 +637,7 @@ public class HUDManager :Photon.MonoBehaviour
 	private void ResumeButtonClicked(GameObject go)
 	{
 		PauseAllSounds(false);
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			// Only single player stops time. Multiplayer only blocks input, because the shared
 			// race keeps running.
@@ -705,7 +705,7 @@ public class HUDManager :Photon.MonoBehaviour
 		m_PauseMenu.SetActive(true);
 		PauseAllSounds (true);
 
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			if (Tutorial.IsComplete)
 			{
@@ -797,7 +797,7 @@ public class HUDManager :Photon.MonoBehaviour
 	{
 		// Only in Single Player mode, show the pause menu. In multiplayer lifecycle related messages
 		// will come from PhotonNetworkingMessages.cs
-		if (pause && GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (pause && GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			PauseButtonClicked(gameObject);
 		}
@@ -807,7 +807,7 @@ public class HUDManager :Photon.MonoBehaviour
 	{
 		// Only in Single Player mode, show the pause menu. In multiplayer lifecycle related messages
 		// will come from PhotonNetworkingMessages.cs
-		if (pause && GameManager.Instance.m_GameMode == GameMode.Singleplayer)
+		if (pause && GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			PauseButtonClicked(gameObject);
 		}
@@ -1098,7 +1098,7 @@ public class HUDManager :Photon.MonoBehaviour
 	private void ShowTutorial()
 	{
 		// show tutorial on first level for a while
-		if (GameManager.Instance.m_GameMode == GameMode.Singleplayer && GameManager.Instance.m_CurrentLevel.LevelNumber == 1)
+		if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer && GameManager.Instance.m_CurrentLevel.LevelNumber == 1)
 		{
 			Invoke ("DisableTutorial", 10f);
 			m_JumpTutorial.SetActive(true);

@@ -65,7 +65,7 @@ public class HelpTutorialPopupScript : MonoBehaviour {
 			}else{
 				// Only moves the tutorial forward from None, so a replay never rewinds a later
 				// state.
-				if(Tutorial.State == TutorialState.None){
+				if(Tutorial.State == TutorialState.NewUser){
 					Tutorial.State = TutorialState.Comic1Shown;
 				}
 				PlayerInteractionEvents.IncrementTutorialInitCount();

@@ -9,7 +9,7 @@ public class LobbySpeechBubble : MonoBehaviour
 	/// <summary>
 	/// An empty or null message leaves the bubble and any selected taunt button unchanged.
 	/// </summary>
-	public void ShowSpeechBubble(string message, GameObject tauntButton)
+	public void ShowSpeechBubble(string message, GameObject tauntButton = null)
 	{
 		if (string.IsNullOrEmpty(message) == true)
 		{

@@ -36,7 +36,7 @@ public class Minimap : MonoBehaviour
 	{
 		if(GameManager.Instance.m_IsPlayingTutorialMap)
 			HideAllSprites();
-		if(GameManager.Instance.m_GameMode == GameManager.eGameMode.SINGLE_PLAYER)
+		if(GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			StartCoroutine ("PopulatePlayerList");
 		}

@@ -317,11 +317,12 @@ public class NetManager : Photon.MonoBehaviour {
 		}
 	}
 
+	[RPC]
 	public void IncludeBots(bool isTrue)
 	{
 		m_bIncludeBots = isTrue;
 		if (PhotonNetwork.isMasterClient){
-			photonView.RPC("SetIncludeAiPlayer", PhotonTargets.Others, isTrue);
+			photonView.RPC("IncludeBots", PhotonTargets.Others, isTrue);
 		}
 	}
 

@@ -38,7 +38,7 @@ public class NetworkConnectionStatusScript : MonoBehaviour {
            return;
         if (GameManager.Instance.m_GameState == GameState.GamePlay)
         {
-            if (GameManager.Instance.m_GameMode == GameMode.Endless)
+            if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
             {
                 CurrentNetworkStatus = JuneNetworkStatus.June_FullNetwork;
                 m_ConnectionSymbol.gameObject.SetActive(false);

@@ -649,7 +649,7 @@ public class NetworkController : Photon.MonoBehaviour
                         FBIntroCloseButtonOnTap(null);
                     } );
                 }
-                else if (s == GameHubState.Cancelled)
+                else if (s == GameHubState.LoggedOut)
                 {
                     FBIntroCloseButtonOnTap(null);
                 }

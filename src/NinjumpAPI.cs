@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using SimpleJson;
 
@@ -853,7 +854,7 @@ public class NinjumpAPI
     
 	#region "Status"
 
-	public static void Status(System.Action<bool, string> callback)
+	public static void Status(System.Action<bool, string> callback = null)
 	{
 		NinjumpDashAPIClient.StatusPing((response) =>
         {
@@ -2661,7 +2662,7 @@ public class NinjumpAPI
 		// entries plus a jade pack gives 3, and the outcome below is decided by comparing this
 		// with the number of confirmed purchases.
 		int itemsToPurchase = (inGameElements != null ? inGameElements.Count : 0) + (!string.IsNullOrEmpty(inAppGameElementId) && !string.IsNullOrEmpty(inAppProductId) ? 1 : 0);
-		bool isAnOfferPurchase = inAppIsOffer || inGameElements.Any((ge) => ge.Third == true);
+		bool isAnOfferPurchase = inAppIsOffer || (inGameElements != null && inGameElements.Any((ge) => ge.Third == true));
 
 		NinjumpDashAPIClient.PurchaseMake(PlayerProfile.Username, SessionId, SystemInfo.deviceUniqueIdentifier, DEVICE_TYPE, APP_VERSION + string.Empty,
 			inAppGameElementId ?? string.Empty, inAppProductId ?? string.Empty, inAppCurrency ?? string.Empty, inAppCost, inAppReceipt ?? string.Empty, inAppIsOffer, inGameElements ?? new List<Tuple<string, string, bool>>(), 

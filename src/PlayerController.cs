@@ -174,7 +174,7 @@ public class PlayerController : PlatformControllerBase
             // Multiplayer non-ghost racers keep this default resource. Single-player racers use
             // the current level's resource.
             string levelName = "Level5";
-            if (GameManager.Instance.m_GameMode == GameMode.Single)
+            if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
             {
                 levelName = AILevelManager.GetAILevelResourceNameFromLevel(LevelManager.GetLevelInfoByLevelNumber(GameManager.Instance.m_CurrentGamePlayLevelNumber));
             }
@@ -230,7 +230,7 @@ public class PlayerController : PlatformControllerBase
         BaseStart();
         if (CompareTag("Player"))
         {
-            if (GameManager.Instance.m_GameMode == GameMode.Single)
+            if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
             {
                 Messenger.Broadcast<GameObject>("PlayerSpawnComplete", gameObject);
                 //move the player half a unit towards the screen on the Z axis

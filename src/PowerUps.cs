@@ -52,7 +52,7 @@ public class PowerUps : PickUp
 			}
 			// In multiplayer a ghost gets only the effect. The power is given only in Local mode,
 			// or to Player and AIPlayer.
-			if (GameManager.Instance.m_GameMode == GameMode.Local || collidedObject.tag == "Player" || collidedObject.tag == "AIPlayer") {
+			if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer || collidedObject.tag == "Player" || collidedObject.tag == "AIPlayer") {
 				ChangeState (collidedObject);
 			}
 		}		

@@ -35,7 +35,7 @@ public class TrapBase : Photon.MonoBehaviour
 		// The animator sits on the parent object, so this trap must be a child of it.
 		m_ThisSprite = transform.parent.GetComponent<tk2dSpriteAnimator>();
 
-        if (GameManager.Instance.m_GameMode == GameMode.Offline)
+        if (GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
         {
             instance = new TrapNormal(this);
         }

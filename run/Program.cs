@@ -1,0 +1,169 @@
+// The start program: does the engine's part for the game - the scene table, the frames and the input -
+// and reads commands, one a line, from a file or standard input (see README).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+
+public static class Scenes
+{
+	// Scene name -> the root scripts the scene would hold, created in this order.
+	public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
+	{
+		{ "SplashScene", new[] { "SplashScript", "TrinityPlatformBootStrap" } },
+		{ "MainMenu", new[] { "GameManager", "MainMenu" } },
+		{ "Store", new[] { "StoreScene" } },
+		{ "RaceSelection", new[] { "RaceSelectionSceneScript" } },
+		{ "Lobby", new[] { "NetworkController", "NetManager" } },
+		{ "LobbyTutorial", new[] { "LobbyTutorial" } },
+		{ "Leagues", new[] { "LeaguesScript" } },
+		{ "WinningScreen", new[] { "GameOverScene" } },
+		{ "Loading", new[] { "Loading" } },
+	};
+
+	// Each map of MapNames holds the race's scripts.
+	public static readonly string[] MapScripts = { "GameTimer", "HUDManager", "CameraControl", "WinningPoint", "AIManager", "LevelSpawnPoint" };
+
+	static readonly Type[] GameTypes = typeof(MapNames).Assembly.GetTypes();
+
+	public static void Register()
+	{
+		foreach (KeyValuePair<string, string[]> scene in Table)
+			Register(scene.Key, scene.Value);
+		foreach (string map in Enum.GetNames(typeof(MapNames)).Where(m => m != "Default"))
+			Register(map, MapScripts);
+	}
+
+	static void Register(string scene, string[] scripts)
+	{
+		Type[] types = scripts.Select(s => GameTypes.FirstOrDefault(t => t.Name == s && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
+		if (types.Contains(null))
+		{
+			Console.WriteLine("scene " + scene + " left out: missing " + string.Join(", ", scripts.Where((s, i) => types[i] == null)));
+			return;
+		}
+		Engine.RegisterScene(scene, () =>
+		{
+			foreach (Type type in types)
+			{
+				// GameManager is kept with DontDestroyOnLoad and has no duplicate check: make it once.
+				if (type.Name == "GameManager" && UnityEngine.Object.FindObjectOfType(type) != null)
+					continue;
+				new GameObject(type.Name).AddComponent(type);
+			}
+		});
+	}
+}
+
+public static class Commands
+{
+	// Runs one command line; returns false on quit.
+	public static bool Execute(string line, TextWriter output)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return true;
+		output.WriteLine("> " + line.Trim());
+		switch (words[0])
+		{
+		case "wait":
+			Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+			break;
+		case "tap":
+			GameObject target = Find(words[1], output);
+			if (target != null)
+			{
+				// Sends "OnClick" to the object's scripts; its UIEventListener answers with onClick.
+				UICamera.Tap(target);
+				Engine.Frame();
+			}
+			break;
+		case "type":
+			GameObject field = Find(words[1], output);
+			if (field != null)
+			{
+				field.GetComponent<UIInput>().text = words.Length > 2 ? words[2] : "";
+				Engine.Frame();
+			}
+			break;
+		case "key":
+			Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+			Engine.Frame();
+			break;
+		case "touch":
+			string[] xy = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			Engine.Touch(float.Parse(xy[1], CultureInfo.InvariantCulture), float.Parse(xy[2], CultureInfo.InvariantCulture));
+			Engine.Frame();
+			break;
+		case "trigger":
+			string[] pair = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			GameObject receiver = Find(pair[1], output), other = Find(pair[2], output);
+			if (receiver != null && other != null)
+			{
+				Engine.Trigger(receiver, other);
+				Engine.Frame();
+			}
+			break;
+		case "dump":
+			Dump(output);
+			break;
+		case "quit":
+			return false;
+		default:
+			output.WriteLine("unknown command: " + words[0]);
+			break;
+		}
+		return true;
+	}
+
+	static GameObject Find(string name, TextWriter output)
+	{
+		GameObject go = Engine.FindActive(name);
+		if (go == null)
+			output.WriteLine("no active object: " + name);
+		return go;
+	}
+
+	public static void Dump(TextWriter output)
+	{
+		output.WriteLine("scene: " + Engine.LoadedScene);
+		foreach (GameObject go in Engine.Objects)
+		{
+			if (!go.activeInHierarchy)
+				continue;
+			int depth = 0;
+			for (Transform t = go.transform.parent; t != null; t = t.parent)
+				depth++;
+			string line = new string(' ', depth * 2) + go.name;
+			// GetComponents, not GetComponent: a placeholder answers GetComponent by adding one.
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is UILabel)
+					line += " label=\"" + ((UILabel)c).text + "\"";
+				else if (c is UISprite)
+					line += " sprite=" + ((UISprite)c).spriteName;
+				else if (c is UIToggle)
+					line += " toggle=" + ((UIToggle)c).value;
+			}
+			output.WriteLine(line);
+		}
+	}
+}
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		Scenes.Register();
+		Engine.LoadScene("SplashScene");
+		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+		string line;
+		while ((line = input.ReadLine()) != null && Commands.Execute(line, Console.Out))
+		{
+		}
+		return 0;
+	}
+}

@@ -1,0 +1,6 @@
+public enum PurchaseStatus
+{
+	Success,
+	Failure,
+	Cancelled
+}

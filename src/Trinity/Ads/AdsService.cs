@@ -1,0 +1,9 @@
+namespace Trinity.Ads
+{
+	/// <summary>
+	/// The ads service a GoogleAdsServiceMessageProxy reports to.
+	/// </summary>
+	public class AdsService
+	{
+	}
+}

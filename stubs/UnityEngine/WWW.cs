@@ -1,0 +1,14 @@
+// Stands in for the Unity engine: WWW never reaches a network; it completes with an error on the next frame.
+
+namespace UnityEngine
+{
+	public sealed class WWW
+	{
+		readonly int m_Frame;
+		public WWW(string url) { this.url = url; m_Frame = Time.frameCount; }
+		public string url { get; private set; }
+		public bool isDone { get { return Time.frameCount > m_Frame; } }
+		public string error { get { return isDone ? "Couldn't resolve host (no network in the headless engine)" : null; } }
+		public Texture2D texture { get { return new Texture2D(8, 8); } }
+	}
+}
