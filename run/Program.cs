@@ -10,11 +10,12 @@ using UnityEngine.Headless;
 
 public static class Scenes
 {
-	// Scene name -> the root scripts the scene would hold, created in this order.
+	// Scene name -> the root objects the scene would hold, created in this order: each is named after its
+	// first script; "A+B" is one object holding scripts A and B.
 	public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
 	{
 		{ "SplashScene", new[] { "SplashScript", "TrinityPlatformBootStrap" } },
-		{ "MainMenu", new[] { "GameManager", "MainMenu" } },
+		{ "MainMenu", new[] { "GameManager+JuneNetworking", "MainMenu" } },
 		{ "Store", new[] { "StoreScene" } },
 		{ "RaceSelection", new[] { "RaceSelectionSceneScript" } },
 		{ "Lobby", new[] { "NetworkController", "NetManager" } },
@@ -37,8 +38,9 @@ public static class Scenes
 			Register(map, MapScripts);
 	}
 
-	static void Register(string scene, string[] scripts)
+	static void Register(string scene, string[] roots)
 	{
+		string[] scripts = roots.SelectMany(r => r.Split('+')).ToArray();
 		Type[] types = scripts.Select(s => GameTypes.FirstOrDefault(t => t.Name == s && typeof(MonoBehaviour).IsAssignableFrom(t))).ToArray();
 		if (types.Contains(null))
 		{
@@ -47,12 +49,15 @@ public static class Scenes
 		}
 		Engine.RegisterScene(scene, () =>
 		{
-			foreach (Type type in types)
+			foreach (string root in roots)
 			{
+				string[] names = root.Split('+');
 				// GameManager is kept with DontDestroyOnLoad and has no duplicate check: make it once.
-				if (type.Name == "GameManager" && UnityEngine.Object.FindObjectOfType(type) != null)
+				if (names[0] == "GameManager" && GameObject.Find("GameManager") != null)
 					continue;
-				new GameObject(type.Name).AddComponent(type);
+				GameObject go = new GameObject(names[0]);
+				foreach (string name in names)
+					go.AddComponent(types[Array.IndexOf(scripts, name)]);
 			}
 		});
 	}

@@ -15,6 +15,7 @@ namespace UnityEngine.Headless
 		static Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		internal static List<string> s_SceneOrder = new List<string>();
 		static bool s_InFrame;
+		internal static bool s_Building;   // a scene builder runs: the objects it makes itself stand for the scene's and are placeholders
 		static string s_PendingScene;
 		static List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
 		internal static string s_LoadedScene = "";
@@ -28,7 +29,7 @@ namespace UnityEngine.Headless
 		{
 			foreach (GameObject g in s_Objects) { g.m_Destroyed = true; foreach (Component c in g.m_Components) c.m_Destroyed = true; }
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear();
-			s_PendingScene = null; s_PendingOps.Clear(); s_LoadedScene = ""; s_LoadedIndex = -1; s_InFrame = false;
+			s_PendingScene = null; s_PendingOps.Clear(); s_LoadedScene = ""; s_LoadedIndex = -1; s_InFrame = s_Building = false; Messages.s_Depth = 0;
 			Time.Reset(); Random.seed = 0; Input.Reset(); Resources.s_Cache.Clear(); Placeholders.s_Filling.Clear();
 			Application.s_LogCallback = null; AudioListener.pause = false; PlayerPrefs.Load();
 		}
@@ -68,8 +69,10 @@ namespace UnityEngine.Headless
 				s_LoadedScene = name;
 				s_LoadedIndex = s_SceneOrder.IndexOf(name);
 				Time.s_LevelLoadTime = Time.s_Time;
+				s_Building = true;
 				try { s_Scenes[name](); }
 				catch (Exception e) { Debug.LogException(e); }
+				finally { s_Building = false; }
 				foreach (AsyncOperation op in ops) op.m_Done = true;
 				foreach (GameObject root in Roots())
 					if (root.m_Keep && !first)
@@ -245,8 +248,11 @@ namespace UnityEngine.Headless
 			if (mb != null)
 			{
 				s_Behaviours.Add(mb);
-				Placeholders.Fill(mb, depth);
+				List<GameObject> filled = new List<GameObject>();
+				Placeholders.Fill(mb, depth, filled);
 				if (go.activeInHierarchy && !mb.m_Destroyed) Activate(mb);
+				// the placeholders wake after the script that holds them, as a scene's objects would be there already
+				foreach (GameObject g in filled) if (!g.m_Destroyed) g.SetActive(true);
 			}
 			return c;
 		}
@@ -403,8 +409,10 @@ namespace UnityEngine.Headless
 			{
 				IEnumerator top = c.m_Stack.Peek();
 				bool more;
+				Messages.s_Depth++;
 				try { more = top.MoveNext(); }
 				catch (Exception e) { Debug.LogException(e); c.m_Done = true; return; }
+				finally { Messages.s_Depth--; }
 				if (c.m_Done) return;
 				if (!more)
 				{

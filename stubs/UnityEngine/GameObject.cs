@@ -25,6 +25,7 @@ namespace UnityEngine
 		{
 			this.name = name;
 			m_IsPrefab = prefab;
+			m_Placeholder = Engine.s_Building && Messages.s_Depth == 0;
 			m_Transform = new Transform();
 			m_Transform.m_GameObject = this;
 			m_Components.Add(m_Transform);

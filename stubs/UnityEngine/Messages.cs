@@ -9,6 +9,7 @@ namespace UnityEngine.Headless
 	internal static class Messages
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		internal static int s_Depth;   // > 0 while script code runs
 		static Dictionary<Type, Dictionary<string, List<MethodInfo>>> s_Cache = new Dictionary<Type, Dictionary<string, List<MethodInfo>>>();
 
 		static List<MethodInfo> Methods(Type type, string name)
@@ -53,8 +54,10 @@ namespace UnityEngine.Headless
 			MethodInfo m = Find(mb.GetType(), name, arg, out args);
 			found = m != null;
 			if (m == null) return null;
+			s_Depth++;
 			try { return m.Invoke(mb, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			finally { s_Depth--; }
 			return null;
 		}
 		internal static object Call(MonoBehaviour mb, string name, object arg, bool hasArg)

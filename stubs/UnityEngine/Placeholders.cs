@@ -38,7 +38,16 @@ namespace UnityEngine.Headless
 			return t;
 		}
 
-		internal static void Fill(MonoBehaviour mb, int depth)
+		// A runner (a script that needs a CharacterController) is spawned from a prefab during play, never held
+		// by a scene: a field of that type stays null.
+		static bool Runner(Type t)
+		{
+			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
+				if (rc.m_Type0 == typeof(CharacterController)) return true;
+			return false;
+		}
+
+		internal static void Fill(MonoBehaviour mb, int depth, List<GameObject> made)
 		{
 			Type type = mb.GetType();
 			if (depth > 3 || s_Filling.Contains(type)) return;
@@ -48,16 +57,23 @@ namespace UnityEngine.Headless
 				foreach (FieldInfo f in Fields(type))
 				{
 					Type ft = f.FieldType;
-					if (!typeof(Object).IsAssignableFrom(ft)) continue;
+					if (!typeof(Object).IsAssignableFrom(ft))
+					{
+						// Unity's serializer never leaves these null: "", empty arrays and lists, new serializable objects.
+						if (f.GetValue(mb) == null && Cloner.Serializable(ft) && !ft.IsValueType)
+							try { f.SetValue(mb, ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft, true)); }
+							catch (MissingMethodException) { }
+						continue;
+					}
 					Object cur = f.GetValue(mb) as Object;
 					if (cur != null) continue;
 					Object v = null;
-					if (ft == typeof(GameObject)) v = Child(mb, f.Name);
+					if (ft == typeof(GameObject)) v = Child(mb, f.Name, made);
 					else if (typeof(Component).IsAssignableFrom(ft))
 					{
 						Type ct = Concrete(ft);
-						if (ct == null || s_Filling.Contains(ct)) continue;
-						GameObject g = Child(mb, f.Name);
+						if (ct == null || s_Filling.Contains(ct) || Runner(ct)) continue;
+						GameObject g = Child(mb, f.Name, made);
 						v = ct == typeof(Transform) ? (Object)g.m_Transform : Engine.AddComponent(g, ct, depth + 1);
 					}
 					else v = Asset(ft, f.Name);
@@ -66,7 +82,13 @@ namespace UnityEngine.Headless
 			}
 			finally { s_Filling.RemoveAt(s_Filling.LastIndexOf(type)); }
 		}
-		static GameObject Child(MonoBehaviour mb, string name) { return Engine.PlaceholderChild(mb.m_GameObject, name); }
+		static GameObject Child(MonoBehaviour mb, string name, List<GameObject> made)
+		{
+			GameObject g = Engine.PlaceholderChild(mb.m_GameObject, name);
+			g.m_ActiveSelf = false;
+			made.Add(g);
+			return g;
+		}
 
 		internal static Object Asset(Type t, string name)
 		{
@@ -151,7 +173,7 @@ namespace UnityEngine.Headless
 			}
 		}
 
-		static bool Serializable(Type t)
+		internal static bool Serializable(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());

@@ -146,17 +146,20 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
+		// The enabled camera tagged MainCamera; when none is, the first camera on a scene placeholder (the scene's camera).
 		public static Camera main
 		{
 			get
 			{
+				Camera first = null;
 				foreach (GameObject g in Headless.Engine.Objects)
-					if (g.activeInHierarchy && g.tag == "MainCamera")
-					{
-						Camera c = (Camera)g.Own(typeof(Camera));
-						if (c != null && c.enabled) return c;
-					}
-				return null;
+				{
+					Camera c = g.activeInHierarchy ? (Camera)g.Own(typeof(Camera)) : null;
+					if (c == null || !c.enabled) continue;
+					if (g.tag == "MainCamera") return c;
+					if (first == null && g.m_Placeholder) first = c;
+				}
+				return first;
 			}
 		}
 		public static Camera mainCamera { get { return main; } }

@@ -89,7 +89,11 @@ namespace UnityEngine
 		}
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int index) { return m_Children[index]; }
+		public Transform GetChild(int index)
+		{
+			while (m_GameObject.m_Placeholder && index >= m_Children.Count) Headless.Engine.PlaceholderChild(m_GameObject, "Child" + m_Children.Count);
+			return m_Children[index];
+		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 		public void DetachChildren() { foreach (Transform c in new List<Transform>(m_Children)) c.parent = null; }

@@ -20,6 +20,19 @@ public abstract class GameTest
 		Scenes.Register();
 	}
 
+	// Starts the program as the start program does: SplashScene, then the main menu.
+	protected static string Boot()
+	{
+		Engine.LoadScene("SplashScene");
+		return Run("wait 12");
+	}
+
+	// Boots and registers a new player through the main menu's registration popup.
+	protected static string BootAndRegister(string username)
+	{
+		return Boot() + Run("tap m_ReturningPlayerButton", "type m_UsernameInput " + username, "tap m_UsernameOkButton", "wait 2");
+	}
+
 	// Runs start-program commands and returns what they printed.
 	protected static string Run(params string[] commands)
 	{

@@ -5,7 +5,10 @@ using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
 
-public class RaceTests
+/// <summary>
+/// Builds a map scene the way the start program's scene table does.
+/// </summary>
+public static class RaceScenes
 {
 	/// <summary>
 	/// Roots of a map scene, in this order: HUD, camera (Camera + AudioSource, tagged MainCamera),
@@ -43,6 +46,10 @@ public class RaceTests
 		}
 	}
 
+}
+
+public class RaceTests
+{
 	static void StartEngine()
 	{
 		string dataDir = Path.Combine(Path.GetTempPath(), "race-" + Guid.NewGuid().ToString("N"));
@@ -53,7 +60,7 @@ public class RaceTests
 		Engine.RegisterScene("WinningScreen", () => { });
 		foreach (string map in Enum.GetNames(typeof(MapNames)))
 		{
-			Engine.RegisterScene(map, () => BuildMapScene(16000f));
+			Engine.RegisterScene(map, () => RaceScenes.BuildMapScene(16000f));
 		}
 	}
 

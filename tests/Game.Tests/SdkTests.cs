@@ -1,4 +1,5 @@
-// SDK stand-ins (ads, iTween/tk2d), through the game's own DFPAdHandler and PicSetter2dtk.
+// SDK stand-ins (ads, Game Center, iTween), through the game's own DFPAdHandler, VungleVideoAdProvider, JuneGameCenter
+// and PicSetter2dtk.
 using System;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -30,6 +31,39 @@ public class SdkTests : GameTest
 		Assert.NotNull(next);
 		Assert.NotSame(shown, next);
 		Assert.True(next.IsLoaded());
+	}
+
+	[Fact]
+	public void VungleRewardedVideoPlaysThroughAndReportsCompleted()
+	{
+		June.VideoAds.VungleVideoAdProvider provider = new June.VideoAds.VungleVideoAdProvider();
+		Assert.True(provider.IsInitialized);
+		Assert.True(provider.IsReady);
+
+		bool? completed = null;
+		provider.ShowAd(null, result => completed = result);
+		Engine.RunSeconds(0.5f);
+		Assert.Null(completed);
+		Engine.RunSeconds(0.6f);
+		Assert.True(completed);
+	}
+
+	[Fact]
+	public void GameCenterLoginFailsCleanly()
+	{
+		GameHub.JuneGameCenter hub = new GameHub.JuneGameCenter((id, found) => found(null), () => null);
+		try
+		{
+			GameHubState? state = null;
+			hub.Login(result => state = result);
+			Assert.Equal(GameHubState.Failed, state);
+			Assert.False(hub.IsLoggedIn);
+			Assert.False(hub.IsLinked);
+		}
+		finally
+		{
+			hub.RemoveEvents();
+		}
 	}
 
 	[Fact]
