@@ -14,7 +14,7 @@ public static class Scenes
 	// first script; "A+B" is one object holding scripts A and B.
 	public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>
 	{
-		{ "SplashScene", new[] { "SplashScript", "TrinityPlatformBootStrap" } },
+		{ "SplashScene", new[] { "SplashScript", "TrinityPlatformBootStrap", "AssetManager" } },
 		{ "MainMenu", new[] { "GameManager+JuneNetworking", "MainMenu" } },
 		{ "Store", new[] { "StoreScene" } },
 		{ "RaceSelection", new[] { "RaceSelectionSceneScript" } },
@@ -25,8 +25,11 @@ public static class Scenes
 		{ "Loading", new[] { "Loading" } },
 	};
 
-	// Each map of MapNames holds the race's scripts.
-	public static readonly string[] MapScripts = { "GameTimer", "HUDManager", "CameraControl", "WinningPoint", "AIManager", "LevelSpawnPoint" };
+	// The maps: each of MapNames, and the tutorial map the levels name.
+	public static readonly string[] Maps = Enum.GetNames(typeof(MapNames)).Where(m => m != "Default").Concat(new[] { "Ninjump_DoubleTutorial" }).ToArray();
+
+	// Where a map's finish line stands; the racers start at x 0.
+	public const float FinishX = 16000f;
 
 	static readonly Type[] GameTypes = typeof(MapNames).Assembly.GetTypes();
 
@@ -34,8 +37,8 @@ public static class Scenes
 	{
 		foreach (KeyValuePair<string, string[]> scene in Table)
 			Register(scene.Key, scene.Value);
-		foreach (string map in Enum.GetNames(typeof(MapNames)).Where(m => m != "Default"))
-			Register(map, MapScripts);
+		foreach (string map in Maps)
+			Engine.RegisterScene(map, () => BuildMap(map));
 	}
 
 	static void Register(string scene, string[] roots)
@@ -60,6 +63,40 @@ public static class Scenes
 					go.AddComponent(types[Array.IndexOf(scripts, name)]);
 			}
 		});
+	}
+
+	// A map's roots, in this order: the HUD, the camera, the race timer, the finish line with its four
+	// podium places, the minimap, the racer manager and the four spawn points; the tutorial map also
+	// holds the tutorial's message handler.
+	static void BuildMap(string map)
+	{
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<AudioSource>();
+		camera.AddComponent<CameraControl>();
+		new GameObject("GameTimer").AddComponent<GameTimer>();
+		GameObject finish = new GameObject("WinningPoint");
+		finish.transform.position = new Vector3(FinishX, 0, 0);
+		WinningPoint winningPoint = finish.AddComponent<WinningPoint>();
+		winningPoint.m_PodiumPositions = new List<FinishPodiumTransform>();
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject podium = new GameObject("Podium" + (i + 1));
+			podium.transform.position = new Vector3(FinishX + 300 + 150 * i, 0, 0);
+			winningPoint.m_PodiumPositions.Add(new FinishPodiumTransform { name = podium.name, m_PodiumTransform = podium.transform });
+		}
+		new GameObject("Minimap").AddComponent<Minimap>();
+		new GameObject("AIManager").AddComponent<AIManager>();
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject spawn = new GameObject("SpawnPoint" + (i + 1));
+			spawn.transform.position = new Vector3(0, 0, i * 10);
+			spawn.AddComponent<LevelSpawnPoint>().m_iStartingPosition = i;
+		}
+		if (map == "Ninjump_DoubleTutorial")
+			new GameObject("InGameTutorialMessageHandler").AddComponent<InGameTutorialMessageHandler>();
 	}
 }
 

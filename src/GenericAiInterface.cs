@@ -6,8 +6,6 @@ using System.Collections.Generic;
 /// </summary>
 public static class GenericAiInterface
 {
-	public static List<PowerDecisonProbability> m_PowerDecisions = new List<PowerDecisonProbability>();
-
 	public static void PowerUpCollectionList(List<Power> powerList)
 	{
 		int max = 0;
@@ -21,7 +19,6 @@ public static class GenericAiInterface
 
 	public static void PowerDecisionList(List<PowerDecisonProbability> decisions)
 	{
-		m_PowerDecisions = decisions;
 		foreach (PowerDecisonProbability decision in decisions)
 		{
 			PowerUpCollectionList(decision.m_PowerList);

@@ -208,12 +208,21 @@ public static class PhotonChatManager
 		{
 		}
 
+		/// <summary>
+		/// A friend's presence: kept on the friend, then told to the listeners of both events.
+		/// </summary>
 		public void OnStatusUpdate(string user, int status, bool gotMessage, object message)
 		{
+			PlayerFriend friend = NinjumpAPI.Friends != null ? NinjumpAPI.Friends.GetFriendByUsername(user) : null;
+			if (friend != null)
+			{
+				friend.SetStatus(FromChatStatus(status) != PlayerFriendStatus.Offline);
+			}
 			if (OnStatusUpdated != null)
 			{
 				OnStatusUpdated(user, FromChatStatus(status));
 			}
+			NinjumpAPI.RaiseOnFriendsStatusUpdated(user);
 		}
 	}
 }

@@ -65,7 +65,6 @@ public class PlatformControllerBase : MonoBehaviour
 	protected bool m_bDirectionReversed;
 	protected bool m_bSlide;
 	protected bool m_bIgnoreTimeScale;
-	protected bool m_bPlayerStop;
 	protected float m_fFreezeSaveTime;
 	protected float m_fFreezeTime;
 	protected float m_fShieldSaveTime;
@@ -197,7 +196,6 @@ public class PlatformControllerBase : MonoBehaviour
 			if (movement.verticalSpeed <= 0)
 			{
 				jump.jumpCount = 0;
-				jump.jumping = false;
 				movement.inAirVelocity = Vector3.zero;
 				if (mPlayerMotor.playerState == PlayerStates.Jump || mPlayerMotor.playerState == PlayerStates.Bounced)
 				{
@@ -241,7 +239,6 @@ public class PlatformControllerBase : MonoBehaviour
 		{
 			movement.verticalSpeed = CalculateJumpVerticalSpeed(jump.height);
 			jump.jumpCount++;
-			jump.jumping = true;
 			jump.lastTime = Time.time;
 			jump.lastButtonTime = -10;
 			mPlayerMotor.playerState = PlayerStates.Jump;
@@ -261,7 +258,6 @@ public class PlatformControllerBase : MonoBehaviour
 	{
 		movement.verticalSpeed = CalculateJumpVerticalSpeed(jumpHeight);
 		jump.jumpCount = 1;
-		jump.jumping = true;
 		jump.lastTime = Time.time;
 		mPlayerMotor.playerState = PlayerStates.Jump;
 		if (direction.x < 0)
@@ -302,7 +298,6 @@ public class PlatformControllerBase : MonoBehaviour
 	/// </summary>
 	public void PlayerStop(bool stop)
 	{
-		m_bPlayerStop = stop;
 		if (stop && null != _AudioSourceControl && _AudioSourceControl.clip == m_RunningSound)
 		{
 			_AudioSourceControl.Stop();
@@ -427,8 +422,6 @@ public class PlatformerControllerJumping
 	public float originalJumpHeight;
 	[NonSerialized]
 	public int jumpCount;
-	[NonSerialized]
-	public bool jumping;
 	[NonSerialized]
 	public float lastButtonTime = -10f;
 	[NonSerialized]

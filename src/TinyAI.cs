@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -101,7 +100,8 @@ public class TinyAI : PlayerController
 	}
 
 	/// <summary>
-	/// Uses the held power once, at once or after m_fWaitForShootTime, by the odds of aiVariables.
+	/// Uses the held power at once or after m_fWaitForShootTime, drawn from the odds that
+	/// aiVariables.m_PowerDecisionList gives for its type (at once when it lists none).
 	/// </summary>
 	void UsePowerByOdds()
 	{
@@ -109,17 +109,14 @@ public class TinyAI : PlayerController
 		{
 			return;
 		}
-		m_RandomNo = m_RandomObject.Next(0, 100);
-		float odds = aiVariables.m_fShieldUsePercentage;
-		if (m_CurrentPower.m_PowerType == PowerUpType.SuperRun)
+		PowerDecision decision = PowerDecision.UseNow;
+		PowerDecisonProbability odds = aiVariables.m_PowerDecisionList.Find(p => p.m_PowerType == m_CurrentPower.m_PowerType);
+		if (null != odds && odds.m_PowerList.Count > 0)
 		{
-			odds = (m_bFreeze || m_bTimeFreezed) ? aiVariables.m_fSuperRun_Fatified : aiVariables.m_fSuperRun_NonFatified;
+			m_RandomNo = Random.Range(1, odds.m_PowerList[odds.m_PowerList.Count - 1].m_fMax + 1);
+			decision = odds.m_PowerList.Find(p => m_RandomNo > p.m_fMin && m_RandomNo <= p.m_fMax).m_PowerDec;
 		}
-		else if (m_CurrentPower.m_PowerType == PowerUpType.Trap)
-		{
-			odds = aiVariables.m_fTrapShootImmediatePercentage;
-		}
-		if (m_RandomNo < odds)
+		if (decision == PowerDecision.UseNow)
 		{
 			PowerUp();
 		}

@@ -69,10 +69,13 @@ namespace UnityEngine.Headless
 				s_LoadedScene = name;
 				s_LoadedIndex = s_SceneOrder.IndexOf(name);
 				Time.s_LevelLoadTime = Time.s_Time;
+				// A load asked for outside a frame (a tap) is built at once: the builder's own objects are still the scene's.
+				int depth = Messages.s_Depth;
 				s_Building = true;
+				Messages.s_Depth = 0;
 				try { s_Scenes[name](); }
 				catch (Exception e) { Debug.LogException(e); }
-				finally { s_Building = false; }
+				finally { s_Building = false; Messages.s_Depth = depth; }
 				foreach (AsyncOperation op in ops) op.m_Done = true;
 				foreach (GameObject root in Roots())
 					if (root.m_Keep && !first)
@@ -168,14 +171,17 @@ namespace UnityEngine.Headless
 		public static GameObject FindActive(string nameOrPath)
 		{
 			if (string.IsNullOrEmpty(nameOrPath)) return null;
+			// "NAME[n]": the n-th (from 0) active match, for rows of one name.
+			int nth = 0, open = nameOrPath.LastIndexOf('[');
+			if (nameOrPath.EndsWith("]") && open > 0 && int.TryParse(nameOrPath.Substring(open + 1, nameOrPath.Length - open - 2), out nth))
+				nameOrPath = nameOrPath.Substring(0, open);
 			bool rooted = nameOrPath.StartsWith("/");
 			string[] parts = nameOrPath.Trim('/').Split('/');
 			foreach (GameObject g in Objects)
 			{
 				if (!g.activeInHierarchy || g.name != parts[0] || (rooted && g.m_Transform.m_Parent != null)) continue;
-				if (parts.Length == 1) return g;
-				GameObject r = FindPath(g, parts, 1);
-				if (r != null) return r;
+				GameObject r = parts.Length == 1 ? g : FindPath(g, parts, 1);
+				if (r != null && nth-- == 0) return r;
 			}
 			return null;
 		}

@@ -1,77 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
 
-/// <summary>
-/// Builds a map scene the way the start program's scene table does.
-/// </summary>
-public static class RaceScenes
+public class RaceTests : GameTest
 {
-	/// <summary>
-	/// Roots of a map scene, in this order: HUD, camera (Camera + AudioSource, tagged MainCamera),
-	/// timer, finish line (with its four podium places), minimap, the racer manager, and the four
-	/// spawn points. The finish line stands at finishX; the racers start at x 0.
-	/// </summary>
-	public static void BuildMapScene(float finishX)
-	{
-		new GameObject("HUDManager").AddComponent<HUDManager>();
-		GameObject cameraObject = new GameObject("Main Camera");
-		cameraObject.tag = "MainCamera";
-		cameraObject.AddComponent<Camera>();
-		cameraObject.AddComponent<AudioSource>();
-		cameraObject.AddComponent<CameraControl>();
-		new GameObject("GameTimer").AddComponent<GameTimer>();
-
-		GameObject finish = new GameObject("WinningPoint");
-		finish.transform.position = new Vector3(finishX, 0, 0);
-		WinningPoint winningPoint = finish.AddComponent<WinningPoint>();
-		winningPoint.m_PodiumPositions = new List<FinishPodiumTransform>();
-		for (int i = 0; i < 4; i++)
-		{
-			GameObject podium = new GameObject("Podium" + (i + 1));
-			podium.transform.position = new Vector3(finishX + 300 + 150 * i, 0, 0);
-			winningPoint.m_PodiumPositions.Add(new FinishPodiumTransform { name = podium.name, m_PodiumTransform = podium.transform });
-		}
-
-		new GameObject("Minimap").AddComponent<Minimap>();
-		new GameObject("AIManager").AddComponent<AIManager>();
-		for (int i = 0; i < 4; i++)
-		{
-			GameObject spawn = new GameObject("SpawnPoint" + (i + 1));
-			spawn.transform.position = new Vector3(0, 0, i * 10);
-			spawn.AddComponent<LevelSpawnPoint>().m_iStartingPosition = i;
-		}
-	}
-
-}
-
-public class RaceTests
-{
-	static void StartEngine()
-	{
-		string dataDir = Path.Combine(Path.GetTempPath(), "race-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-		Engine.Reset();
-		Engine.RegisterScene("Loading", () => new GameObject("Loading").AddComponent<Loading>());
-		Engine.RegisterScene("WinningScreen", () => { });
-		foreach (string map in Enum.GetNames(typeof(MapNames)))
-		{
-			Engine.RegisterScene(map, () => RaceScenes.BuildMapScene(16000f));
-		}
-	}
-
 	[Fact]
 	public void PracticeRaceRunsJumpsAndFinishes()
 	{
-		StartEngine();
-		new GameObject("AssetManager").AddComponent<AssetManager>();
-		new GameObject("GameManager").AddComponent<GameManager>();
-		Engine.Frame();
-
+		BootAndRegister("racer");
 		GameManager.Instance.m_RaceType = "p";
 		GameManager.Instance.m_GameMode = GameMode.SinglePlayer;
 		GameManager.Instance.ChangeGameState(GameState.GamePlay);
@@ -105,7 +43,8 @@ public class RaceTests
 		Engine.RunSeconds(10f);
 		Assert.Equal("WinningScreen", Engine.LoadedScene);
 		Assert.Equal(4, GameManager.Instance.m_TimeChart.Count);
-		Assert.Equal("Player", GameManager.Instance.m_TimeChart[0].m_sPlayerTag);
+		Assert.Equal("racer", GameManager.Instance.m_TimeChart[0].m_PlayerInfo.m_sUserName);
 		Assert.Equal(1, GameManager.Instance.m_TimeChart[0].m_iFinishedPosition);
+		Assert.Equal(GameStats.XP_BY_POSITION[0], GameManager.m_PlayerStats.m_iXPEarned);
 	}
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Photon Chat client (ExitGames.Client.Photon.Chat): one local user, no server. Connecting
-// completes on the next Service() call; friends are never online; private messages are kept per user, not delivered.
+// Stand-in for the Photon Chat client (ExitGames.Client.Photon.Chat): no server. Connecting completes on the next
+// Service() call; presence goes only between clients of this process (the start program has one, so its friends are
+// never online; a test may connect a second); private messages are kept per user, not delivered.
 using System;
 using System.Collections.Generic;
 
@@ -68,6 +69,9 @@ namespace ExitGames.Client.Photon.Chat
 	{
 		private readonly IChatClientListener m_Listener;
 		private readonly List<Action> m_Incoming = new List<Action>();
+		private readonly List<string> m_Friends = new List<string>();
+		// The connected clients of this process, as the chat server would know them.
+		private static readonly List<ChatClient> s_Connected = new List<ChatClient>();
 		public readonly Dictionary<string, ChatChannel> PrivateChannels = new Dictionary<string, ChatChannel>();
 
 		public ChatClient(IChatClientListener listener)
@@ -93,6 +97,7 @@ namespace ExitGames.Client.Photon.Chat
 			m_Incoming.Add(() =>
 			{
 				ChangeState(ChatState.ConnectedToFrontEnd);
+				s_Connected.Add(this);
 				m_Listener.OnConnected();
 			});
 			return true;
@@ -116,6 +121,7 @@ namespace ExitGames.Client.Photon.Chat
 				return;
 			}
 			m_Incoming.Clear();
+			s_Connected.Remove(this);
 			ChangeState(ChatState.Disconnecting);
 			m_Incoming.Add(() =>
 			{
@@ -124,7 +130,7 @@ namespace ExitGames.Client.Photon.Chat
 			});
 		}
 
-		/// <summary>The server tells only friends of a status change; none are online here.</summary>
+		/// <summary>The server tells the connected clients that have this user as a friend.</summary>
 		public bool SetOnlineStatus(int status)
 		{
 			if (!CanChat)
@@ -132,13 +138,35 @@ namespace ExitGames.Client.Photon.Chat
 				return false;
 			}
 			OnlineStatus = status;
+			string user = UserId;
+			foreach (ChatClient other in s_Connected)
+			{
+				if (other != this && other.m_Friends.Contains(user))
+				{
+					other.m_Incoming.Add(() => other.m_Listener.OnStatusUpdate(user, status, false, null));
+				}
+			}
 			return true;
 		}
 
-		/// <summary>Status updates come only for friends who are online: none are.</summary>
+		/// <summary>The server answers with the status of each friend who is connected and not offline.</summary>
 		public bool AddFriends(string[] friends)
 		{
-			return CanChat;
+			if (!CanChat)
+			{
+				return false;
+			}
+			m_Friends.AddRange(friends);
+			foreach (ChatClient other in s_Connected)
+			{
+				string user = other.UserId;
+				int status = other.OnlineStatus;
+				if (other != this && Array.IndexOf(friends, user) >= 0 && status != ChatUserStatus.Offline)
+				{
+					m_Incoming.Add(() => m_Listener.OnStatusUpdate(user, status, false, null));
+				}
+			}
+			return true;
 		}
 
 		public bool SendPrivateMessage(string target, object message)

@@ -1,0 +1,69 @@
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+// Jobs 21-24: leagues, race selection, online lobby, online race start (one local client).
+public class LobbyJobsTests : GameTest
+{
+	static string Label(string path)
+	{
+		return Engine.FindActive(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void LeaguesJoinShowsRankingAndCountdown()
+	{
+		BootAndRegister("leaguer");
+		Run("tap m_LeaguesButton", "wait 3");
+		Assert.Equal("1", Label("m_PlayersGrid/m_LeagueItemPrefab(Clone)/m_Rank"));
+		Assert.Contains("h : ", Label("LeaguesScript/m_TimeLeft"));
+		Run("tap m_FriendsTab", "wait 2");
+		Assert.Equal("Leaguer", Label("m_PlayersGrid/m_LeaderboardFriendItemPrefab(Clone)/Name"));
+	}
+
+	[Fact]
+	public void RaceSelectionCarouselAndPracticeMapLoads()
+	{
+		BootAndRegister("selector");
+		Run("tap m_PlayButton", "wait 2", "tap m_NextCharacterButton", "wait 1");
+		Assert.Equal("Kunoichi", Label("m_CharacterSelectionControl/m_ButtonMessage"));
+		Run("tap m_PracticeButton", "tap m_Map1", "wait 3");
+		Assert.Equal("Ninjump_SlopesOfAkita", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void QuickRaceCreatesRoomWithPodiumAndTaunt()
+	{
+		BootAndRegister("racer");
+		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3", "tap m_GreetingsTauntButton", "wait 1");
+		Assert.True(PhotonNetwork.inRoom);
+		Assert.Equal("Waiting for players to join...", Label("NetworkController/m_Status"));
+		Assert.Equal("racer", Label("m_ConnectedPlayerNames0/m_PlayerName"));
+		Assert.NotEqual("", Label("m_ConnectedPlayerNames0/m_SpeechBubble/m_Message"));
+		Run("wait 12");
+		Assert.Equal(1, PhotonNetwork.room.customProperties["ba"]);
+		Run("tap NetworkController/m_BackButton", "wait 2");
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal("RaceSelection", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void FriendsRaceAloneRunsOutOfPlayersAndLeaves()
+	{
+		BootAndRegister("loner");
+		Run("tap m_PlayButton", "wait 2", "tap m_FBRaceButton", "wait 3", "tap m_StartGameButton", "wait 32");
+		Assert.Equal("Disconnected from Server!", Label("NetworkController/m_Popup/m_BodyText"));
+		Run("tap NetworkController/m_Popup/m_PositiveButton", "wait 2");
+		Assert.Equal("RaceSelection", Engine.LoadedScene);
+	}
+
+	// Job 24 with one client: the room's map property is set by the master and read back, and an RPC to self arrives.
+	[Fact]
+	public void RoomLevelPropertyAndRpcToSelf()
+	{
+		BootAndRegister("master");
+		Run("tap m_PlayButton", "wait 2", "tap m_FBRaceButton", "wait 3", "tap m_Map2", "wait 1");
+		Assert.Equal(2, NetManager.instance.GetCurrentLevelNumberFromRoom());
+		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(2).Name, Label("NetworkController/m_MapName"));
+	}
+}
