@@ -62,6 +62,7 @@ public static class Scenes
 				foreach (string name in names)
 					go.AddComponent(types[Array.IndexOf(scripts, name)]);
 			}
+			SceneContent.Fill();
 		});
 	}
 

@@ -232,7 +232,7 @@ public static class PlayerProfile
 
 	public static string CurrentCharacterId
 	{
-		get { return Storage.GetStringOrDefault("current_character", DEFAULT_CHARACTER); }
+		get { return Stat != null && !string.IsNullOrEmpty(Stat.CurrentCharacter) ? Stat.CurrentCharacter : Storage.GetStringOrDefault("current_character", DEFAULT_CHARACTER); }
 	}
 
 	public static string CurrentCharacterName
@@ -247,7 +247,7 @@ public static class PlayerProfile
 
 	public static string CurrentCharacterColourId
 	{
-		get { return Storage.GetStringOrDefault("current_character_color", string.Empty); }
+		get { return Stat != null && !string.IsNullOrEmpty(Stat.CurrentCharacter) ? Stat.CurrentCharacterColour : Storage.GetStringOrDefault("current_character_color", string.Empty); }
 	}
 
 	/// <summary>

@@ -64,9 +64,22 @@ public class Request
 		return Type == other.Type && SenderUsername == other.SenderUsername && Signature == other.Signature;
 	}
 
+	/// <summary>
+	/// An answered request is dismissed: it is no longer pending.
+	/// </summary>
 	public void RespondToFriendRequest(bool isAccepted, Action<bool> callback)
 	{
-		NinjumpAPI.UpdateFriendRequest(SenderUsername, isAccepted, callback);
+		NinjumpAPI.UpdateFriendRequest(SenderUsername, isAccepted, (status) =>
+		{
+			if(status)
+			{
+				IsDismissed = true;
+			}
+			if(callback != null)
+			{
+				callback(status);
+			}
+		});
 	}
 
 	public static List<Request> GetRequestsFromJsonArray(JsonArray requests, string type)

@@ -19,9 +19,12 @@ public class RequestManager
 		m_FetchRequests = fetchRequests;
 	}
 
+	/// <summary>
+	/// Friend requests not answered yet.
+	/// </summary>
 	public List<Request> FriendRequests
 	{
-		get { return m_Requests.FindAll((r) => { return r.Type == "friend"; }); }
+		get { return m_Requests.FindAll((r) => { return r.Type == "friend" && !r.IsDismissed; }); }
 	}
 
 	/// <summary>

@@ -2583,7 +2583,7 @@ public class StoreScene : MonoBehaviour
             go.transform.parent = m_CharacterItemsGrid.transform;
             go.transform.localPosition = Vector3.zero;
             go.transform.localScale = Vector3.one * 1.5f;
-            UIEventListener.Get(m_MyCharacterPrefab).onClick += OnCharacterSelect;
+            UIEventListener.Get(go).onClick += OnCharacterSelect;
 
             PopulateMyCharacters(character, go);
 

@@ -27,6 +27,8 @@ namespace UnityEngine.Headless
 
 		public static void Reset()
 		{
+			// As when the app quits: each live script's OnDestroy runs, so static events keep no old subscribers.
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (mb.m_Awoken && !mb.m_Destroyed) Messages.Magic(mb, "OnDestroy");
 			foreach (GameObject g in s_Objects) { g.m_Destroyed = true; foreach (Component c in g.m_Components) c.m_Destroyed = true; }
 			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear();
 			s_PendingScene = null; s_PendingOps.Clear(); s_LoadedScene = ""; s_LoadedIndex = -1; s_InFrame = s_Building = false; Messages.s_Depth = 0;

@@ -101,7 +101,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type)
 		{
 			Component c = Engine.FindInChildren(this, type);
-			if (c == null && m_Placeholder) c = Engine.AddBlank(this, type);
+			// A prefab's scripts may sit on a child (a trap reads its parent's animator): the blank goes on a new child.
+			if (c == null && m_Placeholder && Placeholders.Concrete(type) != null) c = Engine.AddBlank(Engine.PlaceholderChild(this, type.Name), type);
 			return c;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }

@@ -54,7 +54,7 @@ public class FriendsJobsTests : GameTest
 		SwitchTo("alice");
 		OpenFriendsCenter();
 		Assert.Equal("bob", Label("0_0_bob/Name"));
-		System.IO.File.WriteAllText("/tmp/friends-work/log.txt", Run("tap 0_0_bob/m_AcceptButton", "wait 2", "dump", "tap m_FriendsCenterCloseButton", "tap m_FriendInvitesButton", "wait 2", "dump"));
+		Run("tap 0_0_bob/m_AcceptButton", "wait 2", "tap m_FriendsCenterCloseButton", "tap m_FriendInvitesButton", "wait 2");
 		Assert.Null(Engine.FindActive("0_0_bob"));
 		Assert.Equal("bob", Label("2_bob/Name"));
 	}
@@ -88,7 +88,7 @@ public class FriendsJobsTests : GameTest
 		Assert.Equal("bob", Label("m_GameInvitesItemsGrid/m_GameInviteItemPrefab(Clone)/m_Message"));
 		Run("tap m_GameInviteItemPrefab(Clone)/m_YesButton", "wait 3");
 		Assert.Equal("Lobby", Engine.LoadedScene);
-		Assert.Equal("room-bob", ((Request)SceneManager.SceneAttributes["GameInvite"]).RoomName);
+		Assert.Equal("room-bob", UnityEngine.Object.FindObjectOfType<NetworkController>().GameInvite.RoomName);
 	}
 
 	// Job 32: the request poll shows the friend-request banner with its sender.

@@ -7,10 +7,20 @@ public class MenuJobsTests : GameTest
 {
 	public MenuJobsTests()
 	{
-		// The sign-in stand-ins and hubs are static: each test starts signed out.
+		// The session, the sign-in stand-ins and the hubs are static: each test starts as a new process would.
+		NinjumpAPI.Logout();
 		GameHubManager.Facebook.Logout();
 		GameHubManager.GooglePlay.Logout();
 		GameHubManager.IgnoreGameCenter = false;
+	}
+
+	// A second run of the program on the same data folder.
+	private static void Restart()
+	{
+		Engine.Reset();
+		NinjumpAPI.Logout();
+		Scenes.Register();
+		Boot();
 	}
 
 	private static string Label(string path)
@@ -40,18 +50,16 @@ public class MenuJobsTests : GameTest
 		Run("tap m_UsernameOkButton", "wait 2");
 		Assert.Equal(suggested, PlayerProfile.Username);
 
-		// A second run on the same data folder.
-		Engine.Reset();
-		Scenes.Register();
-		Boot();
+		Restart();
 		Assert.Equal(suggested, Label("m_PlayerInfoWidget/m_PlayerName"));
-		Assert.False(Engine.FindActive("m_UserLoginPopup/m_UsernameOkButton") != null);
+		Assert.Null(Engine.FindActive("m_UserLoginPopup/m_UsernameOkButton"));
 	}
 
 	[Fact]
 	public void HomeScreenShowsNameLevelCoinsVersionAndBadges()
 	{
 		BootAndRegister("homeninja");
+		Restart();
 		Assert.Equal("homeninja", Label("m_PlayerInfoWidget/m_PlayerName"));
 		Assert.Equal(PlayerLevelManager.CurrentPlayerLevel.Level.ToString(), Label("m_PlayerInfoWidget/m_LevelNumber"));
 		Assert.Equal(PlayerProfile.Coins.ToString(), Label("m_CoinsHud/m_Coins"));
@@ -65,8 +73,8 @@ public class MenuJobsTests : GameTest
 	{
 		BootAndRegister("settingsninja");
 		Run("tap m_DoneButton", "wait 1", "tap m_SettingsButton", "tap m_SoundButton", "tap m_SoundFxButton", "tap m_BotCheckBox");
-		Assert.Equal("Sound_Off", Engine.FindActive("m_SoundButton").GetComponent<UISprite>().spriteName);
-		Assert.Equal("SoundFX_Off", Engine.FindActive("m_SoundFxButton").GetComponent<UISprite>().spriteName);
+		Assert.Equal("Sound_Off", Engine.FindActive("m_SoundButton").GetComponentInChildren<UISprite>().spriteName);
+		Assert.Equal("SoundFX_Off", Engine.FindActive("m_SoundFxButton").GetComponentInChildren<UISprite>().spriteName);
 		Assert.False(Settings.IsBackgroundMusicOn);
 		Assert.False(Settings.IsSoundFxOn);
 		Assert.True(GameManager.Instance.PlayAsAI);
@@ -130,7 +138,7 @@ public class MenuJobsTests : GameTest
 		Run("tap m_FacebookButton", "wait 2", "tap m_LogoutButton", "wait 14");
 		Run("tap m_ReturningPlayerButton", "type m_UsernameInput secondninja", "tap m_UsernameOkButton", "wait 2");
 		// The button still shows the earlier sign-in: the first tap signs out, the second signs in.
-		Run("tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");
+		Run("tap m_DoneButton", "wait 1", "tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");
 		Assert.Equal("FACEBOOK ID IN USE", Label("m_MismatchPopup/m_HeaderText"));
 
 		Run("tap MainMenu/m_MismatchPopup/" + (accept ? "m_PositiveButton" : "m_NegativeButton"), "wait 14");

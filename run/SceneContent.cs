@@ -1,0 +1,120 @@
+// What the scene files hold that blank placeholders cannot stand for: the items of the lists the code indexes (podium
+// slots, lobby cards, colour swatches) and the numbers on the map buttons. Runs inside the scene builder, so what it
+// makes are placeholders too.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class SceneContent
+{
+	// "Script.field" -> the items the scene holds in that list (for lobby cards: each card's power).
+	static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]>
+	{
+		{ "CharacterSelectCarouselControl.m_ColorPickers", new[] { "0", "1", "2", "3" } },
+		{ "StoreScene.m_ColorPickers", new[] { "0", "1", "2", "3" } },
+		{ "NetworkController.m_ConnectedPlayerNames", new[] { "0", "1", "2", "3" } },
+		{ "LobbyTutorial.m_ConnectedPlayerNames", new[] { "0", "1", "2", "3" } },
+		{ "NetworkController.m_SpecialPowers", new[] { "SuperRun", "Shield", "HomingRocket", "PortalGun", "Trap", "Egg", "Doubler", "Tripler", "Fourplay" } },
+		{ "AssetManager.m_FrontCharacterSkeletons", new[] { "ClassicFrontSkeletonData", "KunoichiFrontSkeletonData", "SamuraiFrontSkeletonData", "MonkFrontSkeletonData", "PandaFrontSkeletonData" } },
+		{ "PicSetter.m_UiFaces", new[] { "face_01" } },
+		{ "ConnectedPlayersWidget.m_SpawnParticles", new[] { "Default" } },
+	};
+
+	// "Script.field": objects the scene holds hidden until the code shows them (popups).
+	static readonly HashSet<string> Hidden = new HashSet<string>
+	{
+		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
+		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
+	};
+
+	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
+
+	public static void Fill()
+	{
+		foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			foreach (FieldInfo field in script.GetType().GetFields(Fields))
+			{
+				IList list = field.GetValue(script) as IList;
+				if (list != null && list.Count == 0 && !field.FieldType.IsArray)
+					field.SetValue(script, FillList(script.GetType().Name + "." + field.Name, field.FieldType, script.gameObject));
+				if (field.GetValue(script) is GameObject && Hidden.Contains(script.GetType().Name + "." + field.Name))
+					((GameObject)field.GetValue(script)).SetActive(false);
+				// m_Map1..m_Map8: the map buttons, labelled with their level number.
+				GameObject button = field.GetValue(script) as GameObject;
+				int map;
+				if (button != null && field.Name.StartsWith("m_Map") && int.TryParse(field.Name.Substring(5), out map))
+					Child(button, "Label").AddComponent<UILabel>().text = map.ToString();
+			}
+		}
+	}
+
+	static IList FillList(string key, Type listType, GameObject parent)
+	{
+		IList list = (IList)Activator.CreateInstance(listType);
+		string[] items;
+		if (Lists.TryGetValue(key, out items))
+			for (int i = 0; i < items.Length; i++)
+				list.Add(Item(listType.GetGenericArguments()[0], parent, key.Substring(key.IndexOf('.') + 1) + i, items[i], i));
+		return list;
+	}
+
+	static object Item(Type type, GameObject parent, string name, string item, int index)
+	{
+		if (type == typeof(string))
+			return item;
+		if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
+		{
+			UnityEngine.Object asset = (UnityEngine.Object)Activator.CreateInstance(type, true);
+			asset.name = item;
+			return asset;
+		}
+		GameObject go = Child(parent, name);
+		if (type == typeof(GameObject))
+			return go;
+		if (typeof(Component).IsAssignableFrom(type))
+		{
+			Component component = Add(go, type);
+			if (component is LobbyCardItem)
+				((LobbyCardItem)component).m_PowerType = (PowerUpType)Enum.Parse(typeof(PowerUpType), item);
+			return component;
+		}
+		// A serializable holder (a podium slot): its objects are children of the item's object.
+		object holder = Activator.CreateInstance(type);
+		foreach (FieldInfo field in type.GetFields(Fields))
+		{
+			if (field.FieldType == typeof(GameObject))
+				field.SetValue(holder, Child(go, field.Name));
+			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+				field.SetValue(holder, Add(Child(go, field.Name), field.FieldType));
+			else if (field.FieldType == typeof(int) && field.Name == "m_Index")
+				field.SetValue(holder, index);
+			else if (field.FieldType == typeof(string) && field.Name == "Name")
+				field.SetValue(holder, item);
+			else if (field.GetValue(holder) == null && typeof(IList).IsAssignableFrom(field.FieldType) && !field.FieldType.IsArray)
+				field.SetValue(holder, FillList(type.Name + "." + field.Name, field.FieldType, go));
+		}
+		return holder;
+	}
+
+	// Adds a script with its lists filled before it wakes, as a scene's would be.
+	static Component Add(GameObject go, Type type)
+	{
+		go.SetActive(false);
+		Component component = go.AddComponent(type);
+		foreach (FieldInfo field in type.GetFields(Fields))
+			if (field.GetValue(component) is IList && ((IList)field.GetValue(component)).Count == 0 && !field.FieldType.IsArray)
+				field.SetValue(component, FillList(type.Name + "." + field.Name, field.FieldType, go));
+		go.SetActive(true);
+		return component;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+}

@@ -1,0 +1,123 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+// Jobs 12-17: the store, from the main menu's store button (a new player has 500 coins and 15 jade).
+public class StoreJobsTests : GameTest
+{
+	static void OpenStore(int xp = 0)
+	{
+		BootAndRegister("storeninja");
+		if (xp > 0)
+			LocalStorage.Instance.SetInt("current_xp", xp);
+		Run("tap m_StoreButton", "wait 3");
+	}
+
+	static string Label(string path)
+	{
+		return Engine.FindActive(path).GetComponent<UILabel>().text;
+	}
+
+	static int ActiveCount(string name)
+	{
+		return Engine.Objects.Count(g => g.name == name && g.activeInHierarchy);
+	}
+
+	[Fact]
+	public void Job12_CostumesListCharactersWithPricesAndTheSelectedMark()
+	{
+		OpenStore();
+		Run("tap m_CostumesButton", "wait 2");
+		Assert.Equal(CharacterManager.AllCharacters.Count, ActiveCount("m_MyCharacterPrefab(Clone)"));
+		Assert.Equal("Classic", Label("m_CharacterDetails/m_CharacterName"));
+		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
+		Run("tap m_ColorPicker2", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
+		Assert.Equal("Samurai", Label("m_CharacterDetails/m_CharacterName"));
+		Assert.Equal("1500", Label("m_CharacterDetails/m_SelectButtonPrice"));
+	}
+
+	[Fact]
+	public void Job13_BuyingAColourTakesCoinsAndEquipsIt()
+	{
+		OpenStore();
+		Run("tap m_CostumesButton", "wait 2", "tap m_ColorPicker2", "wait 1");
+		Assert.Equal("200", Label("m_CharacterDetails/m_SelectButtonPrice"));
+		Run("tap m_CharacterSelectButton", "wait 2");
+		Assert.Equal(300, PlayerProfile.Coins);
+		Assert.Equal("e53935", PlayerProfile.CurrentCharacterColor);
+		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
+	}
+
+	[Fact]
+	public void Job13_TooFewCoinsOffersATradeThatBuysAndEquipsTheCharacter()
+	{
+		OpenStore();
+		Run("tap m_CostumesButton", "wait 2", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1", "tap m_CharacterSelectButton", "wait 1");
+		Assert.Equal("Not Enough Coins", Label("m_CoinsTradePopup/m_HeaderMessage"));
+		Assert.Equal(500, PlayerProfile.Coins);
+		Run("tap m_CoinsTradePopup/m_BuyButton", "wait 2");
+		Assert.Equal(200, PlayerProfile.Coins);
+		Assert.Equal(5, PlayerProfile.Jades);
+		Assert.True(CharacterManager.GetCharacterById("IGR-003").IsPurchased);
+		Assert.Equal("Samurai", PlayerProfile.CurrentCharacterName);
+	}
+
+	[Fact]
+	public void Job14_ACardPackAddsCardsShownInTheCounts()
+	{
+		OpenStore(200);
+		Run("tap m_CardsButton", "wait 1", "tap m_CardPack3CoinsButton", "wait 6");
+		Assert.Equal(200, PlayerProfile.Coins);
+		Assert.Equal(3, Engine.Objects.Where(g => g.name == "m_CardCount" && g.activeInHierarchy).Sum(g => int.Parse(g.GetComponent<UILabel>().text)));
+	}
+
+	[Fact]
+	public void Job14_CardsAndOffersStayLockedBelowTheirLevel()
+	{
+		OpenStore();
+		Assert.Equal("Lv 3", Label("m_CardsLockedButtonText"));
+		Run("tap m_CardsButton", "wait 1");
+		Assert.Null(Engine.FindActive("m_CardsScreen"));
+		Assert.NotNull(Engine.FindActive("m_CostumesButton"));
+	}
+
+	[Fact]
+	public void Job15_CoinsForJadeWorkAndJadeForMoneyStaysUnpaid()
+	{
+		OpenStore();
+		Run("tap m_CoinsButton", "wait 1");
+		Assert.Equal("500", Label("IGC-001/Amount"));
+		Assert.Equal("5", Label("IGC-001/Price"));
+		Run("tap IGC-001", "wait 2");
+		Assert.Equal(1000, PlayerProfile.Coins);
+		Assert.Equal(10, PlayerProfile.Jades);
+		Run("tap m_BackButton", "wait 1", "tap m_JadesButton", "wait 1");
+		Assert.Equal("$0.99", Label("IGJ-001/Price"));
+		Run("tap IGJ-001", "wait 2");
+		Assert.Equal(10, PlayerProfile.Jades);
+	}
+
+	[Fact]
+	public void Job16_BuyingATauntTakesCoinsAndEquipsIt()
+	{
+		OpenStore();
+		Run("tap m_TauntsButton", "wait 1");
+		Assert.Equal("SELECTED", Label("m_TauntPrice"));
+		Run("tap m_TauntItemPrefab(Clone)[1]");
+		Assert.Equal("50", Label("m_TauntPrice"));
+		Run("tap m_EquipTauntButton", "wait 2");
+		Assert.Equal(450, PlayerProfile.Coins);
+		Assert.Equal("SELECTED", Label("m_TauntPrice"));
+		Assert.Equal(TauntPackManager.GetTauntById("IGT-MGR-002").Taunt, NinjumpAPI.Player.GetTauntByPackName("Greet"));
+	}
+
+	[Fact]
+	public void Job17_OffersTabShowsTheNoOffersScreenWithoutPurchasableOffers()
+	{
+		OpenStore(200);
+		Run("tap m_SpecialOfferButton", "wait 2");
+		Assert.NotNull(Engine.FindActive("m_NoOffersScreen"));
+		Assert.Equal(0, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
+	}
+}
