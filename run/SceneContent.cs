@@ -14,6 +14,11 @@ public static class SceneContent
 	{
 		{ "CharacterSelectCarouselControl.m_ColorPickers", new[] { "0", "1", "2", "3" } },
 		{ "StoreScene.m_ColorPickers", new[] { "0", "1", "2", "3" } },
+		{ "StoreScene.m_CoinItems", new[] { "0", "1", "2" } },
+		{ "StoreScene.m_JadeItems", new[] { "0", "1", "2", "3", "4", "5" } },
+		{ "StoreScene.m_ManualTauntPacks", new[] { "0", "1", "2", "3", "4" } },
+		{ "StoreScene.m_AutoTauntPacks", new[] { "0", "1", "2", "3", "4" } },
+		{ "StoreScene.m_MyCards", new[] { "card_superrun", "card_shield", "card_rocket", "card_portal", "card_punchbox", "card_egg", "card_doubler", "card_tripler", "card_fourplay" } },
 		{ "NetworkController.m_ConnectedPlayerNames", new[] { "0", "1", "2", "3" } },
 		{ "LobbyTutorial.m_ConnectedPlayerNames", new[] { "0", "1", "2", "3" } },
 		{ "NetworkController.m_SpecialPowers", new[] { "SuperRun", "Shield", "HomingRocket", "PortalGun", "Trap", "Egg", "Doubler", "Tripler", "Fourplay" } },
@@ -27,6 +32,20 @@ public static class SceneContent
 	{
 		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
 		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
+		"MainMenu.m_UpdateNotes", "MainMenu.m_MultiplayerUnlockedPopup", "MainMenu.m_DailyRewardsPanel",
+	};
+
+	// "Script.field" (an object) -> "Script.field" (a script): the object holds that script, as the popup holds its own.
+	static readonly Dictionary<string, string> Holds = new Dictionary<string, string>
+	{
+		{ "MainMenu.m_DailyRewardsPanel", "MainMenu.m_DailyRewardsScript" },
+	};
+
+	// "Script.field.member" -> the value the scene gives that member of the script the field holds (the main menu's
+	// friends centre lists requests and deletes friends; the lobby's invites).
+	static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+	{
+		{ "MainMenu.m_FriendsPanel.m_IsEditable", true },
 	};
 
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
@@ -37,11 +56,22 @@ public static class SceneContent
 		{
 			foreach (FieldInfo field in script.GetType().GetFields(Fields))
 			{
+				object target = field.GetValue(script);
+				foreach (KeyValuePair<string, object> value in Values)
+					if (target != null && value.Key.StartsWith(script.GetType().Name + "." + field.Name + "."))
+						target.GetType().GetField(value.Key.Substring(value.Key.LastIndexOf('.') + 1)).SetValue(target, value.Value);
 				IList list = field.GetValue(script) as IList;
 				if (list != null && list.Count == 0 && !field.FieldType.IsArray)
 					field.SetValue(script, FillList(script.GetType().Name + "." + field.Name, field.FieldType, script.gameObject));
 				if (field.GetValue(script) is GameObject && Hidden.Contains(script.GetType().Name + "." + field.Name))
 					((GameObject)field.GetValue(script)).SetActive(false);
+				string holder;
+				if (field.GetValue(script) is GameObject && Holds.TryGetValue(script.GetType().Name + "." + field.Name, out holder))
+				{
+					FieldInfo held = script.GetType().GetField(holder.Substring(holder.IndexOf('.') + 1));
+					UnityEngine.Object.DestroyImmediate(((Component)held.GetValue(script)).gameObject);
+					held.SetValue(script, ((GameObject)field.GetValue(script)).AddComponent(held.FieldType));
+				}
 				// m_Map1..m_Map8: the map buttons, labelled with their level number.
 				GameObject button = field.GetValue(script) as GameObject;
 				int map;
@@ -72,6 +102,9 @@ public static class SceneContent
 			return asset;
 		}
 		GameObject go = Child(parent, name);
+		// My Cards: each card shows the texture of its card's image.
+		if (name.StartsWith("m_MyCards"))
+			go.AddComponent<UITexture>().mainTexture = Resources.Load<Texture>(item);
 		if (type == typeof(GameObject))
 			return go;
 		if (typeof(Component).IsAssignableFrom(type))

@@ -242,6 +242,14 @@ public class PlatformControllerBase : MonoBehaviour
 			jump.lastTime = Time.time;
 			jump.lastButtonTime = -10;
 			mPlayerMotor.playerState = PlayerStates.Jump;
+			// The in-race tutorial ticks its jump lessons off the player's first and second jumps.
+			if (GameManager.Instance.m_IsPlayingTutorialMap && CompareTag("Player") && null != InGameTutorialMessageHandler.Instance)
+			{
+				if (jump.jumpCount == 1)
+					InGameTutorialMessageHandler.Instance.SingleJumpComplete();
+				else
+					InGameTutorialMessageHandler.Instance.DoubleJumpComplete();
+			}
 		}
 	}
 

@@ -84,11 +84,14 @@ namespace UnityEngine
 		public bool detectCollisions { get; set; } = true;
 		public Vector3 velocity { get; private set; }
 		public CollisionFlags collisionFlags { get; private set; }
-		// No ground is simulated: false unless a host or test sets it.
+		// A flat ground at y 0 stands for the map's platforms: a move down stops on it.
 		public bool isGrounded { get; set; }
 		public CollisionFlags Move(Vector3 motion)
 		{
-			transform.position += motion;
+			Vector3 p = transform.position + motion;
+			isGrounded = motion.y <= 0f && p.y <= 0f;
+			if (isGrounded) p.y = 0f;
+			transform.position = p;
 			float dt = Time.deltaTime;
 			velocity = dt > 0f ? motion / dt : Vector3.zero;
 			collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;

@@ -28,10 +28,9 @@ public class FriendsJobsTests : GameTest
 		Run("wait 1");
 	}
 
-	// The main menu's friends centre; the scene has its panel editable (requests and delete buttons).
+	// The main menu's friends centre: requests, friends with delete buttons, race invites.
 	static void OpenFriendsCenter()
 	{
-		UnityEngine.Object.FindObjectOfType<MainMenu>().m_FriendsPanel.m_IsEditable = true;
 		Run("tap m_FriendInvitesButton", "wait 2");
 	}
 
@@ -73,14 +72,16 @@ public class FriendsJobsTests : GameTest
 		Assert.Null(Engine.FindActive("2_bob"));
 	}
 
-	// Jobs 20 and 32: bob's race invite shows alice a banner and a row in the invites list; accepting opens the Lobby.
+	// Jobs 20 and 32: bob invites alice from his friends race lobby; she gets a banner and a row in the invites list,
+	// and accepting opens the Lobby for bob's room.
 	[Fact]
 	public void RaceInviteBannerListAndAccept()
 	{
 		MakeFriends();
 		SwitchTo("bob");
-		NinjumpAPI.InviteFriendToRace("alice", "room-bob", "eu", null);
-		Run("wait 1");
+		Run("tap m_PlayButton", "wait 3", "tap m_FBRaceButton", "wait 8", "tap 2_alice", "wait 2");
+		Assert.Equal("Invite Sent", Label("2_alice/ProcessingMessage"));
+		Run("tap m_BackButton", "wait 3", "tap m_BackButton", "wait 3");
 		SwitchTo("alice");
 		Run("wait 16");
 		Assert.Equal("bob", Label("m_GameInvitePrefab(Clone)/m_Message"));
@@ -88,7 +89,7 @@ public class FriendsJobsTests : GameTest
 		Assert.Equal("bob", Label("m_GameInvitesItemsGrid/m_GameInviteItemPrefab(Clone)/m_Message"));
 		Run("tap m_GameInviteItemPrefab(Clone)/m_YesButton", "wait 3");
 		Assert.Equal("Lobby", Engine.LoadedScene);
-		Assert.Equal("room-bob", UnityEngine.Object.FindObjectOfType<NetworkController>().GameInvite.RoomName);
+		Assert.StartsWith("bob_lobby", UnityEngine.Object.FindObjectOfType<NetworkController>().GameInvite.RoomName);
 	}
 
 	// Job 32: the request poll shows the friend-request banner with its sender.

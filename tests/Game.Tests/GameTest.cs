@@ -61,6 +61,13 @@ public abstract class GameTest
 					foreach (DictionaryEntry entry in (IDictionary)s_FirstStatics[field])
 						dictionary.Add(entry.Key, entry.Value);
 				}
+				else if (field.GetValue(null) != null && Copy(field.GetValue(null)) != field.GetValue(null))
+				{
+					// A kept instance (a singleton): its fields go back to the first launch's.
+					for (Type t = field.FieldType; t != null; t = t.BaseType)
+						foreach (FieldInfo member in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							member.SetValue(field.GetValue(null), Copy(member.GetValue(s_FirstStatics[field])));
+				}
 			}
 		}
 	}

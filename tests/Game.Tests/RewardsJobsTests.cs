@@ -16,7 +16,8 @@ public class RewardsJobsTests : GameTest, IDisposable
 
 	public RewardsJobsTests()
 	{
-		// The calendar is cached in statics across scenes; a new player starts without one.
+		// A new run starts at the root scene with no calendar cached (statics outlive the engine's reset).
+		SceneManager.PopScenesTill(SceneManager.ROOT_SCENE);
 		DailyRewardsScript.Rewards = null;
 		typeof(NinjumpAPI).GetProperty("DailyRewards").SetValue(null, null);
 		Engine.LogSink = (message, type) => m_Log.Add(message);
@@ -34,7 +35,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 
 	static string Label(string path)
 	{
-		return Engine.FindActive(path).GetComponent<UILabel>().text;
+		return Engine.FindActive(path).GetComponentInChildren<UILabel>().text;
 	}
 
 	[Fact]

@@ -32,7 +32,7 @@ public class StoreJobsTests : GameTest
 		Assert.Equal(CharacterManager.AllCharacters.Count, ActiveCount("m_MyCharacterPrefab(Clone)"));
 		Assert.Equal("Classic", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
-		Run("tap m_ColorPicker2", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
+		Run("tap m_ColorPickers1", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
 		Assert.Equal("Samurai", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("1500", Label("m_CharacterDetails/m_SelectButtonPrice"));
 	}
@@ -41,7 +41,7 @@ public class StoreJobsTests : GameTest
 	public void Job13_BuyingAColourTakesCoinsAndEquipsIt()
 	{
 		OpenStore();
-		Run("tap m_CostumesButton", "wait 2", "tap m_ColorPicker2", "wait 1");
+		Run("tap m_CostumesButton", "wait 2", "tap m_ColorPickers1", "wait 1");
 		Assert.Equal("200", Label("m_CharacterDetails/m_SelectButtonPrice"));
 		Run("tap m_CharacterSelectButton", "wait 2");
 		Assert.Equal(300, PlayerProfile.Coins);
@@ -87,14 +87,14 @@ public class StoreJobsTests : GameTest
 	{
 		OpenStore();
 		Run("tap m_CoinsButton", "wait 1");
-		Assert.Equal("500", Label("IGC-001/Amount"));
-		Assert.Equal("5", Label("IGC-001/Price"));
-		Run("tap IGC-001", "wait 2");
+		Assert.Equal("500", Label("m_CoinItems0/Amount"));
+		Assert.Equal("5", Label("m_CoinItems0/Price"));
+		Run("tap m_CoinItems0", "wait 2");
 		Assert.Equal(1000, PlayerProfile.Coins);
 		Assert.Equal(10, PlayerProfile.Jades);
 		Run("tap m_BackButton", "wait 1", "tap m_JadesButton", "wait 1");
-		Assert.Equal("$0.99", Label("IGJ-001/Price"));
-		Run("tap IGJ-001", "wait 2");
+		Assert.Equal("$0.99", Label("m_JadeItems0/Price"));
+		Run("tap m_JadeItems0", "wait 2");
 		Assert.Equal(10, PlayerProfile.Jades);
 	}
 
