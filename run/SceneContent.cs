@@ -79,6 +79,22 @@ public static class SceneContent
 					Child(button, "Label").AddComponent<UILabel>().text = map.ToString();
 			}
 		}
+		HourlyBonus();
+	}
+
+	// The home screen's hourly bonus popup: it reports to the menu, and the scene's bonus button opens it.
+	static void HourlyBonus()
+	{
+		MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
+		if (menu == null)
+			return;
+		GameObject popup = Child(menu.gameObject, "HourlyBonus");
+		popup.SetActive(false);
+		HourlyBonusScript bonus = popup.AddComponent<HourlyBonusScript>();
+		UnityEngine.Object.DestroyImmediate(bonus.m_Target.gameObject);
+		bonus.m_Target = menu;
+		popup.SetActive(true);
+		UIEventListener.Get(Child(menu.gameObject, "m_HourlyBonusButton")).onClick += go => bonus.InitHourlyBonus();
 	}
 
 	static IList FillList(string key, Type listType, GameObject parent)

@@ -1,28 +1,123 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
-using Xunit.Abstractions;
 
+// Jobs 25-29 through the start program's commands, as run/examples/race.txt drives them.
 public class RaceJobsTests : GameTest
 {
-	readonly ITestOutputHelper m_Out;
-	public RaceJobsTests(ITestOutputHelper o) { m_Out = o; }
+	// The runner is the root object; the minimap's icon of the same name comes first in the scene.
+	const string Runner = "/GenericPlayer(Clone)";
 
+	static string Label(string path)
+	{
+		return Engine.FindActive(path).GetComponent<UILabel>().text;
+	}
+
+	static void StartPractice(string map)
+	{
+		Run("tap m_PlayButton", "wait 2", "tap m_PracticeButton", "tap " + map, "wait 3");
+	}
+
+	static void FinishRace()
+	{
+		Run("wait 25", "trigger WinningPoint " + Runner, "wait 10");
+	}
+
+	// Job 25: countdown, jump and land, the held power, rank, finish.
 	[Fact]
-	public void Probe()
+	public void PracticeRaceCountsDownJumpsUsesPowerAndFinishes()
 	{
 		BootAndRegister("racer");
-		Run("tap m_PlayButton", "wait 2", "tap m_PracticeButton", "tap m_Map1", "wait 3");
-		for (int s = 0; s < 30; s++)
+		StartPractice("m_Map1");
+		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(1).MapName, Engine.LoadedScene);
+		Assert.Equal(4, GameManager.Instance.m_InGamePlayers.Count);
+		List<string> counts = new List<string>();
+		while (!CameraControl.instance.m_RaceStarted)
 		{
-			string line = s + ":";
-			foreach (PlayerController p in GameManager.Instance.m_InGamePlayers)
-				line += " " + p.tag + " x=" + p.transform.position.x.ToString("F0") + " y=" + p.transform.position.y.ToString("F0") + " st=" + p.mPlayerMotor.playerState + " r=" + p.m_iPlayerCurrentRank + " g=" + p.GetComponent<CharacterController>().isGrounded + " pw=" + (p.m_CurrentPower == null ? "-" : p.m_CurrentPower.m_PowerType.ToString());
-			System.IO.File.AppendAllText("/tmp/rj/probe.txt", line + "\n");
-			if (s == 8) Run("key Space");
-			if (s == 10) Run("key Space");
-			Run("wait 1");
+			string sprite = Engine.FindActive("HUDManager/m_CounterSprite").GetComponent<UISprite>().spriteName;
+			if (counts.Count == 0 || counts[counts.Count - 1] != sprite)
+				counts.Add(sprite);
+			Run("wait 0.1");
 		}
+		counts.Add(Engine.FindActive("HUDManager/m_CounterSprite").GetComponent<UISprite>().spriteName);
+		Assert.Equal(new[] { "2", "1", "Go" }, counts.GetRange(counts.Count - 3, 3));
+
+		PlayerController runner = GameManager.Instance.m_IngameHumanPlayer;
+		Run("wait 1", "key Space", "wait 0.2");
+		Assert.True(runner.transform.position.y > 0);
+		Run("wait 1.5", "key Space", "wait 0.2");
+		Assert.True(runner.transform.position.y > 0);
+
+		Assert.Same(HUDManager.Instance.m_SpeedPower, HUDManager.Instance.m_ActivePowerIcon);
+		Run("key LeftShift", "wait 2");
+		Assert.Equal(PowerUpType.None, runner.m_CurrentPower.m_PowerType);
+		Assert.Null(HUDManager.Instance.m_ActivePowerIcon);
+		Assert.Equal("1", Label("HUDManager/m_PlayerRank"));
+		Assert.Equal("st", Label("HUDManager/m_PlayerRankSuperScript"));
+
+		FinishRace();
+		Assert.Equal("WinningScreen", Engine.LoadedScene);
+		Assert.Equal("racer", GameManager.Instance.m_TimeChart[0].m_PlayerInfo.m_sUserName);
+	}
+
+	// Job 26: pause freezes the race clock, resume runs it on, Home leaves for race selection.
+	[Fact]
+	public void PauseStopsTimeResumeRunsOnAndHomeLeaves()
+	{
+		BootAndRegister("pauser");
+		StartPractice("m_Map2");
+		Run("wait 6", "tap m_PauseButton");
+		float paused = GameTimer.instance.GetCurrentRaceTime();
+		Run("wait 2");
+		Assert.Equal(paused, GameTimer.instance.GetCurrentRaceTime());
+		Run("tap m_ResumeButton", "wait 1");
+		Assert.True(GameTimer.instance.GetCurrentRaceTime() > paused + 0.5f);
+		Run("tap m_PauseButton", "tap m_HomeButton", "wait 2");
+		Assert.Equal("RaceSelection", Engine.LoadedScene);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// Job 27: help -> tutorial map; the runner's jumps tick off the jump lesson.
+	[Fact]
+	public void TutorialMapTicksTheJumpLesson()
+	{
+		BootAndRegister("trainee");
+		Run("tap m_HelpButton", "wait 1", "tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "wait 15");
+		Assert.Equal("Ninjump_DoubleTutorial", Engine.LoadedScene);
+		InGameTutorialMessageHandler tutorial = InGameTutorialMessageHandler.Instance;
+		tutorial.ShowMessage("Tap to jump", InGameTutorialType.TUTORIAL_TYPE_JUMP);
+		Run("key Space", "wait 1.5");
+		Assert.Equal("TickMarkEnabled", tutorial.m_TickMark_01.spriteName);
+		Assert.Equal("TickMarkDisabled", tutorial.m_TickMark_02.spriteName);
+		Run("key Space", "wait 1.5");
+		Assert.Equal("TickMarkEnabled", tutorial.m_TickMark_02.spriteName);
+	}
+
+	// Job 28: the podium lists the racers with their times and the coins; Home and Shop go where they say.
+	[Fact]
+	public void ResultsShowPodiumAndTheButtonsGoWhereTheySay()
+	{
+		BootAndRegister("winner");
+		StartPractice("m_Map1");
+		FinishRace();
+		Run("wait 5");
+		GameOverScene results = Object.FindObjectOfType<GameOverScene>();
+		Assert.Equal("winner", results.m_PlayerResultItems[0].m_PlayerName.text);
+		Assert.Equal("AI1", results.m_PlayerResultItems[1].m_PlayerName.text);
+		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
+		Run("tap GameOverScene/m_ShopButton", "wait 2");
+		Assert.Equal("Store", Engine.LoadedScene);
+	}
+
+	[Fact]
+	public void ResultsHomeReturnsToTheMainMenu()
+	{
+		BootAndRegister("homer");
+		StartPractice("m_Map1");
+		FinishRace();
+		Run("wait 5", "tap GameOverScene/m_HomeButton", "wait 2");
+		Assert.Equal("MainMenu", Engine.LoadedScene);
+		Assert.Equal(GameState.Menu, GameManager.Instance.m_GameState);
 	}
 }

@@ -88,10 +88,8 @@ public class RewardsJobsTests : GameTest, IDisposable
 	public void HourlyBonusIsWonThenCountsDownToTheNextHour()
 	{
 		BootAndRegister("hourlyninja");
-		HourlyBonusScript bonus = new GameObject("HourlyBonus").AddComponent<HourlyBonusScript>();
-		bonus.m_Target = Menu;
-		bonus.InitHourlyBonus();
-		Run("wait 1");
+		Run("tap m_HourlyBonusButton", "wait 1");
+		HourlyBonusScript bonus = UnityEngine.Object.FindObjectOfType<HourlyBonusScript>();
 		Assert.Equal("YOU WON 50 COINS", bonus.m_RewardText.text);
 
 		Run("tap HourlyBonus/m_DoneButton", "wait 2");
