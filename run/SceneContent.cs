@@ -23,6 +23,12 @@ public static class SceneContent
 		{ "LobbyTutorial.m_ConnectedPlayerNames", new[] { "0", "1", "2", "3" } },
 		{ "NetworkController.m_SpecialPowers", new[] { "SuperRun", "Shield", "HomingRocket", "PortalGun", "Trap", "Egg", "Doubler", "Tripler", "Fourplay" } },
 		{ "AssetManager.m_FrontCharacterSkeletons", new[] { "ClassicFrontSkeletonData", "KunoichiFrontSkeletonData", "SamuraiFrontSkeletonData", "MonkFrontSkeletonData", "PandaFrontSkeletonData" } },
+		{ "GameOverScene.m_BackgroundImages", new[] { "Default" } },
+		{ "GameOverScene.m_XPLabels", new[] { "0", "1", "2", "3", "4" } },
+		{ "GameOverScene.m_PlayersAnimatedSprite", new[] { "0", "1", "2", "3" } },
+		{ "GameOverScene.m_PlayerIndicators", new[] { "0", "1", "2", "3" } },
+		{ "GameOverScene.m_PlayerSpeechBubbles", new[] { "0", "1", "2", "3" } },
+		{ "GameOverScene.m_PlayerResultItems", new[] { "0", "1", "2", "3" } },
 		{ "PicSetter.m_UiFaces", new[] { "face_01" } },
 		{ "ConnectedPlayersWidget.m_SpawnParticles", new[] { "Default" } },
 	};
@@ -63,6 +69,13 @@ public static class SceneContent
 				IList list = field.GetValue(script) as IList;
 				if (list != null && list.Count == 0 && !field.FieldType.IsArray)
 					field.SetValue(script, FillList(script.GetType().Name + "." + field.Name, field.FieldType, script.gameObject));
+				if (list != null && list.Count == 0 && field.FieldType.IsArray)
+				{
+					IList items = FillList(script.GetType().Name + "." + field.Name, typeof(List<>).MakeGenericType(field.FieldType.GetElementType()), script.gameObject);
+					Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Count);
+					items.CopyTo(array, 0);
+					field.SetValue(script, array);
+				}
 				if (field.GetValue(script) is GameObject && Hidden.Contains(script.GetType().Name + "." + field.Name))
 					((GameObject)field.GetValue(script)).SetActive(false);
 				string holder;
@@ -138,6 +151,8 @@ public static class SceneContent
 				field.SetValue(holder, Child(go, field.Name));
 			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
 				field.SetValue(holder, Add(Child(go, field.Name), field.FieldType));
+			else if (field.FieldType.IsEnum)
+				field.SetValue(holder, Enum.Parse(field.FieldType, item));
 			else if (field.FieldType == typeof(int) && field.Name == "m_Index")
 				field.SetValue(holder, index);
 			else if (field.FieldType == typeof(string) && field.Name == "Name")
