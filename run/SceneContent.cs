@@ -93,6 +93,31 @@ public static class SceneContent
 			}
 		}
 		HourlyBonus();
+		if (Application.loadedLevelName == "Ninjump_DoubleTutorial")
+			TutorialMap();
+	}
+
+	// The tutorial map: its lessons in order; along the track the zones that start the triggered ones (an AI's super run,
+	// the AI held back, the power lesson, the jumper lesson), the power box and the jumper; the end popup's prefab holds
+	// its script.
+	static void TutorialMap()
+	{
+		InGameTutorialMessageHandler tutorial = UnityEngine.Object.FindObjectOfType<InGameTutorialMessageHandler>();
+		tutorial.m_TutorialSteps.Add(new TutorialStep { m_TutorialType = InGameTutorialType.TUTORIAL_TYPE_JUMP, m_Message = "Tap to jump", m_NextStepDelay = 2 });
+		tutorial.m_TutorialSteps.Add(new TutorialStep { m_TutorialType = InGameTutorialType.TUTORIAL_TYPE_DOUBLE_JUMP, m_Message = "Tap again in the air to double jump", m_NextStepDelay = 2 });
+		tutorial.m_TutorialSteps.Add(new TutorialStep { m_TutorialType = InGameTutorialType.TUTORIAL_TYPE_COLLECT_POWER, m_Message = "Run through the box to collect a power", m_NextStepDelay = 1, m_WaitForTrigger = true });
+		tutorial.m_TutorialSteps.Add(new TutorialStep { m_TutorialType = InGameTutorialType.TUTORIAL_TYPE_SHOOT, m_Message = "Tap the left side to shoot", m_NextStepDelay = 2 });
+		tutorial.m_TutorialSteps.Add(new TutorialStep { m_TutorialType = InGameTutorialType.TUTORIAL_TYPE_JUMPER_JUMP, m_Message = "Run onto the jumper", m_WaitForTrigger = true });
+		InGameTutorialType[] zones = { InGameTutorialType.TUTORIAL_TYPE_SPEED_RUN, InGameTutorialType.TUTORIAL_TYPE_STOP_AI, InGameTutorialType.TUTORIAL_TYPE_COLLECT_POWER, InGameTutorialType.TUTORIAL_TYPE_JUMPER_JUMP };
+		for (int i = 0; i < zones.Length; i++)
+		{
+			GameObject zone = new GameObject(zones[i].ToString());
+			zone.transform.position = new Vector3(2000 + 3000 * i, 0, 0);
+			zone.AddComponent<TutorialStepTrigger>().m_TutorialType = zones[i];
+		}
+		new GameObject("PowerBox").AddComponent<PowerUps>().transform.position = new Vector3(8500, 0, 0);
+		new GameObject("Jumper").AddComponent<ShootUp>().transform.position = new Vector3(11500, 0, 0);
+		((GameObject)Resources.Load("Prefabs/InGameTutorialEndPopup")).AddComponent<InGameTutorialEndPopupScript>();
 	}
 
 	// The home screen's hourly bonus popup: it reports to the menu, and the scene's bonus button opens it.
@@ -140,7 +165,13 @@ public static class SceneContent
 		{
 			Component component = Add(go, type);
 			if (component is LobbyCardItem)
-				((LobbyCardItem)component).m_PowerType = (PowerUpType)Enum.Parse(typeof(PowerUpType), item);
+			{
+				// A lobby card: its count sits on a badge of its own, and its toggle reports to the lobby.
+				LobbyCardItem card = (LobbyCardItem)component;
+				card.m_PowerType = (PowerUpType)Enum.Parse(typeof(PowerUpType), item);
+				card.m_CardCount.transform.parent = Child(go, "m_CardCountBadge").transform;
+				EventDelegate.Add(card.GetComponent<UIToggle>().onChange, parent.GetComponent<NetworkController>().OnSpecialPowerCheckBoxTap);
+			}
 			return component;
 		}
 		// A serializable holder (a podium slot): its objects are children of the item's object.

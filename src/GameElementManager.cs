@@ -36,6 +36,10 @@ public class GameElement
 	/// </summary>
 	[XmlAttribute] public string ProductId;
 	[XmlElement("Currency")] public GameElementCurrencyList Currency = new GameElementCurrencyList();
+	/// <summary>
+	/// What an offer gives: the ids of the elements it holds (a character and its colour, a card pack).
+	/// </summary>
+	[XmlElement("Holds")] public List<string> Holds = new List<string>();
 
 	/// <summary>
 	/// The character of a colour.

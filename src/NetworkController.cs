@@ -1870,10 +1870,10 @@ public class NetworkController : Photon.MonoBehaviour
                 NetManager.instance.Doubler = UIToggle.current.value;
                 break;
             case PowerUpType.Tripler:
-                NetManager.instance.Doubler = UIToggle.current.value;
+                NetManager.instance.Tripler = UIToggle.current.value;
                 break;
             case PowerUpType.Fourplay:
-                NetManager.instance.Doubler = UIToggle.current.value;
+                NetManager.instance.Fourplay = UIToggle.current.value;
                 break;
         }
         // Each card starts one cell to the left of its offset. For example, a Shield with

@@ -529,7 +529,7 @@ public class WinningPoint : Photon.MonoBehaviour
 
         Messenger.Broadcast("UpdatePlayerStats", m_FinishedPlayerList);
         CancelInvoke("ForceLevelComplete");
-        Invoke("LoadGameOverScene", 3.0f);
+        Invoke(GameManager.Instance.m_IsPlayingTutorialMap ? "ShowTutorialEndPopup" : "LoadGameOverScene", 3.0f);
     }
 
     void LoadGameOverScene()

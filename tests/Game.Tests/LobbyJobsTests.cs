@@ -66,4 +66,45 @@ public class LobbyJobsTests : GameTest
 		Assert.Equal(2, NetManager.instance.GetCurrentLevelNumberFromRoom());
 		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(2).Name, Label("NetworkController/m_MapName"));
 	}
+
+	// Job 23 cards: arriving from the podium's card tutorial the card select popup opens; its OK enters the room, and
+	// an owned card ticked fills the podium's first power slot, marked, one fewer shown, sent as a player property.
+	[Fact]
+	public void QuickRaceCardSelectPopupThenCardEquipped()
+	{
+		BootAndRegister("carder");
+		NinjumpAPI.RaceEnd("room1", 1, 150, 60f, 0, 0, null, null);
+		NinjumpAPI.Player.Cards.AddCard("IGA-002", 2);
+		NinjumpAPI.Player.Cards.AddCard("IGA-008", 1);
+		SceneManager.VIA_SCENE = "PodiumCardTutorial";
+		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3");
+		Assert.NotNull(Engine.FindActive("NetworkController/m_CardSelectPopup"));
+		Assert.False(PhotonNetwork.inRoom);
+		Run("tap m_CardSelectOkButton", "wait 3", "tap m_SpecialPowers1", "wait 1");
+		Assert.Null(Engine.FindActive("NetworkController/m_CardSelectPopup"));
+		Assert.True(PhotonNetwork.inRoom);
+		Assert.Equal("sheild", Engine.FindActive("m_ConnectedPlayerNames0/m_Power_01").GetComponent<UISprite>().spriteName);
+		Assert.True(Engine.FindActive("m_SpecialPowers1/m_CheckMark").GetComponent<UISprite>().enabled);
+		Assert.Equal("1", Label("m_SpecialPowers1/m_CardCountBadge/m_CardCount"));
+		Assert.Equal((int)PowerUpType.Shield, PhotonNetwork.player.customProperties["p1"]);
+		// A card the player holds none of stays unticked.
+		Run("tap m_SpecialPowers0", "wait 1");
+		Assert.False(Engine.FindActive("m_SpecialPowers0").GetComponent<UIToggle>().value);
+		// A coin multiplier card is kept as its own (the race start reports it used).
+		Run("tap m_SpecialPowers7", "wait 1");
+		Assert.True(NetManager.instance.Tripler);
+		Assert.False(NetManager.instance.Doubler);
+	}
+
+	// Job 21: a race's xp reaching level 4 unlocks leagues (GFL-001) on the client (the menu shows its button from then).
+	[Fact]
+	public void LevelFourFromRaceEndUnlocksLeagues()
+	{
+		BootAndRegister("climber");
+		Assert.False(PlayerProfile.IsLeagueUnlocked);
+		NinjumpAPI.RaceEnd("room1", 1, 300, 60f, 0, 0, null, null);
+		Run("wait 1");
+		Assert.Equal(4, PlayerLevelManager.CurrentPlayerLevel.Level);
+		Assert.True(PlayerProfile.IsLeagueUnlocked);
+	}
 }

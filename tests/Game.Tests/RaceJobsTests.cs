@@ -110,6 +110,85 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("Store", Engine.LoadedScene);
 	}
 
+	// Job 27: the tutorial map's lessons show in order (zones start the triggered ones); the finish brings the end
+	// popup, whose Next goes to the main menu.
+	[Fact]
+	public void TutorialShowsItsStepsThenTheEndPopup()
+	{
+		BootAndRegister("pupil");
+		Run("tap m_HelpButton", "wait 1", "tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "wait 15");
+		UILabel message = InGameTutorialMessageHandler.Instance.m_MessageLabel;
+		Assert.Equal("Tap to jump", message.text);
+		Run("key Space", "wait 1.5", "key Space", "wait 3.5");
+		Assert.Equal("Tap again in the air to double jump", message.text);
+		Run("trigger TUTORIAL_TYPE_COLLECT_POWER " + Runner, "trigger PowerBox " + Runner, "wait 3");
+		Assert.Equal("Tap the left side to shoot", message.text);
+		Run("key LeftShift", "wait 3");
+		Assert.Equal(PowerUpType.None, GameManager.Instance.m_IngameHumanPlayer.m_CurrentPower.m_PowerType);
+		Run("trigger WinningPoint " + Runner, "wait 12");
+		Run("tap InGameTutorialEndPopup(Clone)/m_NextButton", "wait 3");
+		Assert.Equal("MainMenu", Engine.LoadedScene);
+	}
+
+	// Jobs 28-29 run only after an online race, which needs other clients (a room of one never starts:
+	// NetworkController.StartGameCounter waits, NetManager.CanStartTheGame wants two players, bots are clients
+	// playing as bot). Here the race's end is reported as the online race reports it, then the results follow.
+	static GameOverScene OnlineResults(int position)
+	{
+		GameManager game = GameManager.Instance;
+		game.m_GameMode = GameMode.Multiplayer;
+		game.m_RaceType = "q";
+		game.m_CurrentGamePlayLevelNumber = 1;
+		game.m_RaceStartAPICalled = true;
+		game.m_GameStats = new Dictionary<string, GameStats>();
+		List<PodiumData> podium = new List<PodiumData>();
+		foreach (string name in new[] { "rival1", "rival2", "rival3" })
+		{
+			NinjumpDashAPIClient.PlayerRegister(name, name, "test", name, 0, 0, 0, 0, 0, r => { });
+			podium.Add(new PodiumData(new PlayerInfo { m_sUserName = name, m_sPlayerName = name }, podium.Count + 1, 30 + podium.Count, "Ghost"));
+		}
+		podium.Insert(position - 1, new PodiumData(new PlayerInfo { m_sUserName = PlayerProfile.Username, m_sPlayerName = PlayerProfile.Username }, position, 29, "Player"));
+		for (int i = 0; i < 4; i++)
+		{
+			podium[i].m_iFinishedPosition = i + 1;
+			game.m_GameStats[podium[i].m_PlayerInfo.m_sUserName] = new GameStats("room") { player_name = podium[i].m_PlayerInfo.m_sUserName, is_ai = i != position - 1 };
+		}
+		Messenger.Broadcast("UpdatePlayerStats", podium);
+		Engine.LoadScene("WinningScreen");
+		Run("wait 15");
+		return Object.FindObjectOfType<GameOverScene>();
+	}
+
+	// Job 28: the race's XP, coins and medals count up; the level rises with its popup.
+	[Fact]
+	public void OnlineResultsCountXPAndLevelUp()
+	{
+		BootAndRegister("climber");
+		int xp = PlayerProfile.XP, level = PlayerLevelManager.CurrentPlayerLevel.Level;
+		GameOverScene results = OnlineResults(1);
+		Assert.Equal(xp + 40, PlayerProfile.XP);
+		Assert.Equal("8 xp", results.m_XPLabels[0].text);
+		Assert.Equal(PlayerLevelManager.CurrentPlayerLevel.Level.ToString(), results.m_Level.text);
+		Assert.True(PlayerLevelManager.CurrentPlayerLevel.Level > level);
+		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
+	}
+
+	// Job 29: taunts show on the podium, and a rival's add-friend button sends a request the rival receives.
+	[Fact]
+	public void OnlineResultsTauntAndAddAFriend()
+	{
+		BootAndRegister("social");
+		GameOverScene results = OnlineResults(2);
+		Assert.True(results.m_TauntButtons.activeInHierarchy);
+		Run("tap GameOverScene/m_GreetingsTauntButton", "wait 1");
+		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");
+		Assert.Equal("friend_added_icon", results.m_AddFriendsButton1Icon.spriteName);
+		string answer = null;
+		NinjumpAPI.AddFriendRequest("rival1", (ok, message) => answer = message);
+		Run("wait 1");
+		Assert.Equal("You have already sent a request to this user.", answer);
+	}
+
 	[Fact]
 	public void ResultsHomeReturnsToTheMainMenu()
 	{

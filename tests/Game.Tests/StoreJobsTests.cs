@@ -113,11 +113,20 @@ public class StoreJobsTests : GameTest
 	}
 
 	[Fact]
-	public void Job17_OffersTabShowsTheNoOffersScreenWithoutPurchasableOffers()
+	public void Job17_OffersAreListedAndBoughtWithCoinsAndJade()
 	{
 		OpenStore(200);
 		Run("tap m_SpecialOfferButton", "wait 2");
-		Assert.NotNull(Engine.FindActive("m_NoOffersScreen"));
-		Assert.Equal(0, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
+		Assert.Equal(2, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
+		Run("tap m_SpecialOfferItemPrefab(Clone)[0]", "wait 1");
+		Assert.Equal("Monk Bundle", Label("m_SpecialOfferTitle"));
+		Assert.Equal("400", Label("m_SpecialOfferPrice"));
+		Run("tap m_SpecialOfferBuyButton", "wait 3");
+		Assert.Equal(100, PlayerProfile.Coins);
+		Assert.Equal("Monk", PlayerProfile.CurrentCharacterName);
+		Assert.Equal(1, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
+		Run("tap m_SpecialOfferItemPrefab(Clone)", "wait 1", "tap m_SpecialOfferBuyButton", "wait 3");
+		Assert.Equal(10, PlayerProfile.Jades);
+		Assert.Equal(6, NinjumpAPI.Player.Cards.Values.Sum());
 	}
 }

@@ -626,7 +626,8 @@ public static class NinjumpDashAPIClient
 	#region Purchases, gifts and offers
 
 	/// <summary>Gives what a game element holds: coin and jade packs their quantity, card packs that many cards drawn from
-	/// the cards the player has unlocked, features, cards, and anything else as unlocked content.</summary>
+	/// the cards the player has unlocked, features, cards, an offer the elements it holds, and anything else as unlocked
+	/// content (an offer too, so it is not offered again).</summary>
 	static void Give(PlayerRecord p, string id, JsonArray cards)
 	{
 		GameElement element = GameElementManager.GetGameElementById(id);
@@ -645,6 +646,7 @@ public static class NinjumpDashAPIClient
 				cards.Add(card);
 			}
 			break;
+		case "offer": element.Holds.ForEach((held) => Give(p, held, cards)); p.Unlock(id); break;
 		default: p.Unlock(id); break;
 		}
 	}
@@ -724,7 +726,8 @@ public static class NinjumpDashAPIClient
 		});
 	}
 
-	/// <summary>The offers of the game's catalogue the player has not bought, each for a week.</summary>
+	/// <summary>The offers of the game's catalogue the player has not bought, each for a week, showing the character and
+	/// colour they hold; their art is served from the program's Resources/Offers folder.</summary>
 	public static void OfferGetOffers(string username, string sessionId, string deviceType, Action<APIResponse> callback)
 	{
 		AnswerPlayer(username, sessionId, callback, (store, p) =>
@@ -734,9 +737,12 @@ public static class NinjumpDashAPIClient
 			{
 				if (p.Unlocked.Contains(offer.Id) || offer.Currency.Count == 0)
 					continue;
+				string character = offer.Holds.Find((id) => GameElementManager.GetGameElementById(id).Type == "character");
+				string colour = offer.Holds.Find((id) => GameElementManager.GetGameElementById(id).Type == "color");
+				string art = offer.Image != null ? "file://" + System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Offers", offer.Image + ".png") : string.Empty;
 				offers.Add(new JsonObject { { "id", offer.Id }, { "ge", offer.Id }, { "pid", offer.ProductId }, { "tt", offer.Name }, { "ds", offer.Name },
-					{ "th", offer.Image ?? string.Empty }, { "img", offer.Image ?? string.Empty }, { "cost", offer.Currency[0].Value }, { "cur", offer.Currency[0].Type },
-					{ "et", BackendStore.Now + 7 * 24 * 3600 } });
+					{ "th", art }, { "img", art }, { "cost", offer.Currency[0].Value }, { "cur", offer.Currency[0].Type },
+					{ "ch", character }, { "cl", colour }, { "an", character != null }, { "et", BackendStore.Now + 7 * 24 * 3600 } });
 			}
 			return Ok(R.TimeStamp, BackendStore.Now, R.Offers, offers);
 		});
