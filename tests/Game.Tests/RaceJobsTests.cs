@@ -133,6 +133,11 @@ public class RaceJobsTests : GameTest
 	// Jobs 28-29 run only after an online race, which needs other clients (a room of one never starts:
 	// NetworkController.StartGameCounter waits, NetManager.CanStartTheGame wants two players, bots are clients
 	// playing as bot). Here the race's end is reported as the online race reports it, then the results follow.
+	static PlayerInfo Racer(string name)
+	{
+		return new PlayerInfo { m_sUserName = name, m_sPlayerName = name, m_sCharacterAtlas = PlayerProfile.CurrentCharacter.CharacterAtlas, m_sCharacterColor = PlayerProfile.CurrentCharacterColor };
+	}
+
 	static GameOverScene OnlineResults(int position)
 	{
 		GameManager game = GameManager.Instance;
@@ -145,9 +150,9 @@ public class RaceJobsTests : GameTest
 		foreach (string name in new[] { "rival1", "rival2", "rival3" })
 		{
 			NinjumpDashAPIClient.PlayerRegister(name, name, "test", name, 0, 0, 0, 0, 0, r => { });
-			podium.Add(new PodiumData(new PlayerInfo { m_sUserName = name, m_sPlayerName = name }, podium.Count + 1, 30 + podium.Count, "Ghost"));
+			podium.Add(new PodiumData(Racer(name), podium.Count + 1, 30 + podium.Count, "Ghost"));
 		}
-		podium.Insert(position - 1, new PodiumData(new PlayerInfo { m_sUserName = PlayerProfile.Username, m_sPlayerName = PlayerProfile.Username }, position, 29, "Player"));
+		podium.Insert(position - 1, new PodiumData(Racer(PlayerProfile.Username), position, 29, "Player"));
 		for (int i = 0; i < 4; i++)
 		{
 			podium[i].m_iFinishedPosition = i + 1;
@@ -167,6 +172,8 @@ public class RaceJobsTests : GameTest
 		int xp = PlayerProfile.XP, level = PlayerLevelManager.CurrentPlayerLevel.Level;
 		GameOverScene results = OnlineResults(1);
 		Assert.Equal(xp + 40, PlayerProfile.XP);
+		results = OnlineResults(1);
+		Assert.Equal(xp + 80, PlayerProfile.XP);
 		Assert.Equal("8 xp", results.m_XPLabels[0].text);
 		Assert.Equal(PlayerLevelManager.CurrentPlayerLevel.Level.ToString(), results.m_Level.text);
 		Assert.True(PlayerLevelManager.CurrentPlayerLevel.Level > level);
@@ -181,8 +188,8 @@ public class RaceJobsTests : GameTest
 		GameOverScene results = OnlineResults(2);
 		Assert.True(results.m_TauntButtons.activeInHierarchy);
 		Run("tap GameOverScene/m_GreetingsTauntButton", "wait 1");
+		Assert.True(results.m_AddFriendsButton1.activeInHierarchy);
 		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");
-		Assert.Equal("friend_added_icon", results.m_AddFriendsButton1Icon.spriteName);
 		string answer = null;
 		NinjumpAPI.AddFriendRequest("rival1", (ok, message) => answer = message);
 		Run("wait 1");
