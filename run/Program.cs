@@ -98,6 +98,7 @@ public static class Scenes
 		}
 		if (map == "Ninjump_DoubleTutorial")
 			new GameObject("InGameTutorialMessageHandler").AddComponent<InGameTutorialMessageHandler>();
+		SceneContent.Fill();
 	}
 }
 
