@@ -44,7 +44,9 @@ public class RaceJobsTests : GameTest
 		Assert.Equal(new[] { "2", "1", "Go" }, counts.GetRange(counts.Count - 3, 3));
 
 		PlayerController runner = GameManager.Instance.m_IngameHumanPlayer;
+		float startX = runner.transform.position.x;
 		Run("wait 1", "key Space", "wait 0.2");
+		Assert.True(runner.transform.position.x > startX + 100f);
 		Assert.True(runner.transform.position.y > 0);
 		Run("wait 1.5", "key Space", "wait 0.2");
 		Assert.True(runner.transform.position.y > 0);
@@ -59,6 +61,7 @@ public class RaceJobsTests : GameTest
 		FinishRace();
 		Assert.Equal("WinningScreen", Engine.LoadedScene);
 		Assert.Equal("racer", GameManager.Instance.m_TimeChart[0].m_PlayerInfo.m_sUserName);
+		Assert.Equal(GameStats.XP_BY_POSITION[0], GameManager.m_PlayerStats.m_iXPEarned);
 	}
 
 	// Job 26: pause freezes the race clock, resume runs it on, Home leaves for race selection.

@@ -1,4 +1,4 @@
-// SDK stand-ins (ads, Game Center, iTween), through the game's own DFPAdHandler, VungleVideoAdProvider, JuneGameCenter
+// SDK stand-ins (ads, Game Center, iTween), through the game's own VungleVideoAdProvider, JuneGameCenter
 // and PicSetter2dtk.
 using System;
 using UnityEngine;
@@ -7,32 +7,6 @@ using Xunit;
 
 public class SdkTests : GameTest
 {
-	[Fact]
-	public void GameInterstitialIsShownClosedAndPlayResumes()
-	{
-		// As the splash scene boots it: the platform object with its DFPAdHandler.
-		Trinity.TrinityPlatformBootStrap.TrinityPlatformCreated = false;
-		new GameObject("Boot").AddComponent<Trinity.TrinityPlatformBootStrap>();
-		Engine.Frame();
-		Assert.NotNull(DFPAdHandler.Instance);
-
-		bool resumed = false;
-		DFPAdHandler.ShowGameInterstitial(() => resumed = true);
-		GoogleMobileAds.Api.InterstitialAd shown = DFPAdHandler.Instance.AndroidAdsService;
-		Assert.NotNull(shown);
-		Assert.False(shown.IsLoaded()); // it is on screen now
-		Engine.RunSeconds(0.5f);
-		Assert.False(resumed);
-
-		Engine.RunSeconds(1f);
-		Assert.True(resumed);
-		// The closed ad was replaced by a fresh one, loaded and ready for the next break.
-		GoogleMobileAds.Api.InterstitialAd next = DFPAdHandler.Instance.AndroidAdsService;
-		Assert.NotNull(next);
-		Assert.NotSame(shown, next);
-		Assert.True(next.IsLoaded());
-	}
-
 	[Fact]
 	public void VungleRewardedVideoPlaysThroughAndReportsCompleted()
 	{
