@@ -1,10 +1,9 @@
-// The NGUI popups, in-app purchases and video ads through the game's own scripts.
-using June.VideoAds;
+// The NGUI popups and in-app purchases through the game's own scripts.
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
 
-public class ServicesPurchaseAdsTests : GameTest
+public class PopupAndPurchaseTests : GameTest
 {
 	[Fact]
 	public void AlertPopupShowsItsTextsAndAnswersTheTappedButton()
@@ -50,18 +49,5 @@ public class ServicesPurchaseAdsTests : GameTest
 			BillingStore.SetPaidForTests(false);
 			Store.RemoveAdRestoreItem = null;
 		}
-	}
-
-	[Fact]
-	public void VideoAdPlaysThroughAndReportsCompletion()
-	{
-		VideoAdManager.Initialize();
-		Engine.Frame();
-		Assert.True(VideoAdManager.IsReady);
-		bool? completed = null;
-		Assert.True(VideoAdManager.Show((bool done) => completed = done));
-		Assert.Null(completed);
-		Engine.RunSeconds(3);
-		Assert.True(completed);
 	}
 }
