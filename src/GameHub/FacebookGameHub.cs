@@ -24,10 +24,6 @@ public class FacebookGameHub:IGameHub {
 				get { return FacebookSDK.Instance.IsLoggedIn; }
 		}
 
-		public override bool IsLoginViewPresent {
-				get { return false; }
-		}
-
 		protected override void Login (Action<bool, string> callback)
 		{
 				FacebookSDK.Instance.Login (callback);
@@ -37,14 +33,6 @@ public class FacebookGameHub:IGameHub {
 		{
 				FacebookSDK.Instance.Logout ();
 				base.Logout ();
-		}
-
-		public override void PersistDataLocally ()
-		{
-		}
-
-		public override void ShowLoginView ()
-		{
 		}
 }
 }

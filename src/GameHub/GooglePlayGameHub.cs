@@ -25,10 +25,6 @@ public class GooglePlayGameHub:IGameHub {
 				get { return GooglePlayGamesSDK.IsAuthenticated; }
 		}
 
-		public override bool IsLoginViewPresent {
-				get { return false; }
-		}
-
 		protected override void Login (Action<bool, string> callback)
 		{
 				GooglePlayGamesSDK.Authenticate (callback);
@@ -43,10 +39,6 @@ public class GooglePlayGameHub:IGameHub {
 		public override void PersistDataLocally ()
 		{
 				PlayerProfile.GooglePlayId = Id;
-		}
-
-		public override void ShowLoginView ()
-		{
 		}
 
 		public override void UnlockAchievement (string achievementId)

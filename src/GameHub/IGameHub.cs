@@ -29,7 +29,9 @@ public abstract class IGameHub {
 		public abstract string Id { get; }
 		public abstract string Alias { get; }
 		public abstract bool IsLoggedIn { get; }
-		public abstract bool IsLoginViewPresent { get; }
+		public virtual bool IsLoginViewPresent {
+				get { return false; }
+		}
 
 		/// <summary>Signed in with the id stored for this player.</summary>
 		public bool IsLinked {
@@ -96,8 +98,14 @@ public abstract class IGameHub {
 				AssociatedPlayer = null;
 		}
 
-		public abstract void PersistDataLocally ();
-		public abstract void ShowLoginView ();
+		/// <summary>Keeps the linked id on the device once the server accepted it.</summary>
+		public virtual void PersistDataLocally ()
+		{
+		}
+
+		public virtual void ShowLoginView ()
+		{
+		}
 
 		public virtual void UnlockAchievement (string achievementId)
 		{
