@@ -54,6 +54,14 @@ public static class SceneContent
 		{ "MainMenu.m_FriendsPanel.m_IsEditable", true },
 	};
 
+	// Resource path -> the script its prefab holds (a prefab with no data file is a blank placeholder).
+	static readonly Dictionary<string, Type> Prefabs = new Dictionary<string, Type>
+	{
+		{ "Prefabs/InGameTutorialEndPopup", typeof(InGameTutorialEndPopupScript) },
+		{ "GenericNetworkPlayer", typeof(NetworkedPlayerController) },
+		{ "GenericAINetworkPlayer", typeof(AINetworkedPlayerController) },
+	};
+
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
 
 	public static void Fill()
@@ -93,6 +101,12 @@ public static class SceneContent
 			}
 		}
 		HourlyBonus();
+		foreach (KeyValuePair<string, Type> prefab in Prefabs)
+		{
+			GameObject go = (GameObject)Resources.Load(prefab.Key, typeof(GameObject));
+			if (go.GetComponents(prefab.Value).Length == 0)
+				go.AddComponent(prefab.Value);
+		}
 		if (Application.loadedLevelName == "Ninjump_DoubleTutorial")
 			TutorialMap();
 	}
@@ -117,7 +131,6 @@ public static class SceneContent
 		}
 		new GameObject("PowerBox").AddComponent<PowerUps>().transform.position = new Vector3(8500, 0, 0);
 		new GameObject("Jumper").AddComponent<ShootUp>().transform.position = new Vector3(11500, 0, 0);
-		((GameObject)Resources.Load("Prefabs/InGameTutorialEndPopup")).AddComponent<InGameTutorialEndPopupScript>();
 	}
 
 	// The home screen's hourly bonus popup: it reports to the menu, and the scene's bonus button opens it.
@@ -179,7 +192,12 @@ public static class SceneContent
 		foreach (FieldInfo field in type.GetFields(Fields))
 		{
 			if (field.FieldType == typeof(GameObject))
+			{
 				field.SetValue(holder, Child(go, field.Name));
+				// The first podium's character is the player's own.
+				if (field.Name == "m_PlayerCharacter" && index == 0)
+					((GameObject)field.GetValue(holder)).tag = "Player";
+			}
 			else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
 				field.SetValue(holder, Add(Child(go, field.Name), field.FieldType));
 			else if (field.FieldType.IsEnum)

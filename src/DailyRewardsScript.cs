@@ -210,8 +210,8 @@ public class DailyRewardsScript : MonoBehaviour
                             // Consecutive items of the same reward type are merged into one slot,
                             // and a slot is written only when the type changes. For example, coin
                             // 10, coin 5, then jade 3 fills slot 0 with "15" coins at the moment
-                            // the jade item is reached.
-                            foreach (var boxItem in items)
+                            // the jade item is reached; an empty end item writes the last group.
+                            foreach (var boxItem in new List<DailyRewardClaimedItem>(items) { new DailyRewardClaimedItem(new Dictionary<string, object>()) })
                             {
                                 print("BoxItem: " + boxItem.RewardType);
                                 if (prevRewardType != boxItem.RewardType)

@@ -71,7 +71,7 @@ public class GameStats
 
 	/// <summary>
 	/// Gives each racer the XP of its finish position and records the local player's XP and
-	/// medals for the results screen.
+	/// medals (the backend adds them to the trophies too) for the results screen.
 	/// </summary>
 	public static void HandleGameOver(List<GameStats> stats)
 	{
@@ -82,6 +82,7 @@ public class GameStats
 			{
 				GameManager.m_PlayerStats.m_iXPEarned = stat.xp_earned_in_race;
 				GameManager.m_PlayerStats.m_iMedalsEarned = PlayerLevelManager.CurrentPlayerLevel.Medals(stat.ending_pos);
+				GameManager.m_PlayerStats.m_iTrophiesEarned = GameManager.m_PlayerStats.m_iMedalsEarned;
 			}
 		}
 	}

@@ -36,6 +36,8 @@ namespace UnityEngine
 				else o = Headless.Placeholders.Asset(type, name);
 			}
 			if (o != null) s_Cache[key] = o;
+			// A prefab is one object whether it is asked for as a GameObject or untyped.
+			if (o is GameObject) s_Cache[path + "|" + typeof(Object).FullName] = s_Cache[path + "|" + typeof(GameObject).FullName] = o;
 			return o;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
