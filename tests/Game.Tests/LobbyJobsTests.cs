@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // Jobs 21-24: leagues, race selection, online lobby, online race start (one local client).
 public class LobbyJobsTests : GameTest
@@ -57,14 +58,31 @@ public class LobbyJobsTests : GameTest
 		Assert.Equal("RaceSelection", Engine.LoadedScene);
 	}
 
-	// Job 24 with one client: the room's map property is set by the master and read back, and an RPC to self arrives.
+	// Job 24: a quick race with a second player in the room runs from the lobby's Go to the race on the map. The
+	// remote player runs no code here: what its client would send, the test sends through the game's own RPC methods.
 	[Fact]
-	public void RoomLevelPropertyAndRpcToSelf()
+	public void QuickRaceWithSecondPlayerLoadsMapAndStartsRace()
 	{
 		BootAndRegister("master");
-		Run("tap m_PlayButton", "wait 2", "tap m_FBRaceButton", "wait 3", "tap m_Map2", "wait 1");
-		Assert.Equal(2, NetManager.instance.GetCurrentLevelNumberFromRoom());
-		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(2).Name, Label("NetworkController/m_MapName"));
+		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3");
+		PhotonPlayer remote = PhotonNetwork.JoinRemotePlayerForTests("rival", new Hashtable
+			{ { "pn", "rival" }, { "cr", PlayerProfile.CurrentCharacterAtlas }, { "cl", PlayerProfile.CurrentCharacterColor } });
+		Run("tap m_StartGameButton", "wait 18");
+		PlayerController racer = Assert.Single(NetManager.instance.m_PlayerControllerList);
+		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine);
+		// The remote's racer, instantiated by its client on the InstantiatePlayer RPC, reports it ready on arrival.
+		NetManager.instance.NotifyPlayerReady(remote.ID);
+		Run("wait 3");
+		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(NetManager.instance.GetCurrentLevelNumberFromRoom()).MapName.ToString(), Engine.LoadedScene);
+		Assert.Equal(1, NetManager.instance.m_iLevelLoadCount);
+		// The remote's map loaded: its client relays NotifyLevelLoadComplete with its id to the others.
+		NetManager.instance.NotifyLevelLoadComplete(remote.ID);
+		float startX = racer.transform.position.x;
+		Run("wait 8");
+		// Both loads counted: the master gave the finish line a view id of its own (scene ids are below 1000).
+		Assert.True(((WinningPoint)Object.FindObjectOfType(typeof(WinningPoint))).photonView.viewID >= PhotonNetwork.MAX_VIEW_IDS);
+		Assert.True(racer.m_bStartEngine);
+		Assert.True(racer.transform.position.x > startX);
 	}
 
 	// Job 23 cards: arriving from the podium's card tutorial the card select popup opens; its OK enters the room, and

@@ -1,5 +1,6 @@
 // Stand-in for Photon Unity Networking (PUN 1.x) PhotonNetwork: one local client, no server. Rooms exist only in
-// this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does.
+// this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does. Only a
+// test's own call of JoinRemotePlayerForTests puts another (remote) player into the room.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -127,6 +128,17 @@ public static class PhotonNetwork
 	public static PhotonPlayer[] otherPlayers
 	{
 		get { return room != null ? room.players.FindAll(p => p != player).ToArray() : new PhotonPlayer[0]; }
+	}
+
+	/// <summary>Test-only (PUN has no such member): a remote player with these properties joins the local room and
+	/// OnPhotonPlayerConnected goes to every script, as PUN raises it. The remote runs no code of its own.</summary>
+	public static PhotonPlayer JoinRemotePlayerForTests(string name, Hashtable properties)
+	{
+		PhotonPlayer remote = new PhotonPlayer(false, ++room.lastActorId, name);
+		Room.Merge(remote.customProperties, properties);
+		room.players.Add(remote);
+		Send("OnPhotonPlayerConnected", remote);
+		return remote;
 	}
 
 	public static int GetPing()
