@@ -58,25 +58,33 @@ public class LobbyJobsTests : GameTest
 		Assert.Equal("RaceSelection", Engine.LoadedScene);
 	}
 
-	// Job 24: a quick race with a second player in the room runs from the lobby's Go to the race on the map. The
-	// remote player runs no code here: what its client would send, the test sends through the game's own RPC methods.
+	// Job 24's start, shared with the results tests: a second player joins the registered player's quick room and the
+	// master's Go loads the map. The remote runs no code here: what its client would send arrives through the game's
+	// own RPC methods and, for its racer, as its instantiate reaches this client. Returns the remote's racer.
+	internal static PlayerController StartOnlineRace(string rival)
+	{
+		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3");
+		PhotonPlayer remote = PhotonNetwork.JoinRemotePlayerForTests(rival, new Hashtable
+			{ { "pn", rival }, { "cr", PlayerProfile.CurrentCharacterAtlas }, { "cl", PlayerProfile.CurrentCharacterColor } });
+		Run("tap m_StartGameButton", "wait 18");
+		// On the InstantiatePlayer RPC the remote's client instantiates its racer, which reports it ready on arrival.
+		GameObject rivalRacer = PhotonNetwork.InstantiateForRemoteForTests(remote, "GenericNetworkPlayer");
+		Run("wait 3");
+		// The remote's map loaded: its client relays NotifyLevelLoadComplete with its id to the others.
+		NetManager.instance.NotifyLevelLoadComplete(remote.ID);
+		return rivalRacer.GetComponent<PlayerController>();
+	}
+
+	// Job 24: a quick race with a second player in the room runs from the lobby's Go to the race on the map.
 	[Fact]
 	public void QuickRaceWithSecondPlayerLoadsMapAndStartsRace()
 	{
 		BootAndRegister("master");
-		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3");
-		PhotonPlayer remote = PhotonNetwork.JoinRemotePlayerForTests("rival", new Hashtable
-			{ { "pn", "rival" }, { "cr", PlayerProfile.CurrentCharacterAtlas }, { "cl", PlayerProfile.CurrentCharacterColor } });
-		Run("tap m_StartGameButton", "wait 18");
-		PlayerController racer = Assert.Single(NetManager.instance.m_PlayerControllerList);
-		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine);
-		// The remote's racer, instantiated by its client on the InstantiatePlayer RPC, reports it ready on arrival.
-		NetManager.instance.NotifyPlayerReady(remote.ID);
-		Run("wait 3");
+		PlayerController rival = StartOnlineRace("rival");
+		PlayerController racer = GameManager.Instance.m_IngameHumanPlayer;
+		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine && !rival.photonView.isMine);
 		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(NetManager.instance.GetCurrentLevelNumberFromRoom()).MapName.ToString(), Engine.LoadedScene);
-		Assert.Equal(1, NetManager.instance.m_iLevelLoadCount);
-		// The remote's map loaded: its client relays NotifyLevelLoadComplete with its id to the others.
-		NetManager.instance.NotifyLevelLoadComplete(remote.ID);
+		Assert.Equal(2, NetManager.instance.m_iLevelLoadCount);
 		float startX = racer.transform.position.x;
 		Run("wait 8");
 		// Both loads counted: the master gave the finish line a view id of its own (scene ids are below 1000).

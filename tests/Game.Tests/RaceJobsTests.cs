@@ -133,70 +133,60 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("MainMenu", Engine.LoadedScene);
 	}
 
-	// Jobs 28-29 run only after an online race, which needs other clients (a room of one never starts:
-	// NetworkController.StartGameCounter waits, NetManager.CanStartTheGame wants two players, bots are clients
-	// playing as bot). Here the race's end is reported as the online race reports it, then the results follow.
-	static PlayerInfo Racer(string name)
+	// Jobs 28-29 follow an online race: job 24's start with a second player, then the finish line. The remote's client
+	// reports its racer's finish (at 21 s, or 40 s after the player's) with WinningPoint's UpdatePlayerPodiumData RPC.
+	static GameOverScene FinishOnlineRace(bool rivalFirst)
 	{
-		return new PlayerInfo { m_sUserName = name, m_sPlayerName = name, m_sCharacterAtlas = PlayerProfile.CurrentCharacter.CharacterAtlas, m_sCharacterColor = PlayerProfile.CurrentCharacterColor };
-	}
-
-	static GameOverScene OnlineResults(int position)
-	{
-		GameManager game = GameManager.Instance;
-		game.m_GameMode = GameMode.Multiplayer;
-		game.m_RaceType = "q";
-		game.m_CurrentGamePlayLevelNumber = 1;
-		game.m_RaceStartAPICalled = true;
-		game.m_GameStats = new Dictionary<string, GameStats>();
-		List<PodiumData> podium = new List<PodiumData>();
-		foreach (string name in new[] { "rival1", "rival2", "rival3" })
-		{
-			NinjumpDashAPIClient.PlayerRegister(name, name, "test", name, 0, 0, 0, 0, 0, r => { });
-			podium.Add(new PodiumData(Racer(name), podium.Count + 1, 30 + podium.Count, "Ghost"));
-		}
-		podium.Insert(position - 1, new PodiumData(Racer(PlayerProfile.Username), position, 29, "Player"));
-		for (int i = 0; i < 4; i++)
-		{
-			podium[i].m_iFinishedPosition = i + 1;
-			game.m_GameStats[podium[i].m_PlayerInfo.m_sUserName] = new GameStats("room") { player_name = podium[i].m_PlayerInfo.m_sUserName, is_ai = i != position - 1 };
-		}
-		Messenger.Broadcast("UpdatePlayerStats", podium);
-		Engine.LoadScene("WinningScreen");
-		Run("wait 15");
+		PhotonView rival = LobbyJobsTests.StartOnlineRace("rival").photonView;
+		Run("wait 30");
+		if (rivalFirst)
+			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 21f);
+		Engine.Trigger(WinningPoint.instance.gameObject, GameManager.Instance.m_IngameHumanPlayer.gameObject);
+		if (!rivalFirst)
+			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 40f);
+		Run("wait 25");
 		return Object.FindObjectOfType<GameOverScene>();
 	}
 
-	// Job 28: the race's XP, coins and medals count up; the level rises with its popup.
+	// Job 28: from 460 xp (level 4, leagues open) a win's 40 xp counts up from the server's race end to level 5, whose
+	// card unlock pops up; level 4's medals for 1st show as medals and trophies; the coins total is the player's.
 	[Fact]
 	public void OnlineResultsCountXPAndLevelUp()
 	{
 		BootAndRegister("climber");
-		int xp = PlayerProfile.XP, level = PlayerLevelManager.CurrentPlayerLevel.Level;
-		GameOverScene results = OnlineResults(1);
-		Assert.Equal(xp + 40, PlayerProfile.XP);
-		results = OnlineResults(1);
-		Assert.Equal(xp + 80, PlayerProfile.XP);
-		Assert.Equal("8 xp", results.m_XPLabels[0].text);
-		Assert.Equal(PlayerLevelManager.CurrentPlayerLevel.Level.ToString(), results.m_Level.text);
-		Assert.True(PlayerLevelManager.CurrentPlayerLevel.Level > level);
+		NinjumpAPI.RaceEnd("room1", 1, 450, 60f, 0, 0, null, null);
+		Run("wait 1");
+		GameOverScene results = FinishOnlineRace(false);
+		Assert.Equal(500, PlayerProfile.XP);
+		Assert.All(results.m_XPLabels, label => Assert.Equal("8 xp", label.text));
+		Assert.Equal("5", results.m_Level.text);
+		Assert.True(results.IsUserLeveledUp);
+		Assert.Equal("Punch Box", Label("GameOverScene/m_SCTitle"));
+		Assert.Equal("6", results.m_MedalsLabel.text);
+		Assert.Equal("6", results.m_TrophiesLabel.text);
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
+		// The unlock's OK goes on to the league: its first race explains the medals.
+		Run("tap GameOverScene/m_SingleCardOkButton", "wait 1");
+		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
 	}
 
-	// Job 29: taunts show on the podium, and a rival's add-friend button sends a request the rival receives.
+	// Job 29: second behind the rival (a registered player), the greeting taunt shows in the player's podium slot and
+	// the rival's add-friend button sends it a friend request.
 	[Fact]
 	public void OnlineResultsTauntAndAddAFriend()
 	{
 		BootAndRegister("social");
-		GameOverScene results = OnlineResults(2);
-		Assert.True(results.m_TauntButtons.activeInHierarchy);
+		string session = null;
+		NinjumpDashAPIClient.PlayerRegister("rival", "rival", "test", "rival", 0, 0, 0, 0, 0, r => session = (string)r["session_id"]);
+		GameOverScene results = FinishOnlineRace(true);
 		Run("tap GameOverScene/m_GreetingsTauntButton", "wait 1");
-		Assert.True(results.m_AddFriendsButton1.activeInHierarchy);
+		Assert.Equal(1, results.m_PlayerIndex);
+		Assert.Equal(PlayerProfile.TauntGreet.Taunt, Label("m_PlayerSpeechBubbles1/m_Message"));
 		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");
-		string answer = null;
-		NinjumpAPI.AddFriendRequest("rival1", (ok, message) => answer = message);
+		string requests = null;
+		NinjumpDashAPIClient.RequestFriendRequests("rival", session, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
 		Run("wait 1");
-		Assert.Equal("You have already sent a request to this user.", answer);
+		Assert.Contains("\"su\":\"social\"", requests);
 	}
 
 	[Fact]

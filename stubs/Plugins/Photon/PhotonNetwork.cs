@@ -1,6 +1,6 @@
 // Stand-in for Photon Unity Networking (PUN 1.x) PhotonNetwork: one local client, no server. Rooms exist only in
 // this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does. Only a
-// test's own call of JoinRemotePlayerForTests puts another (remote) player into the room.
+// test's own call of JoinRemotePlayerForTests puts another (remote) player into the room (InstantiateForRemoteForTests its racer).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -261,6 +261,18 @@ public static class PhotonNetwork
 
 	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
 	{
+		return Instantiate(player, prefabName, position, rotation);
+	}
+
+	/// <summary>Test-only (PUN has no such member): what reaches this client when the remote player's own client
+	/// instantiates the prefab - a copy whose view that player owns, announced with OnPhotonInstantiate from it.</summary>
+	public static GameObject InstantiateForRemoteForTests(PhotonPlayer remote, string prefabName)
+	{
+		return Instantiate(remote, prefabName, Vector3.zero, Quaternion.identity);
+	}
+
+	private static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+	{
 		if (!inRoom)
 		{
 			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + P.State);
@@ -278,14 +290,14 @@ public static class PhotonNetwork
 			blueprint = prefab.AddComponent<PhotonView>();
 		}
 		// As PUN does, the id is set on the prefab first, so the copy's Awake already sees it.
-		int viewId = AllocateViewID();
+		int viewId = AllocateViewID(owner);
 		blueprint.m_ViewId = viewId;
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
 		blueprint.m_ViewId = 0;
 		PhotonView view = go.GetComponent<PhotonView>();
 		view.viewID = viewId;
 		P.Instantiated.Add(go);
-		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(player, time, view), SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, time, view), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
 
@@ -312,11 +324,16 @@ public static class PhotonNetwork
 
 	public static int AllocateViewID()
 	{
+		return AllocateViewID(player);
+	}
+
+	private static int AllocateViewID(PhotonPlayer owner)
+	{
 		int id;
 		do
 		{
 			P.LastSubId = P.LastSubId % (MAX_VIEW_IDS - 1) + 1;
-			id = player.ID * MAX_VIEW_IDS + P.LastSubId;
+			id = owner.ID * MAX_VIEW_IDS + P.LastSubId;
 		}
 		while (P.Views.ContainsKey(id));
 		return id;
@@ -420,7 +437,7 @@ public static class PhotonNetwork
 		}
 		P.CurrentRoom = null;
 		player.ID = -1;
-		// autoCleanUpPlayerObjects: what this client instantiated goes with it.
+		// autoCleanUpPlayerObjects: what was instantiated in the room (by this client or reached it) goes with it.
 		foreach (GameObject go in P.Instantiated)
 		{
 			if (go != null)
