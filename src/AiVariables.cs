@@ -18,22 +18,17 @@ public class AiVariables
 	[XmlArray("PowerDecisionList"), XmlArrayItem("PowerDecision")]
 	public List<PowerDecisonProbability> m_PowerDecisionList = new List<PowerDecisonProbability>();
 
-	[XmlElement("ForwardRaycastDistance")]
-	public float m_fForwardRaycastDistance = 300f;
-	[XmlElement("JumpTimer")]
-	public float m_fJumpTimer = 0.1f;
-	[XmlElement("WaitForShootTime")]
-	public float m_fWaitForShootTime = 3f;
-	[XmlElement("SuperRunNonFatified")]
-	public float m_fSuperRun_NonFatified = 50f;
-	[XmlElement("SuperRunFatified")]
-	public float m_fSuperRun_Fatified = 90f;
 	[XmlElement("ShieldUsePercentage")]
 	public float m_fShieldUsePercentage = 50f;
-	[XmlElement("TrapJunctionUsePercentage")]
-	public float m_fTrapJunctionUsePercentage = 50f;
 	[XmlElement("TrapShootImmediatePercentage")]
 	public float m_fTrapShootImmediatePercentage = 50f;
+	// No data file sets these: they keep their defaults.
+	public float m_fForwardRaycastDistance = 300f;
+	public float m_fJumpTimer = 0.1f;
+	public float m_fWaitForShootTime = 3f;
+	public float m_fSuperRun_NonFatified = 50f;
+	public float m_fSuperRun_Fatified = 90f;
+	public float m_fTrapJunctionUsePercentage = 50f;
 
 	[XmlIgnore]
 	public float m_fStartJumpTime;

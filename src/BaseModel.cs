@@ -33,11 +33,6 @@ public abstract class BaseModel
 		return data != null && data.ContainsKey(key) && data[key] is bool && (bool)data[key];
 	}
 
-	public static IDictionary<string, object> GetDictionary(IDictionary<string, object> data, string key)
-	{
-		return data != null && data.ContainsKey(key) ? data[key] as IDictionary<string, object> : null;
-	}
-
 	/// <summary>
 	/// The entries of a list value; empty when the key is missing.
 	/// </summary>

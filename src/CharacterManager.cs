@@ -51,12 +51,4 @@ public static class CharacterManager
 	{
 		return GetCharacterByName(nameOrAtlas) ?? GetCharacterByAtlas(nameOrAtlas);
 	}
-
-	/// <summary>
-	/// The character owning the colour with this id, or null.
-	/// </summary>
-	public static Character GetCharacterByColourId(string colorId)
-	{
-		return Characters.Find(c => c.GetCharacterColourById(colorId) != null);
-	}
 }

@@ -8,10 +8,7 @@ public class DailyRewardClaimed : List<DailyRewardClaimedItem>
 {
 	public DailyRewardClaimed(JsonArray rewards)
 	{
-		foreach(object reward in rewards)
-		{
-			Add(new DailyRewardClaimedItem(reward as IDictionary<string, object>));
-		}
+		AddRange(rewards.ConvertAll(r => new DailyRewardClaimedItem(r as IDictionary<string, object>)));
 	}
 }
 

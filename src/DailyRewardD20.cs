@@ -1,20 +1,15 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The characters on offer for day 20: lc (days claimed) and data (the characters).
+/// The characters on offer for day 20: data (the characters).
 /// </summary>
 public class DailyRewardD20
 {
-	public int LastClaimedDay;
-	public List<DailyRewardD20Item> Rewards = new List<DailyRewardD20Item>();
+	public List<DailyRewardD20Item> Rewards;
 
 	public DailyRewardD20(IDictionary<string, object> data)
 	{
-		LastClaimedDay = BaseModel.GetInt(data, "lc");
-		foreach(object item in BaseModel.GetList(data, "data"))
-		{
-			Rewards.Add(new DailyRewardD20Item(item as IDictionary<string, object>));
-		}
+		Rewards = BaseModel.GetList(data, "data").ConvertAll(i => new DailyRewardD20Item(i as IDictionary<string, object>));
 	}
 }
 

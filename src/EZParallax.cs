@@ -8,8 +8,6 @@ public class EZParallax : MonoBehaviour
 {
 	[System.NonSerialized]
 	public GameObject m_mainCamera;
-	[System.NonSerialized]
-	public GameObject m_Player;
 	public List<Transform> m_Layers = new List<Transform>();
 	public List<float> m_LayerFactors = new List<float>();
 	public bool m_StopUpdate;
@@ -21,9 +19,11 @@ public class EZParallax : MonoBehaviour
 		m_LastCameraPosition = cameraObject.transform.position;
 	}
 
+	/// <summary>
+	/// The layers follow the camera, not the runner.
+	/// </summary>
 	public void AssignPlayer(GameObject player, bool follow)
 	{
-		m_Player = player;
 	}
 
 	void LateUpdate()

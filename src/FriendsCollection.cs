@@ -9,10 +9,7 @@ public class FriendsCollection : List<PlayerFriend>
 {
 	public FriendsCollection(JsonArray friends)
 	{
-		foreach(object friend in friends)
-		{
-			Add(new PlayerFriend(friend as IDictionary<string, object>));
-		}
+		AddRange(friends.ConvertAll(f => new PlayerFriend(f as IDictionary<string, object>)));
 	}
 
 	public int OnlineCount

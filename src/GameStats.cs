@@ -52,10 +52,6 @@ public class GameStats
 	public float portal_min_distance = float.MaxValue;
 	public float portal_max_distance;
 
-	public GameStats()
-	{
-	}
-
 	public GameStats(string roomName)
 	{
 		room_name = roomName;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// The hourly bonus: its amount and currency and the server's time; the player's last claim
+/// The hourly bonus: its amount and the server's time; the player's last claim
 /// (Player.LastClaimedTimeStamp) starts the hour to wait.
 /// </summary>
 public class HourlyReward
@@ -10,14 +10,12 @@ public class HourlyReward
 	const long SECONDS_BETWEEN_CLAIMS = 3600;
 
 	public int CurrencyValue;
-	public string CurrencyType;
 
 	DateTime m_NextClaimTime;
 
 	public HourlyReward(IDictionary<string, object> data)
 	{
 		CurrencyValue = BaseModel.GetInt(data, Schema.APIResponse.ResultFields.CurrencyValue);
-		CurrencyType = BaseModel.GetString(data, Schema.APIResponse.ResultFields.CurrencyType);
 		long serverTime = BaseModel.GetLong(data, Schema.APIResponse.ResultFields.ServerTimeStamp);
 		long lastClaimed = NinjumpAPI.Player != null ? NinjumpAPI.Player.LastClaimedTimeStamp : 0;
 		m_NextClaimTime = DateTime.Now.AddSeconds(Math.Max(0, lastClaimed + SECONDS_BETWEEN_CLAIMS - serverTime));

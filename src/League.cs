@@ -22,10 +22,7 @@ public class League
 		IsLateLogin = BaseModel.GetBool(data, "ll");
 		// The end is kept on the local clock, from how long the server says is left.
 		m_EndTime = DateTime.Now.AddSeconds(BaseModel.GetLong(data, "et") - BaseModel.GetLong(data, "sts"));
-		foreach(object player in BaseModel.GetList(data, "pl"))
-		{
-			Players.Add(new LeaguePlayer(player as IDictionary<string, object>));
-		}
+		Players.AddRange(BaseModel.GetList(data, "pl").ConvertAll(p => new LeaguePlayer(p as IDictionary<string, object>)));
 	}
 
 	public static League GetLeagueFromJSON(IDictionary<string, object> data)

@@ -4,21 +4,19 @@ using UnityEngine;
 
 /// <summary>
 /// Event bus: listeners (Callbacks.cs delegates) register under an event name and Broadcast calls
-/// every listener of that name with zero to three arguments. Cleanup drops all listeners except
+/// every listener of that name with zero or one argument. Cleanup drops all listeners except
 /// those of events marked permanent; MessengerHelper calls it when it is disabled or destroyed.
 /// </summary>
 public static class Messenger
 {
 	static Dictionary<string, Delegate> m_EventTable = new Dictionary<string, Delegate>();
 	static List<string> m_PermanentMessages = new List<string>();
-	static GameObject m_MessengerHelper;
 
 	/// <summary>
-	/// Keeps the scene's helper; when it goes with its scene, its OnDisable runs Cleanup.
+	/// The scene's helper needs no keeping here: when it goes with its scene, its OnDisable runs Cleanup.
 	/// </summary>
 	public static void AssignMessengerHelper(GameObject helper)
 	{
-		m_MessengerHelper = helper;
 	}
 
 	/// <summary>
@@ -59,16 +57,6 @@ public static class Messenger
 	{
 		OnListenerAdding(eventType, handler);
 	}
-
-	public static void AddListener<T, U>(string eventType, Callback<T, U> handler)
-	{
-		OnListenerAdding(eventType, handler);
-	}
-
-	public static void AddListener<T, U, V>(string eventType, Callback<T, U, V> handler)
-	{
-		OnListenerAdding(eventType, handler);
-	}
 	#endregion
 
 	#region RemoveListener
@@ -84,22 +72,7 @@ public static class Messenger
 			m_EventTable[eventType] = d;
 	}
 
-	public static void RemoveListener(string eventType, Callback handler)
-	{
-		OnListenerRemoving(eventType, handler);
-	}
-
 	public static void RemoveListener<T>(string eventType, Callback<T> handler)
-	{
-		OnListenerRemoving(eventType, handler);
-	}
-
-	public static void RemoveListener<T, U>(string eventType, Callback<T, U> handler)
-	{
-		OnListenerRemoving(eventType, handler);
-	}
-
-	public static void RemoveListener<T, U, V>(string eventType, Callback<T, U, V> handler)
 	{
 		OnListenerRemoving(eventType, handler);
 	}
@@ -133,20 +106,6 @@ public static class Messenger
 		Callback<T> callback = GetListeners<Callback<T>>(eventType);
 		if(callback != null)
 			callback(arg1);
-	}
-
-	public static void Broadcast<T, U>(string eventType, T arg1, U arg2)
-	{
-		Callback<T, U> callback = GetListeners<Callback<T, U>>(eventType);
-		if(callback != null)
-			callback(arg1, arg2);
-	}
-
-	public static void Broadcast<T, U, V>(string eventType, T arg1, U arg2, V arg3)
-	{
-		Callback<T, U, V> callback = GetListeners<Callback<T, U, V>>(eventType);
-		if(callback != null)
-			callback(arg1, arg2, arg3);
 	}
 	#endregion
 }

@@ -1,11 +1,10 @@
-using System;
 using System.Collections.Generic;
 using SimpleJson;
 
 /// <summary>
 /// A special offer: id, ge (game element bought), pid (store product for money offers), tt, ds
 /// (title, description), th, img (thumbnail and picture URLs), cost, cur (usd, coin or jade),
-/// ch, cl (character and colour shown), an (animate the character) and et (end, Unix seconds).
+/// ch, cl (character and colour shown) and an (animate the character).
 /// </summary>
 public class Offer
 {
@@ -21,9 +20,8 @@ public class Offer
 	public Character OfferCharacter;
 	public CharacterColor OfferCharacterColor;
 	public bool IsAnimateCharacter;
-	public DateTime EndTime;
 
-	public Offer(IDictionary<string, object> data, long serverTimeStamp)
+	public Offer(IDictionary<string, object> data)
 	{
 		Id = BaseModel.GetString(data, "id");
 		GameElementId = BaseModel.GetString(data, "ge");
@@ -40,7 +38,6 @@ public class Offer
 		{
 			OfferCharacterColor = OfferCharacter.GetCharacterColourById(BaseModel.GetString(data, "cl"));
 		}
-		EndTime = DateTime.Now.AddSeconds(BaseModel.GetLong(data, "et") - serverTimeStamp);
 	}
 
 	public bool IsInAppPurchase
@@ -55,11 +52,6 @@ public class Offer
 
 	public static List<Offer> GetOffersFromArray(JsonArray offers, long serverTimeStamp)
 	{
-		List<Offer> list = new List<Offer>();
-		foreach(object offer in offers)
-		{
-			list.Add(new Offer(offer as IDictionary<string, object>, serverTimeStamp));
-		}
-		return list;
+		return offers.ConvertAll(o => new Offer(o as IDictionary<string, object>));
 	}
 }

@@ -94,11 +94,6 @@ public class PlayerStat : BaseModel
 	/// </summary>
 	public static List<PlayerStat> GetPlayerStatsFromJSON(IDictionary<string, object> leaderboard)
 	{
-		List<PlayerStat> stats = new List<PlayerStat>();
-		foreach(object row in GetList(leaderboard, "players"))
-		{
-			stats.Add(new PlayerStat(row as IDictionary<string, object>));
-		}
-		return stats;
+		return GetList(leaderboard, "players").ConvertAll(r => new PlayerStat(r as IDictionary<string, object>));
 	}
 }

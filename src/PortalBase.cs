@@ -85,7 +85,6 @@ public class PortalBase : MonoBehaviour
 			return;
 		}
 		m_DestiantionPortalPosition = new Vector3(m_PlayerPosition.x, m_PlayerPosition.y + 50, m_PlayerPosition.z);
-		m_vTeleportedPosition = m_DestiantionPortalPosition;
 		controller.AssignGameSpeed(50);
 		controller.GetToGivenSpeed(1.0f);
 		controller.ResetPlayerState();

@@ -5,6 +5,5 @@
 public enum PowerDecision
 {
 	UseNow,
-	Wait,
-	Hold
+	Wait
 }

@@ -84,11 +84,6 @@ public class Request
 
 	public static List<Request> GetRequestsFromJsonArray(JsonArray requests, string type)
 	{
-		List<Request> list = new List<Request>();
-		foreach(object request in requests)
-		{
-			list.Add(new Request(request as IDictionary<string, object>, type));
-		}
-		return list;
+		return requests.ConvertAll(r => new Request(r as IDictionary<string, object>, type));
 	}
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal static LogCallback s_LogCallback;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string persistentDataPath
 		{
@@ -25,18 +24,12 @@ namespace UnityEngine
 			}
 		}
 		public static string temporaryCachePath { get { string d = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(d); return d; } }
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static string loadedLevelName { get { return Headless.Engine.s_LoadedScene; } }
-		public static int loadedLevel { get { return Headless.Engine.s_LoadedIndex; } }
 		public static void LoadLevel(string name) { Headless.Engine.RequestLoad(name); }
-		public static void LoadLevel(int index) { Headless.Engine.RequestLoad(SceneName(index)); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Headless.Engine.RequestLoad(name); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Headless.Engine.RequestLoad(SceneName(index)); }
-		static string SceneName(int i) { return i >= 0 && i < Headless.Engine.s_SceneOrder.Count ? Headless.Engine.s_SceneOrder[i] : null; }
 
 		public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
 		public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
@@ -49,12 +42,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-		WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
-	}
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class SleepTimeout
 	{
@@ -92,14 +81,11 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { throw new AndroidJavaException("AndroidJavaObject '" + className + "' is only available on Android."); }
 		protected AndroidJavaObject() { }
 		public void Dispose() { }
-		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return default(T); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T GetStatic<T>(string fieldName) { return default(T); }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 	}
 	public class AndroidJavaClass : AndroidJavaObject
 	{

@@ -70,7 +70,6 @@ namespace UnityEngine.Headless
 				foreach (GameObject root in Roots()) if (!root.m_Keep) DestroyNow(root);
 				s_LoadedScene = name;
 				s_LoadedIndex = s_SceneOrder.IndexOf(name);
-				Time.s_LevelLoadTime = Time.s_Time;
 				// A load asked for outside a frame (a tap) is built at once: the builder's own objects are still the scene's.
 				int depth = Messages.s_Depth;
 				s_Building = true;
@@ -219,24 +218,6 @@ namespace UnityEngine.Headless
 			return null;
 		}
 
-		static Dictionary<string, Type> s_TypeCache = new Dictionary<string, Type>();
-		internal static Type FindType(string name)
-		{
-			Type t;
-			if (s_TypeCache.TryGetValue(name, out t)) return t;
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				try
-				{
-					foreach (Type x in a.GetTypes())
-						if ((x.Name == name || x.FullName == name) && typeof(Component).IsAssignableFrom(x)) { t = x; break; }
-				}
-				catch (System.Reflection.ReflectionTypeLoadException) { }
-				if (t != null) break;
-			}
-			return s_TypeCache[name] = t;
-		}
-
 		// ---- components and lifecycle ----
 		internal static Component AddComponent(GameObject go, Type type, int depth)
 		{
@@ -247,8 +228,7 @@ namespace UnityEngine.Headless
 				return null;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (r != null && go.Own(r) == null) { Type ct = Placeholders.Concrete(r); if (ct != null) AddComponent(go, ct, depth); }
+				if (go.Own(rc.m_Type0) == null) { Type ct = Placeholders.Concrete(rc.m_Type0); if (ct != null) AddComponent(go, ct, depth); }
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = go;
 			go.m_Components.Add(c);
@@ -399,7 +379,7 @@ namespace UnityEngine.Headless
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { m_Owner = mb, m_Root = routine, m_Name = name };
+			Coroutine c = new Coroutine { m_Owner = mb, m_Name = name };
 			c.m_Stack.Push(routine);
 			s_Coroutines.Add(c);
 			Step(c);

@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal bool m_Keep;         // DontDestroyOnLoad
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		public GameObject(string name, params Type[] components) : this(name, false)
 		{
@@ -55,27 +54,15 @@ namespace UnityEngine
 			m_ActiveSelf = value;
 			Engine.ActiveChanged(this, was);
 		}
-		public void SetActiveRecursively(bool value)
-		{
-			foreach (Transform t in m_Transform) t.gameObject.SetActiveRecursively(value);
-			SetActive(value);
-		}
 		public bool CompareTag(string t) { return m_Tag == t; }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) { return Engine.AddComponent(this, type, 0); }
-		public Component AddComponent(string className)
-		{
-			Type t = Engine.FindType(className);
-			return t == null ? null : AddComponent(t);
-		}
 
 		internal Component Own(Type type)
 		{
@@ -89,12 +76,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components) if (!c.m_Destroyed && c.GetType().Name == type) return c;
-			Type t = m_Placeholder ? Engine.FindType(type) : null;
-			return t == null ? null : GetComponent(t);
-		}
 		public Component[] GetComponents(Type type) { return Filter(type, m_Components).ToArray(); }
 		public T[] GetComponents<T>() { return Cast<T>(Filter(typeof(T), m_Components)); }
 
@@ -106,27 +87,12 @@ namespace UnityEngine
 			return c;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> all = new List<Component>();
-			Engine.Collect(this, all, includeInactive);
-			return Filter(type, all).ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<Component> all = new List<Component>();
 			Engine.Collect(this, all, includeInactive);
 			return Cast<T>(Filter(typeof(T), all));
-		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				Component c = Engine.ActiveChain(t.m_GameObject) ? t.m_GameObject.Own(typeof(T)) : null;
-				if (c != null) return (T)(object)c;
-			}
-			return default(T);
 		}
 
 		static List<Component> Filter(Type t, List<Component> src)
@@ -146,33 +112,14 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool any = false;
 			foreach (GameObject g in Engine.Subtree(this)) any |= Messages.SendTo(g, methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent) any |= Messages.SendTo(t.gameObject, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
 
 		public static GameObject Find(string name) { return Engine.FindActive(name); }
-		public static GameObject FindWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> r = new List<GameObject>();
-			foreach (GameObject g in Engine.Objects) if (g.activeInHierarchy && g.m_Tag == tag) r.Add(g);
-			return r.ToArray();
-		}
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject g = new GameObject(type.ToString());
@@ -183,7 +130,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Cube }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, e, methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.m_Name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.m_Root == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
@@ -29,7 +28,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Engine.s_Invokes.RemoveAll(i => i.Target == this); }
 		public void CancelInvoke(string methodName) { Engine.s_Invokes.RemoveAll(i => i.Target == this && i.Method == methodName); }
-		public bool IsInvoking() { return Engine.s_Invokes.Exists(i => i.Target == this); }
 		public bool IsInvoking(string methodName) { return Engine.s_Invokes.Exists(i => i.Target == this && i.Method == methodName); }
 	}
 
@@ -38,7 +36,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
 		internal string m_Name;
 		internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;

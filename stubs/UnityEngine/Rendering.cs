@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		Material[] m_Materials = new Material[0];
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -20,16 +19,13 @@ namespace UnityEngine
 			get { if (m_Materials.Length == 0 || m_Materials[0] == null) m_Materials = new Material[] { new Material((Shader)null) }; return m_Materials[0]; }
 			set { m_Materials = new Material[] { value }; }
 		}
-		public Material[] materials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
 	}
 	public class TrailRenderer : Renderer
 	{
-		public float time { get; set; } = 5f;
 	}
 	public class Shader : Object
 	{
 		Shader() { }
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
@@ -37,24 +33,19 @@ namespace UnityEngine
 		Dictionary<string, object> m_Props = new Dictionary<string, object>();
 		Material() { }
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; m_Props = new Dictionary<string, object>(source.m_Props); name = source.name; }
 		public Shader shader { get; set; }
 		public Color color { get { return Get("_Color", Color.white); } set { m_Props["_Color"] = value; } }
 		public Texture mainTexture { get { return Get<Texture>("_MainTex", null); } set { m_Props["_MainTex"] = value; } }
 		public Vector2 mainTextureOffset { get { return Get("_MainTex_Offset", Vector2.zero); } set { m_Props["_MainTex_Offset"] = value; } }
 		public Vector2 mainTextureScale { get { return Get("_MainTex_Scale", Vector2.one); } set { m_Props["_MainTex_Scale"] = value; } }
 		T Get<T>(string n, T def) { object v; return m_Props.TryGetValue(n, out v) && v is T ? (T)v : def; }
-		public void SetColor(string n, Color c) { m_Props[n] = c; }
-		public float GetFloat(string n) { return Get(n, 0f); }
-		public void SetFloat(string n, float f) { m_Props[n] = f; }
-		public void SetTexture(string n, Texture t) { m_Props[n] = t; }
 	}
 	public class ProceduralMaterial : Material
 	{
 		ProceduralMaterial() : base((Shader)null) { }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, PVRTC_RGB2 = 30, PVRTC_RGBA2, PVRTC_RGB4, PVRTC_RGBA4, ETC_RGB4 = 34, BGRA32 = 37 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -75,16 +66,7 @@ namespace UnityEngine
 			m_Pixels = new Color[m_Width * m_Height];
 		}
 		public TextureFormat format { get; private set; }
-		public bool Resize(int w, int h) { m_Width = Math.Max(1, w); m_Height = Math.Max(1, h); m_Pixels = new Color[m_Width * m_Height]; return true; }
-		public void Apply() { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		// Reads the size from a PNG header; the picture itself is not decoded.
-		public bool LoadImage(byte[] data)
-		{
-			if (data == null || data.Length < 24 || data[0] != 0x89 || data[1] != (byte)'P') return false;
-			Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
-			return true;
-		}
 		// A real PNG of the texture's size and pixels (RGBA, 8 bit).
 		public byte[] EncodeToPNG()
 		{
@@ -125,11 +107,7 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		RenderTexture() { }
-		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
-		public int depth { get; set; }
 		public static RenderTexture active { get; set; }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Mesh : Object
@@ -168,9 +146,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public RenderTexture targetTexture { get; set; }
 		float aspect { get { return (float)Screen.width / Screen.height; } }
 		public void Render() { }
 
@@ -199,9 +174,8 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_Playing, m_Paused;
+		bool m_Playing;
 		double m_Start;
-		public bool playOnAwake { get; set; } = true;
 		public bool loop { get; set; } = true;
 		public float duration { get; set; } = 5f;
 		public float startLifetime { get; set; } = 5f;
@@ -209,20 +183,16 @@ namespace UnityEngine
 		public int maxParticles { get; set; } = 1000;
 		public int particleCount { get { return IsAlive() ? 1 : 0; } }
 		public float time { get { return m_Playing ? (float)(Time.s_Time - m_Start) : 0f; } set { m_Start = Time.s_Time - value; } }
-		public bool isPlaying { get { return m_Playing && !m_Paused && (loop || time < duration); } }
+		public bool isPlaying { get { return m_Playing && (loop || time < duration); } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{
 			if (!m_Playing || !isPlaying) m_Start = Time.s_Time;
-			m_Playing = true; m_Paused = false;
+			m_Playing = true;
 			if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
 		}
 		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { m_Playing = false; m_Paused = false; if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false); }
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren) { m_Paused = true; if (withChildren) foreach (ParticleSystem p in Children()) p.Pause(false); }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
+		public void Stop(bool withChildren) { m_Playing = false; if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false); }
 		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren)
 		{

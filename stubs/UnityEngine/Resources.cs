@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Resources (data files from Resources/ next to the program, else blank placeholders), TextAsset, ScriptableObject.
+// Stands in for the Unity engine: Resources (data files from Resources/ next to the program, else blank placeholders) and TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,7 +48,6 @@ namespace UnityEngine
 		byte[] m_Bytes;
 		public TextAsset() { m_Bytes = new byte[0]; }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-		public byte[] bytes { get { return m_Bytes; } }
 		public string text
 		{
 			get

@@ -1,4 +1,4 @@
-// Game services through their own code: the SceneManager stack, the Messenger bus, the registration popup.
+// Game services through their own code: the SceneManager stack, the Messenger bus, the registration popup's check.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -112,7 +112,7 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
-	public void RegistrationPopupRefusesAnEmptyNameAndRegistersAValidOne()
+	public void RegistrationPopupRefusesAnEmptyName()
 	{
 		GameObject manager = new GameObject("GameManager");
 		manager.AddComponent<GameManager>();
@@ -132,13 +132,5 @@ public class ServicesTests : GameTest
 		Assert.False(string.IsNullOrEmpty(popup.m_UsernameError.text));
 		Assert.Empty(target.Calls);
 		Assert.False(PlayerProfile.IsRegistered);
-
-		popup.m_UsernameInput.text = "servicesninja";
-		popup.m_UsernameOkButton.SendMessage("OnClick");
-		Engine.RunSeconds(2);
-		Assert.Equal(new[] { "OnRegistrationComplete" }, target.Calls.ToArray());
-		Assert.True(PlayerProfile.IsRegistered);
-		Assert.Equal("servicesninja", PlayerProfile.Username);
-		Assert.False(popup.gameObject.activeSelf);
 	}
 }

@@ -742,7 +742,7 @@ public static class NinjumpDashAPIClient
 				string art = offer.Image != null ? "file://" + System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Offers", offer.Image + ".png") : string.Empty;
 				offers.Add(new JsonObject { { "id", offer.Id }, { "ge", offer.Id }, { "pid", offer.ProductId }, { "tt", offer.Name }, { "ds", offer.Name },
 					{ "th", art }, { "img", art }, { "cost", offer.Currency[0].Value }, { "cur", offer.Currency[0].Type },
-					{ "ch", character }, { "cl", colour }, { "an", character != null }, { "et", BackendStore.Now + 7 * 24 * 3600 } });
+					{ "ch", character }, { "cl", colour }, { "an", character != null } });
 			}
 			return Ok(R.TimeStamp, BackendStore.Now, R.Offers, offers);
 		});

@@ -1,13 +1,9 @@
-// Stand-in for the main-thread Dispatcher: Initialize makes its hidden, kept runner; InvokeAsync queues an action from any
-// thread to run on the next frame.
-using System;
-using System.Collections.Generic;
+// Stand-in for the main-thread Dispatcher: Initialize makes its hidden, kept runner.
 using UnityEngine;
 
 public class Dispatcher : MonoBehaviour
 {
 	static Dispatcher s_Instance;
-	static readonly Queue<Action> s_Queue = new Queue<Action>();
 
 	public static void Initialize()
 	{
@@ -17,26 +13,5 @@ public class Dispatcher : MonoBehaviour
 		go.hideFlags = HideFlags.HideAndDontSave;
 		DontDestroyOnLoad(go);
 		s_Instance = go.AddComponent<Dispatcher>();
-	}
-
-	public static void InvokeAsync(Action action)
-	{
-		lock (s_Queue)
-			s_Queue.Enqueue(action);
-	}
-
-	void Update()
-	{
-		while (true)
-		{
-			Action action;
-			lock (s_Queue)
-			{
-				if (s_Queue.Count == 0)
-					return;
-				action = s_Queue.Dequeue();
-			}
-			action();
-		}
 	}
 }

@@ -7,8 +7,6 @@ namespace SimpleJson
 {
 	public class JsonArray : List<object>
 	{
-		public JsonArray() { }
-		public JsonArray(int capacity) : base(capacity) { }
 	}
 
 	public class JsonObject : Dictionary<string, object>

@@ -16,7 +16,4 @@ public class TweenAlpha : UITweener
 	{
 		value = from + (to - from) * factor;
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }

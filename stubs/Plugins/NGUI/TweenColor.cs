@@ -16,7 +16,4 @@ public class TweenColor : UITweener
 	{
 		value = Color.Lerp(from, to, factor);
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }

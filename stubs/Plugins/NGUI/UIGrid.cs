@@ -3,9 +3,6 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool repositionNow;
@@ -19,7 +16,7 @@ public class UIGrid : MonoBehaviour
 		}
 	}
 
-	// Children in order, one a cell: along x (Horizontal) or down y (Vertical); z is kept.
+	// Children in order, one a cell along x (the Horizontal arrangement); z is kept.
 	public void Reposition()
 	{
 		Transform t = transform;
@@ -29,9 +26,7 @@ public class UIGrid : MonoBehaviour
 			Transform child = t.GetChild(i);
 			if (!child.gameObject.activeSelf) continue;
 			float z = child.localPosition.z;
-			child.localPosition = (arrangement == Arrangement.Horizontal)
-				? new Vector3(cellWidth * cell, 0f, z)
-				: new Vector3(0f, -cellHeight * cell, z);
+			child.localPosition = new Vector3(cellWidth * cell, 0f, z);
 			++cell;
 		}
 	}

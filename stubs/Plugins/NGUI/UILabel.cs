@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline }
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+	public enum Effect { None, Outline }
+	public enum Overflow { ShrinkContent, ResizeFreely }
 
 	public string text = "";
 	public Effect effectStyle = Effect.None;

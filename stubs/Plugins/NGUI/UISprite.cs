@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class UISprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Type { Simple, Sliced, Tiled, Filled }
+	public enum Flip { Nothing, Horizontally }
 
 	public string spriteName = "";
 	public float fillAmount = 1f;

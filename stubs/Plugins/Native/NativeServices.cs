@@ -20,20 +20,14 @@ public static class NativeShare
 
 public static class LocalNotifications
 {
-	static readonly List<KeyValuePair<DateTime, string>> s_Scheduled = new List<KeyValuePair<DateTime, string>>();
-
-	public static int ScheduledCount { get { return s_Scheduled.Count; } }
-
 	public static void Schedule(string message, DateTime fireDate)
 	{
 		Debug.Log("[LocalNotifications] Schedule " + fireDate.ToString("u") + " " + message);
-		s_Scheduled.Add(new KeyValuePair<DateTime, string>(fireDate, message));
 	}
 
 	public static void CancelAll()
 	{
 		Debug.Log("[LocalNotifications] CancelAll");
-		s_Scheduled.Clear();
 	}
 }
 

@@ -6,20 +6,19 @@ using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon
 {
-	public enum DebugLevel : byte { OFF = 0, ERROR = 1, WARNING = 2, INFO = 3, ALL = 5 }
+	public enum DebugLevel : byte { }
 }
 
 namespace ExitGames.Client.Photon.Chat
 {
 	public enum ChatState
 	{
-		Uninitialized, ConnectingToNameServer, ConnectedToNameServer, Authenticating, Authenticated, DisconnectingFromNameServer,
-		ConnectingToFrontEnd, ConnectedToFrontEnd, DisconnectingFromFrontEnd, QueuedComingFromFrontEnd, Disconnecting, Disconnected
+		Uninitialized, ConnectingToNameServer, ConnectedToFrontEnd, Disconnecting, Disconnected
 	}
 
 	public static class ChatUserStatus
 	{
-		public const int Offline = 0, Invisible = 1, Online = 2, Away = 3, DND = 4, LFG = 5, Playing = 6;
+		public const int Offline = 0, Online = 2, Away = 3, LFG = 5, Playing = 6;
 	}
 
 	public class AuthenticationValues
@@ -55,8 +54,6 @@ namespace ExitGames.Client.Photon.Chat
 		{
 			Name = name;
 		}
-
-		public bool IsPrivate { get; internal set; }
 
 		public void Add(string sender, object message)
 		{
@@ -179,7 +176,7 @@ namespace ExitGames.Client.Photon.Chat
 			ChatChannel channel;
 			if (!PrivateChannels.TryGetValue(channelName, out channel))
 			{
-				channel = new ChatChannel(channelName) { IsPrivate = true };
+				channel = new ChatChannel(channelName);
 				PrivateChannels[channelName] = channel;
 			}
 			channel.Add(UserId, message);

@@ -12,10 +12,9 @@ public enum PeerState
 	PeerCreated, JoinedLobby, Joining, Joined, Leaving, ConnectingToMasterserver, Disconnecting, Disconnected, ConnectedToMaster
 }
 
-/// <summary>Why a connection failed (sent with OnConnectionFail).</summary>
+/// <summary>Why a connection failed (the argument of OnConnectionFail, which this client never sends).</summary>
 public enum DisconnectCause
 {
-	ExceptionOnConnect = 1023, Exception = 1026, TimeoutDisconnect = 1040, DisconnectByServer = 1041
 }
 
 /// <summary>The settings asset: the region to connect to.</summary>
@@ -32,7 +31,7 @@ public class NetworkingPeer
 
 	internal PeerState State = PeerState.PeerCreated;
 	internal readonly ServerSettings Settings = new ServerSettings();
-	internal readonly PhotonPlayer LocalPlayer = new PhotonPlayer(true, -1, string.Empty);
+	internal readonly PhotonPlayer LocalPlayer = new PhotonPlayer(-1, string.Empty);
 	internal Room CurrentRoom;
 	internal readonly List<Room> Rooms = new List<Room>();
 	internal readonly Dictionary<int, PhotonView> Views = new Dictionary<int, PhotonView>();
@@ -134,7 +133,7 @@ public static class PhotonNetwork
 	/// OnPhotonPlayerConnected goes to every script, as PUN raises it. The remote runs no code of its own.</summary>
 	public static PhotonPlayer JoinRemotePlayerForTests(string name, Hashtable properties)
 	{
-		PhotonPlayer remote = new PhotonPlayer(false, ++room.lastActorId, name);
+		PhotonPlayer remote = new PhotonPlayer(++room.lastActorId, name);
 		Room.Merge(remote.customProperties, properties);
 		room.players.Add(remote);
 		Send("OnPhotonPlayerConnected", remote);
@@ -229,7 +228,7 @@ public static class PhotonNetwork
 			{
 				return "OnPhotonCreateRoomFailed";
 			}
-			Room created = new Room(name, isVisible, isOpen, maxPlayers, customRoomProperties, propsToListInLobby);
+			Room created = new Room(name, isVisible, isOpen, maxPlayers, customRoomProperties);
 			P.Rooms.Add(created);
 			return Enter(created, true);
 		});
@@ -316,10 +315,15 @@ public static class PhotonNetwork
 	{
 	}
 
-	/// <summary>Only the master may kick; there is no other client here to kick.</summary>
+	/// <summary>Only the master may kick another player; the kicked player leaves the room.</summary>
 	public static bool CloseConnection(PhotonPlayer kickPlayer)
 	{
-		return isMasterClient;
+		if (!isMasterClient || kickPlayer == player || !room.players.Remove(kickPlayer))
+		{
+			return false;
+		}
+		P.Handler.Later(() => Send("OnPhotonPlayerDisconnected", kickPlayer));
+		return true;
 	}
 
 	public static int AllocateViewID()

@@ -24,11 +24,9 @@ namespace ExitGames.Client.Photon
 public class PhotonPlayer
 {
 	public string name;
-	public readonly bool isLocal;
 
-	public PhotonPlayer(bool isLocal, int actorID, string name)
+	public PhotonPlayer(int actorID, string name)
 	{
-		this.isLocal = isLocal;
 		ID = actorID;
 		this.name = name;
 		customProperties = new Hashtable();
@@ -62,12 +60,11 @@ public class Room
 	public bool open;
 	public bool visible;
 	public int maxPlayers;
-	public string[] propertiesListedInLobby;
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
 	internal PhotonPlayer masterClient;
 	internal int lastActorId;
 
-	internal Room(string roomName, bool isVisible, bool isOpen, int maxPlayers, Hashtable customRoomProperties, string[] propsToListInLobby)
+	internal Room(string roomName, bool isVisible, bool isOpen, int maxPlayers, Hashtable customRoomProperties)
 	{
 		name = roomName;
 		visible = isVisible;
@@ -75,11 +72,9 @@ public class Room
 		this.maxPlayers = maxPlayers;
 		customProperties = new Hashtable();
 		Merge(customProperties, customRoomProperties);
-		propertiesListedInLobby = propsToListInLobby;
 	}
 
 	public string name { get; private set; }
-	public int playerCount { get { return players.Count; } }
 	public Hashtable customProperties { get; private set; }
 	internal bool IsFull { get { return maxPlayers > 0 && players.Count >= maxPlayers; } }
 

@@ -1,10 +1,9 @@
-// Stand-in for spine-unity's SkeletonAnimation: holds the skeleton (colour) and its AnimationState and advances it each frame; no mesh.
+// Stand-in for spine-unity's SkeletonAnimation: holds the skeleton (colour) and its AnimationState; no mesh.
 using UnityEngine;
 
 public class SkeletonAnimation : MonoBehaviour
 {
 	public SkeletonDataAsset skeletonDataAsset;
-	public float timeScale = 1f;
 
 	Spine.Skeleton m_Skeleton;
 	Spine.AnimationState m_State;
@@ -34,11 +33,5 @@ public class SkeletonAnimation : MonoBehaviour
 	{
 		m_Skeleton = new Spine.Skeleton();
 		m_State = new Spine.AnimationState();
-	}
-
-	void Update()
-	{
-		if (m_State != null)
-			m_State.Update(Time.deltaTime * timeScale);
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Spine C# runtime (Spine.Skeleton colour, Spine.AnimationState tracks, TrackEntry): keeps state and track times; no bones or drawing.
+// Stand-in for the Spine C# runtime (Spine.Skeleton colour, Spine.AnimationState tracks, TrackEntry): keeps colours and the animation set
+// on each track; no bones, timing or drawing.
 using System.Collections.Generic;
 
 namespace Spine
@@ -41,7 +42,7 @@ namespace Spine
 		{
 			while (m_Tracks.Count <= trackIndex)
 				m_Tracks.Add(null);
-			TrackEntry entry = new TrackEntry(animationName, loop);
+			TrackEntry entry = new TrackEntry(animationName);
 			m_Tracks[trackIndex] = entry;
 			return entry;
 		}
@@ -55,26 +56,15 @@ namespace Spine
 		{
 			m_Tracks.Clear();
 		}
-
-		public void Update(float delta)
-		{
-			foreach (TrackEntry entry in m_Tracks)
-				if (entry != null)
-					entry.Time += delta * TimeScale;
-		}
 	}
 
 	public class TrackEntry
 	{
 		readonly string m_AnimationName;
 
-		public bool Loop { get; private set; }
-		public float Time { get; internal set; }
-
-		internal TrackEntry(string animationName, bool loop)
+		internal TrackEntry(string animationName)
 		{
 			m_AnimationName = animationName;
-			Loop = loop;
 		}
 
 		public override string ToString()

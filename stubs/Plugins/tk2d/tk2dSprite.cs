@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
+	public enum Anchor { MiddleCenter }
 
 	Color m_Color = Color.white;
 	Vector3 m_Scale = Vector3.one;

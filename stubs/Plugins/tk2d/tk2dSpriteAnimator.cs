@@ -14,7 +14,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	bool m_Playing;
 
 	public tk2dBaseSprite Sprite { get { return GetComponent<tk2dBaseSprite>(); } }
-	public tk2dSpriteAnimationClip CurrentClip { get { return m_Clip; } }
 	public bool Playing { get { return m_Playing; } }
 
 	public void Play()

@@ -1,5 +1,5 @@
-// Stand-in for the Google Mobile Ads Unity plugin's Android interstitial client: an ad loads at once; shown, it opens now and
-// closes after a second of game time, reporting each step to its listener. No network.
+// Stand-in for the Google Mobile Ads Unity plugin's Android interstitial client: an ad loads at once; shown, it closes after a
+// second of game time and reports that to its listener. No network.
 using GoogleMobileAds.Api;
 using GoogleMobileAds.Common;
 using UnityEngine;
@@ -29,12 +29,6 @@ namespace GoogleMobileAds.Android
 		{
 			Debug.Log("[GoogleMobileAds] LoadAd " + m_AdUnitId + " extras: " + string.Join(", ", request.Extras));
 			m_Loaded = true;
-			m_Listener.FireAdLoaded();
-		}
-
-		public bool IsLoaded()
-		{
-			return m_Loaded;
 		}
 
 		public void ShowInterstitial()
@@ -46,7 +40,6 @@ namespace GoogleMobileAds.Android
 			}
 			Debug.Log("[GoogleMobileAds] ShowInterstitial " + m_AdUnitId);
 			m_Loaded = false;
-			m_Listener.FireAdOpened();
 			SdkRunner.After(AD_SECONDS, () =>
 			{
 				Debug.Log("[GoogleMobileAds] interstitial closed " + m_AdUnitId);

@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads Unity plugin's InterstitialAd: forwards to the platform client from src's factory and
-// raises the plugin's events as the client reports them.
+// raises the plugin's AdClosed event when the client reports it.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -8,9 +8,6 @@ namespace GoogleMobileAds.Api
 	{
 		readonly GoogleMobileAds.Common.IGoogleMobileAdsInterstitialClient m_Client;
 
-		public event EventHandler<EventArgs> AdLoaded;
-		public event EventHandler<AdFailedToLoadEventArgs> AdFailedToLoad;
-		public event EventHandler<EventArgs> AdOpened;
 		public event EventHandler<EventArgs> AdClosed;
 
 		public InterstitialAd(string adUnitId)
@@ -24,11 +21,6 @@ namespace GoogleMobileAds.Api
 			m_Client.LoadAd(request);
 		}
 
-		public bool IsLoaded()
-		{
-			return m_Client.IsLoaded();
-		}
-
 		public void Show()
 		{
 			m_Client.ShowInterstitial();
@@ -37,24 +29,6 @@ namespace GoogleMobileAds.Api
 		public void Destroy()
 		{
 			m_Client.DestroyInterstitial();
-		}
-
-		void GoogleMobileAds.Common.IAdListener.FireAdLoaded()
-		{
-			if (AdLoaded != null)
-				AdLoaded(this, EventArgs.Empty);
-		}
-
-		void GoogleMobileAds.Common.IAdListener.FireAdFailedToLoad(string message)
-		{
-			if (AdFailedToLoad != null)
-				AdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = message });
-		}
-
-		void GoogleMobileAds.Common.IAdListener.FireAdOpened()
-		{
-			if (AdOpened != null)
-				AdOpened(this, EventArgs.Empty);
 		}
 
 		void GoogleMobileAds.Common.IAdListener.FireAdClosed()

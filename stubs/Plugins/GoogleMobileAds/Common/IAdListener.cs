@@ -3,9 +3,6 @@ namespace GoogleMobileAds.Common
 {
 	public interface IAdListener
 	{
-		void FireAdLoaded();
-		void FireAdFailedToLoad(string message);
-		void FireAdOpened();
 		void FireAdClosed();
 	}
 }
