@@ -63,7 +63,7 @@ public class HelpTutorialPopupScript : MonoBehaviour {
 				GameEvents.LogEvent("Tutorial-Powers-PopUp","Times",PlayerInteractionEvents.TutorialPowersPopupShownCount.ToString());
 				m_ButtonText.text = "PLAY TUTORIAL";
 			}else{
-				// Only moves the tutorial forward from None, so a replay never rewinds a later
+				// Only moves the tutorial forward from NewUser, so a replay never rewinds a later
 				// state.
 				if(Tutorial.State == TutorialState.NewUser){
 					Tutorial.State = TutorialState.Comic1Shown;

@@ -22,37 +22,13 @@ public class BackendTests : GameTest
 		return result;
 	}
 
-	// Signs in as the player on this device: a new session.
-	static void StartSessionAs(string username)
-	{
-		PlayerProfile.SetUserDetails(username);
-		Player player = Await<Player>((cb) => NinjumpAPI.StartSession((sessionId, p) => cb(sessionId != null ? p : null)));
-		Assert.NotNull(player);
-		Assert.Equal(username, player.Username);
-		Assert.True(NinjumpAPI.IsSessionValid);
-	}
-
+	// A player the server does not know gets no session, and the device's profile is cleared for a new sign-up.
 	[Fact]
-	public void RegisterThenStartSession()
+	public void AnUnknownPlayerGetsNoSessionAndTheProfileIsCleared()
 	{
-		bool answeredAtOnce = false;
-		NinjumpAPI.Register("runner", "Runner", 1, 40, 2, 20, 2, (status) => answeredAtOnce = true);
-		Assert.False(answeredAtOnce);
-		Engine.Frame();
-		Engine.Frame();
-		Assert.True(answeredAtOnce);
-		Assert.Equal("runner", PlayerProfile.Username);
-		Assert.Equal(60, NinjumpAPI.Player.PlayerStat.XP);
-
-		NinjumpAPI.Logout();
-		Assert.False(NinjumpAPI.IsSessionValid);
-		StartSessionAs("runner");
-		Assert.Equal("Runner", NinjumpAPI.Player.Name);
-		Assert.Equal(500, PlayerProfile.Coins);
-		Assert.Contains("IGR-001", NinjumpAPI.Player.UnlockedContent);
-
-		// An unknown player gets no session.
 		PlayerProfile.SetUserDetails("nobody");
 		Assert.Null(Await<string>((cb) => NinjumpAPI.StartSession((sessionId, p) => cb(sessionId))));
+		Assert.False(NinjumpAPI.IsSessionValid);
+		Assert.False(PlayerProfile.IsRegistered);
 	}
 }

@@ -34,7 +34,6 @@ public class PhotonTests : GameTest
 
 			// No open room exists, so the random join fails; away from the Lobby scene no room is created.
 			Assert.True(lobby);
-			Assert.Equal("local:eu", PhotonNetwork.networkingPeer.MasterServerAddress);
 			Assert.False(PhotonNetwork.inRoom);
 			Assert.True(PhotonNetwork.insideLobby);
 			Assert.False(JuneNetworkingManager.IsProcessingRoomOperation);

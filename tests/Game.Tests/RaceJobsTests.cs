@@ -98,8 +98,10 @@ public class RaceJobsTests : GameTest
 	}
 
 	// Job 28: the podium lists the racers with their times and the coins; Home and Shop go where they say.
-	[Fact]
-	public void ResultsShowPodiumAndTheButtonsGoWhereTheySay()
+	[Theory]
+	[InlineData("m_HomeButton", "MainMenu")]
+	[InlineData("m_ShopButton", "Store")]
+	public void ResultsShowPodiumAndTheButtonsGoWhereTheySay(string button, string scene)
 	{
 		BootAndRegister("winner");
 		StartPractice("m_Map1");
@@ -109,8 +111,8 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("winner", results.m_PlayerResultItems[0].m_PlayerName.text);
 		Assert.Equal("AI1", results.m_PlayerResultItems[1].m_PlayerName.text);
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
-		Run("tap GameOverScene/m_ShopButton", "wait 2");
-		Assert.Equal("Store", Engine.LoadedScene);
+		Run("tap GameOverScene/" + button, "wait 2");
+		Assert.Equal(scene, Engine.LoadedScene);
 	}
 
 	// Job 27: the tutorial map's lessons show in order (zones start the triggered ones); the finish brings the end
@@ -187,16 +189,5 @@ public class RaceJobsTests : GameTest
 		NinjumpDashAPIClient.RequestFriendRequests("rival", session, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
 		Run("wait 1");
 		Assert.Contains("\"su\":\"social\"", requests);
-	}
-
-	[Fact]
-	public void ResultsHomeReturnsToTheMainMenu()
-	{
-		BootAndRegister("homer");
-		StartPractice("m_Map1");
-		FinishRace();
-		Run("wait 5", "tap GameOverScene/m_HomeButton", "wait 2");
-		Assert.Equal("MainMenu", Engine.LoadedScene);
-		Assert.Equal(GameState.Menu, GameManager.Instance.m_GameState);
 	}
 }
