@@ -151,6 +151,13 @@ public static class Commands
 				Engine.Frame();
 			}
 			break;
+		case "drag":
+			string[] move = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			GameObject dragged = Find(move[1], output);
+			if (dragged != null)
+				foreach (bool step in UICamera.Drag(dragged, new Vector2(float.Parse(move[2], CultureInfo.InvariantCulture), float.Parse(move[3], CultureInfo.InvariantCulture))))
+					Engine.Frame();
+			break;
 		case "dump":
 			Dump(output);
 			break;

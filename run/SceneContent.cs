@@ -48,10 +48,11 @@ public static class SceneContent
 	};
 
 	// "Script.field.member" -> the value the scene gives that member of the script the field holds (the main menu's
-	// friends centre lists requests and deletes friends; the lobby's invites).
+	// friends centre lists requests and deletes friends; the lobby's invites; race selection's background spans the screen).
 	static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 	{
 		{ "MainMenu.m_FriendsPanel.m_IsEditable", true },
+		{ "RaceSelectionSceneScript.m_BackgroundTexture.width", Screen.width },
 	};
 
 	// Resource path -> the script its prefab holds (a prefab with no data file is a blank placeholder).
@@ -101,6 +102,7 @@ public static class SceneContent
 			}
 		}
 		HourlyBonus();
+		StoreCostumes();
 		foreach (KeyValuePair<string, Type> prefab in Prefabs)
 		{
 			GameObject go = (GameObject)Resources.Load(prefab.Key, typeof(GameObject));
@@ -146,6 +148,17 @@ public static class SceneContent
 		bonus.m_Target = menu;
 		popup.SetActive(true);
 		UIEventListener.Get(Child(menu.gameObject, "m_HourlyBonusButton")).onClick += go => bonus.InitHourlyBonus();
+	}
+
+	// The store's costume row: its grid lies inside the scroll view, whose own panel clips it.
+	static void StoreCostumes()
+	{
+		StoreScene store = UnityEngine.Object.FindObjectOfType<StoreScene>();
+		if (store == null)
+			return;
+		store.m_CharacterItemsGrid.transform.parent = store.m_CharacterDragablePanel.transform;
+		UnityEngine.Object.DestroyImmediate(store.m_CharacterClippedPanel.gameObject);
+		store.m_CharacterClippedPanel = store.m_CharacterDragablePanel.GetComponent<UIPanel>();
 	}
 
 	static IList FillList(string key, Type listType, GameObject parent)

@@ -28,6 +28,8 @@ public class LobbyJobsTests : GameTest
 		BootAndRegister("selector");
 		Run("tap m_PlayButton", "wait 2", "tap m_NextCharacterButton", "wait 1");
 		Assert.Equal("Kunoichi", Label("m_CharacterSelectionControl/m_ButtonMessage"));
+		Run("drag m_CharacterSelectionControl -300 0", "wait 1");
+		Assert.Equal("Samurai", Label("m_CharacterSelectionControl/m_ButtonMessage"));
 		Run("tap m_PracticeButton", "tap m_Map1", "wait 3");
 		Assert.Equal("Ninjump_SlopesOfAkita", Engine.LoadedScene);
 	}

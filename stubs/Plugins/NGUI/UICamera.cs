@@ -1,4 +1,5 @@
 // Stand-in for the NGUI UI library (UICamera): input switches and the current touch; events come from the start program.
+using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -17,10 +18,52 @@ public class UICamera : MonoBehaviour
 	// no input.
 	public static void Tap(GameObject go)
 	{
+		if (Touches(go)) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	static bool Touches(GameObject go)
+	{
 		UICamera[] cams = FindObjectsOfType<UICamera>();
-		if (cams.Length > 0 && System.Array.TrueForAll(cams, c => !c.useMouse && !c.useTouch)) return;
+		if (cams.Length > 0 && System.Array.TrueForAll(cams, c => !c.useMouse && !c.useTouch)) return false;
 		Collider col = go.GetComponent<Collider>();
-		if (col != null && !col.enabled) return;
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return col == null || col.enabled;
+	}
+
+	// A first finger's drag on the object by delta screen pixels over frames: "OnPress" (true) where the object shows,
+	// "OnDrag" with each frame's move, "OnPress" (false), with the current camera, touch and position set first, as
+	// NGUI sends them. The caller runs a frame after each step.
+	public static IEnumerable<bool> Drag(GameObject go, Vector2 delta)
+	{
+		if (!Touches(go)) yield break;
+		currentCamera = EventCamera();
+		currentTouchID = 0;
+		Vector3 start = currentCamera.WorldToViewportPoint(go.transform.position);
+		lastTouchPosition = new Vector2(start.x * Screen.width, start.y * Screen.height);
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		const int steps = 5;
+		for (int i = 0; i < steps; i++)
+		{
+			yield return true;
+			lastTouchPosition += delta / steps;
+			go.SendMessage("OnDrag", delta / steps, SendMessageOptions.DontRequireReceiver);
+		}
+		yield return true;
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+	}
+
+	static Camera s_Camera;
+
+	// The UI root's camera, kept: orthographic, a world unit to a screen pixel as the root's pixel-perfect scale makes it.
+	static Camera EventCamera()
+	{
+		if (s_Camera == null)
+		{
+			GameObject go = new GameObject("[UICamera]");
+			DontDestroyOnLoad(go);
+			s_Camera = go.AddComponent<Camera>();
+			s_Camera.orthographic = true;
+			s_Camera.orthographicSize = Screen.height / 2f;
+		}
+		return s_Camera;
 	}
 }

@@ -13,8 +13,9 @@ public class UICenterOnChild : MonoBehaviour
 	public void Recenter()
 	{
 		UIScrollView view = null;
+		// GetComponents, as a placeholder answers GetComponent by adding one.
 		for (Transform p = transform; p != null && view == null; p = p.parent)
-			view = p.GetComponent<UIScrollView>();
+			view = p.GetComponents<UIScrollView>().Length > 0 ? p.GetComponents<UIScrollView>()[0] : null;
 		if (view == null) return;
 
 		UIPanel panel = view.GetComponent<UIPanel>();

@@ -22,14 +22,20 @@ public class UIScrollView : MonoBehaviour
 		if (panel != null) panel.clipOffset -= new Vector2(relative.x, relative.y);
 	}
 
-	// A touch going down (true) or up (false) on the view; lifting after a drag ends the drag.
+	// A touch going down (true) or up (false) on the view; going down stops a spring, lifting after a drag ends the drag.
 	public void Press(bool pressed)
 	{
+		SpringPanel spring = GetComponent<SpringPanel>();
+		if (pressed && spring != null) spring.enabled = false;
 		bool wasDragging = isDragging;
 		mPressed = pressed;
 		mDragStarted = false;
 		if (!pressed && wasDragging && juneOnDragFinished != null) juneOnDragFinished();
 	}
+
+	// A touch on the view itself, as the code puts no UIDragScrollView on its content.
+	void OnPress(bool pressed) { Press(pressed); }
+	void OnDrag(Vector2 delta) { Drag(delta); }
 
 	// A pressed touch moving by delta drags the content.
 	public void Drag(Vector2 delta)
