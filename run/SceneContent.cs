@@ -39,6 +39,7 @@ public static class SceneContent
 		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
 		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
 		"MainMenu.m_UpdateNotes", "MainMenu.m_MultiplayerUnlockedPopup", "MainMenu.m_DailyRewardsPanel",
+		"MainMenu.m_FriendsCenter",
 	};
 
 	// "Script.field" (an object) -> "Script.field" (a script): the object holds that script, as the popup holds its own.
@@ -46,6 +47,25 @@ public static class SceneContent
 	{
 		{ "MainMenu.m_DailyRewardsPanel", "MainMenu.m_DailyRewardsScript" },
 	};
+
+	// "Script.field" (a script) -> "Script.field" (an object): the script's object sits inside that object (the friends list
+	// and the race invites inside the friends centre).
+	static readonly Dictionary<string, string> Inside = new Dictionary<string, string>
+	{
+		{ "MainMenu.m_FriendsPanel", "MainMenu.m_FriendsCenter" },
+		{ "MainMenu.m_GameInvitesPopup", "MainMenu.m_FriendsCenter" },
+	};
+
+	// "Script.field" -> the script the notice prefab holds: the banners are prefabs, not scene objects, tagged "MainPrefab",
+	// and a race invite banner leaves empty its script's Yes and No buttons and its list.
+	static readonly Dictionary<string, Type> Notices = new Dictionary<string, Type>
+	{
+		{ "GameManager.m_GameInvitePrefab", typeof(GameInvitePrefab) },
+		{ "GameManager.m_InRaceGameInvitePrefab", typeof(GameInvitePrefab) },
+		{ "GameManager.m_FriendRequestPrefab", typeof(FriendRequestPrefab) },
+		{ "GameManager.m_FriendOnlineNotificationPrefab", typeof(FriendOnlineNotificationPrefab) },
+	};
+	static readonly string[] BannerEmpty = { "m_YesButton", "m_NoButton", "m_GameInviteList" };
 
 	// "Script.field.member" -> the value the scene gives that member of the script the field holds (the main menu's
 	// friends centre lists requests and deletes friends; the lobby's invites).
@@ -93,6 +113,12 @@ public static class SceneContent
 					UnityEngine.Object.DestroyImmediate(((Component)held.GetValue(script)).gameObject);
 					held.SetValue(script, ((GameObject)field.GetValue(script)).AddComponent(held.FieldType));
 				}
+				string inside;
+				if (field.GetValue(script) is Component && Inside.TryGetValue(script.GetType().Name + "." + field.Name, out inside))
+					((Component)field.GetValue(script)).transform.parent = ((GameObject)script.GetType().GetField(inside.Substring(inside.IndexOf('.') + 1)).GetValue(script)).transform;
+				Type notice;
+				if (field.GetValue(script) is GameObject && Notices.TryGetValue(script.GetType().Name + "." + field.Name, out notice))
+					field.SetValue(script, Notice((GameObject)field.GetValue(script), field.Name, notice));
 				// m_Map1..m_Map8: the map buttons, labelled with their level number.
 				GameObject button = field.GetValue(script) as GameObject;
 				int map;
@@ -131,6 +157,28 @@ public static class SceneContent
 		}
 		new GameObject("PowerBox").AddComponent<PowerUps>().transform.position = new Vector3(8500, 0, 0);
 		new GameObject("Jumper").AddComponent<ShootUp>().transform.position = new Vector3(11500, 0, 0);
+	}
+
+	// A notice prefab, kept outside the scene as Resources keeps a prefab (its placeholder in the scene goes).
+	static GameObject Notice(GameObject placeholder, string name, Type type)
+	{
+		GameObject prefab = (GameObject)Resources.Load(name, typeof(GameObject));
+		if (placeholder != prefab)
+			UnityEngine.Object.DestroyImmediate(placeholder);
+		if (prefab.GetComponents(type).Length > 0)
+			return prefab;
+		prefab.tag = "MainPrefab";
+		Component script = prefab.AddComponent(type);
+		foreach (string empty in BannerEmpty)
+		{
+			FieldInfo field = type.GetField(empty);
+			if (field == null)
+				continue;
+			object part = field.GetValue(script);
+			UnityEngine.Object.DestroyImmediate(part is Component ? ((Component)part).gameObject : (GameObject)part);
+			field.SetValue(script, null);
+		}
+		return prefab;
 	}
 
 	// The home screen's hourly bonus popup: it reports to the menu, and the scene's bonus button opens it.

@@ -41,7 +41,8 @@ public class Request
 	}
 
 	/// <summary>
-	/// Setting it raises OnRequestDismissed, so every view of the request closes.
+	/// Setting it raises OnRequestDismissed, so every view of the request closes; a dismissed race
+	/// invite is answered to the server, which then no longer lists it.
 	/// </summary>
 	public bool IsDismissed
 	{
@@ -49,6 +50,10 @@ public class Request
 		set
 		{
 			m_IsDismissed = value;
+			if(value && Type == "race")
+			{
+				NinjumpAPI.UpdateRaceRequest(SenderUsername, false, null);
+			}
 			if(value && OnRequestDismissed != null)
 			{
 				OnRequestDismissed();

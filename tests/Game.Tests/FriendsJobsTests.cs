@@ -72,27 +72,50 @@ public class FriendsJobsTests : GameTest
 		Assert.Null(Engine.FindActive("2_bob"));
 	}
 
-	// Jobs 20 and 32: bob invites alice from his friends race lobby; she gets a banner and a row in the invites list,
-	// and accepting opens the Lobby for bob's room.
+	// Jobs 20 and 32: alice gets the banner "bob wants to race", and a tap on it opens the Lobby for bob's room.
 	[Fact]
-	public void RaceInviteBannerListAndAccept()
+	public void RaceInviteBannerAccepts()
 	{
-		MakeFriends();
-		SwitchTo("bob");
-		Run("tap m_PlayButton", "wait 3", "tap m_FBRaceButton", "wait 8", "tap 2_alice", "wait 2");
-		Assert.Equal("Invite Sent", Label("2_alice/ProcessingMessage"));
-		Run("tap m_BackButton", "wait 3", "tap m_BackButton", "wait 3");
-		SwitchTo("alice");
-		Run("wait 16");
-		Assert.Equal("bob", Label("m_GameInvitePrefab(Clone)/m_Message"));
-		Run("tap m_FriendInvitesButton", "wait 1");
-		Assert.Equal("bob", Label("m_GameInvitesItemsGrid/m_GameInviteItemPrefab(Clone)/m_Message"));
-		Run("tap m_GameInviteItemPrefab(Clone)/m_YesButton", "wait 3");
+		InviteAlice();
+		Assert.Equal("bob wants to race", Label("m_GameInvitePrefab(Clone)/m_Message"));
+		Run("tap m_GameInvitePrefab(Clone)/BoxCollider", "wait 3");
 		Assert.Equal("Lobby", Engine.LoadedScene);
 		Assert.StartsWith("bob_lobby", UnityEngine.Object.FindObjectOfType<NetworkController>().GameInvite.RoomName);
 	}
 
-	// Job 32: the request poll shows the friend-request banner with its sender.
+	// Jobs 20 and 32: the banner hides after its time; the invites list holds bob's one invite, and declined it stays
+	// gone after a new login.
+	[Fact]
+	public void RaceInviteDeclinedStaysGone()
+	{
+		InviteAlice();
+		Run("wait 5");
+		Assert.Null(Engine.FindActive("m_GameInvitePrefab(Clone)"));
+		Run("tap m_FriendInvitesButton", "wait 1");
+		Assert.Equal("bob", Label("m_GameInvitesItemsGrid/m_GameInviteItemPrefab(Clone)/m_Message"));
+		Assert.Null(Engine.FindActive("m_GameInviteItemPrefab(Clone)[1]"));
+		Run("tap m_GameInviteItemPrefab(Clone)/m_NoButton", "wait 2", "tap m_FriendsCenterCloseButton");
+		SwitchTo("alice");
+		Run("wait 16");
+		Assert.Null(Engine.FindActive("m_GameInvitePrefab(Clone)"));
+		Run("tap m_FriendInvitesButton", "wait 1");
+		Assert.Equal("No Game Invites.", Label("m_GameInvitesMessage"));
+	}
+
+	// bob invites alice twice to his friends race lobby: "Invite Sent"; alice logs in and the request poll runs.
+	static void InviteAlice()
+	{
+		MakeFriends();
+		SwitchTo("bob");
+		Run("tap m_PlayButton", "wait 3", "tap m_FBRaceButton", "wait 8", "tap 2_alice", "wait 2", "tap 2_alice", "wait 2");
+		Assert.Equal("Invite Sent", Label("2_alice/ProcessingMessage"));
+		Run("tap m_BackButton", "wait 3", "tap m_BackButton", "wait 3");
+		SwitchTo("alice");
+		Run("wait 16");
+	}
+
+	// Job 32: the request poll shows the friend-request banner with its sender; the friends centre, listing the request,
+	// takes the banner away.
 	[Fact]
 	public void FriendRequestBanner()
 	{
@@ -103,6 +126,8 @@ public class FriendsJobsTests : GameTest
 		SwitchTo("alice");
 		Run("wait 16");
 		Assert.Equal("bob", Label("m_FriendRequestPrefab(Clone)/m_PlayerName"));
+		OpenFriendsCenter();
+		Assert.Null(Engine.FindActive("m_FriendRequestPrefab(Clone)"));
 	}
 
 	// A second chat user of this process, as bob's device would be.

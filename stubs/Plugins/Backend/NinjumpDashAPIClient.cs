@@ -381,6 +381,7 @@ public static class NinjumpDashAPIClient
 		});
 	}
 
+	/// <summary>Invites to a race; one invite is kept per sender and receiver, so a new one replaces the last.</summary>
 	public static void RequestAddRaceRequest(string username, string sessionId, string name, string characterId, string colourId,
 		string inviteeUsername, string room, string zone, string signature, Action<APIResponse> callback)
 	{
@@ -389,6 +390,7 @@ public static class NinjumpDashAPIClient
 			PlayerRecord invitee = store.Find(inviteeUsername);
 			if (invitee == null)
 				return Ok(R.Invited, false, R.Message, "This user does not exist.");
+			store.Requests.RemoveAll((r) => r.Type == "race" && r.From == p.Username && r.To == invitee.Username);
 			store.Requests.Add(new RequestRecord { Type = "race", From = p.Username, To = invitee.Username, FromName = name,
 				FromCharacter = characterId, FromColour = colourId, Room = room, Zone = zone, Signature = signature, Time = BackendStore.Now });
 			return Ok(R.Invited, true);
