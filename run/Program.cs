@@ -68,7 +68,8 @@ public static class Scenes
 
 	// A map's roots, in this order: the HUD, the camera, the race timer, the finish line with its four
 	// podium places, the minimap, the racer manager and the four spawn points; the tutorial map also
-	// holds the tutorial's message handler.
+	// holds the tutorial's message handler (its track is in SceneContent.TutorialMap), the others three
+	// power boxes and a jumper along the track.
 	static void BuildMap(string map)
 	{
 		new GameObject("HUDManager").AddComponent<HUDManager>();
@@ -98,6 +99,18 @@ public static class Scenes
 		}
 		if (map == "Ninjump_DoubleTutorial")
 			new GameObject("InGameTutorialMessageHandler").AddComponent<InGameTutorialMessageHandler>();
+		else
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject box = new GameObject("PowerBox");
+				box.transform.position = new Vector3(4000 + 4000 * i, 0, 0);
+				box.AddComponent<PowerUps>();
+			}
+			GameObject jumper = new GameObject("Jumper");
+			jumper.transform.position = new Vector3(10000, 0, 0);
+			jumper.AddComponent<ShootUp>();
+		}
 		SceneContent.Fill();
 	}
 }

@@ -33,12 +33,45 @@ public static class SceneContent
 		{ "ConnectedPlayersWidget.m_SpawnParticles", new[] { "Default" } },
 	};
 
-	// "Script.field": objects the scene holds hidden until the code shows them (popups).
+	// "Script.field": objects the scene holds hidden until the code shows them (popups; for a script, its object).
 	static readonly HashSet<string> Hidden = new HashSet<string>
 	{
 		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
 		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
 		"MainMenu.m_UpdateNotes", "MainMenu.m_MultiplayerUnlockedPopup", "MainMenu.m_DailyRewardsPanel",
+		"MainMenu.m_SettingsGroup", "MainMenu.m_Credits", "MainMenu.m_FBConnectedPopup", "MainMenu.m_MismatchPopup",
+		"MainMenu.m_SharePopup", "MainMenu.m_WatchVideoLoading", "MainMenu.m_LeaguesButton",
+		"DailyRewardItemCharacterScript.m_ClaimedText",
+		"StoreScene.m_SpecialOfferLoadingPanel", "StoreScene.PurchaseLoading", "StoreScene.m_CoinsTradePopup", "StoreScene.m_Popup",
+		"StoreScene.m_SpecialOfferSuccessPanel", "StoreScene.m_CardDetails", "StoreScene.m_NoOffersScreen", "StoreScene.m_FBConnect",
+		"StoreUIMyCharacter.m_FreeTag", "TauntInfoPrefab.Checked", "CharacterSelectCarouselControl.m_FBConnect",
+		"GameOverScene.m_SharePopup", "GameOverScene.m_WatchVideoButton_Small", "GameOverScene.m_WatchVideoButton_Big",
+		"GameOverScene.m_WatchVideoPracticeButton_Small", "GameOverScene.m_WatchVideoPracticeButton_Big",
+		"GameOverScene.m_AddFriendsButton1", "GameOverScene.m_AddFriendsButton2", "GameOverScene.m_AddFriendsButton3", "GameOverScene.m_AddFriendsButton4",
+		"HUDManager.m_PauseMenu", "HUDManager.m_SpeedPower", "HUDManager.m_DoubleSpeedPower", "HUDManager.m_ShurikenPower",
+		"HUDManager.m_DoubleShurikenPower", "HUDManager.m_RocketPower", "HUDManager.m_DoubleRocketPower", "HUDManager.m_ShieldPower",
+		"HUDManager.m_DoubleShieldPower", "HUDManager.m_PortalPower", "HUDManager.m_DoublePortalPower", "HUDManager.m_TimeFreezePower",
+		"HUDManager.m_MegaTrapPower", "HUDManager.m_TrapPower",
+	};
+
+	// "Script.field": fields the scene leaves empty (the code sets them).
+	static readonly HashSet<string> Empty = new HashSet<string> { "MainMenu.m_HelpScript" };
+
+	// "Script.field" (a prefab) -> the script the prefab holds, its parts as Hidden says.
+	static readonly Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>
+	{
+		{ "StoreScene.m_MyCharacterPrefab", typeof(StoreUIMyCharacter) },
+		{ "StoreScene.m_TauntItemPrefab", typeof(TauntInfoPrefab) },
+		{ "DailyRewardsScript.m_DRCharacterPrefab", typeof(DailyRewardItemCharacterScript) },
+	};
+
+	// "Script.field" -> "Script.field": the object is a child of that one (the results' taunt buttons sit in their group).
+	static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
+	{
+		{ "GameOverScene.m_GreetingsTauntButton", "GameOverScene.m_TauntButtons" },
+		{ "GameOverScene.m_SaveFaceTauntButton", "GameOverScene.m_TauntButtons" },
+		{ "GameOverScene.m_InsultTauntButton", "GameOverScene.m_TauntButtons" },
+		{ "GameOverScene.m_FarewellTauntButton", "GameOverScene.m_TauntButtons" },
 	};
 
 	// "Script.field" (an object) -> "Script.field" (a script): the object holds that script, as the popup holds its own.
@@ -48,10 +81,15 @@ public static class SceneContent
 	};
 
 	// "Script.field.member" -> the value the scene gives that member of the script the field holds (the main menu's
-	// friends centre lists requests and deletes friends; the lobby's invites).
+	// friends centre lists requests and deletes friends; the lobby's invites); "Script.field" -> the field's own value
+	// (a hit's message shows as long as its taunt's bubble, 2 s; the splash turns its five status lines over the 10 s
+	// it waits, and its tips twice).
 	static readonly Dictionary<string, object> Values = new Dictionary<string, object>
 	{
 		{ "MainMenu.m_FriendsPanel.m_IsEditable", true },
+		{ "HUDManager.m_fConsoleWindowDisplayTime", 2f },
+		{ "SplashScript.m_Background.m_MessageChangeInterval", 5f },
+		{ "SplashScript.m_Background.m_BottomMessageChangeInterval", 2f },
 	};
 
 	// Resource path -> the script its prefab holds (a prefab with no data file is a blank placeholder).
@@ -68,8 +106,20 @@ public static class SceneContent
 	{
 		foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
+			Hide(script);
 			foreach (FieldInfo field in script.GetType().GetFields(Fields))
 			{
+				string key = script.GetType().Name + "." + field.Name;
+				if (Values.ContainsKey(key))
+					field.SetValue(script, Values[key]);
+				if (Empty.Contains(key))
+				{
+					UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(script)).gameObject);
+					field.SetValue(script, null);
+				}
+				string parent;
+				if (Parents.TryGetValue(key, out parent))
+					((GameObject)field.GetValue(script)).transform.parent = ((GameObject)script.GetType().GetField(parent.Substring(parent.IndexOf('.') + 1)).GetValue(script)).transform;
 				object target = field.GetValue(script);
 				foreach (KeyValuePair<string, object> value in Values)
 					if (target != null && value.Key.StartsWith(script.GetType().Name + "." + field.Name + "."))
@@ -84,14 +134,13 @@ public static class SceneContent
 					items.CopyTo(array, 0);
 					field.SetValue(script, array);
 				}
-				if (field.GetValue(script) is GameObject && Hidden.Contains(script.GetType().Name + "." + field.Name))
-					((GameObject)field.GetValue(script)).SetActive(false);
 				string holder;
 				if (field.GetValue(script) is GameObject && Holds.TryGetValue(script.GetType().Name + "." + field.Name, out holder))
 				{
 					FieldInfo held = script.GetType().GetField(holder.Substring(holder.IndexOf('.') + 1));
 					UnityEngine.Object.DestroyImmediate(((Component)held.GetValue(script)).gameObject);
 					held.SetValue(script, ((GameObject)field.GetValue(script)).AddComponent(held.FieldType));
+					Hide((Component)held.GetValue(script));
 				}
 				// m_Map1..m_Map8: the map buttons, labelled with their level number.
 				GameObject button = field.GetValue(script) as GameObject;
@@ -109,6 +158,22 @@ public static class SceneContent
 		}
 		if (Application.loadedLevelName == "Ninjump_DoubleTutorial")
 			TutorialMap();
+	}
+
+	// Hides what Hidden names among a script's fields; a prefab named in PrefabScripts gets its script, parts hidden.
+	static void Hide(Component script)
+	{
+		foreach (FieldInfo field in script.GetType().GetFields(Fields))
+		{
+			string key = script.GetType().Name + "." + field.Name;
+			Component component = field.GetValue(script) as Component;
+			GameObject go = component != null ? component.gameObject : field.GetValue(script) as GameObject;
+			Type prefab;
+			if (go != null && PrefabScripts.TryGetValue(key, out prefab))
+				Hide(go.AddComponent(prefab));
+			if (go != null && Hidden.Contains(key))
+				go.SetActive(false);
+		}
 	}
 
 	// The tutorial map: its lessons in order; along the track the zones that start the triggered ones (an AI's super run,
@@ -133,7 +198,8 @@ public static class SceneContent
 		new GameObject("Jumper").AddComponent<ShootUp>().transform.position = new Vector3(11500, 0, 0);
 	}
 
-	// The home screen's hourly bonus popup: it reports to the menu, and the scene's bonus button opens it.
+	// The home screen's hourly bonus popup, held hidden: it reports to the menu, and the scene's bonus button shows it
+	// and starts it.
 	static void HourlyBonus()
 	{
 		MainMenu menu = UnityEngine.Object.FindObjectOfType<MainMenu>();
@@ -144,8 +210,9 @@ public static class SceneContent
 		HourlyBonusScript bonus = popup.AddComponent<HourlyBonusScript>();
 		UnityEngine.Object.DestroyImmediate(bonus.m_Target.gameObject);
 		bonus.m_Target = menu;
-		popup.SetActive(true);
-		UIEventListener.Get(Child(menu.gameObject, "m_HourlyBonusButton")).onClick += go => bonus.InitHourlyBonus();
+		UnityEngine.Object.DestroyImmediate(bonus.m_HourlyBonusPopup);
+		bonus.m_HourlyBonusPopup = popup;
+		UIEventListener.Get(Child(menu.gameObject, "m_HourlyBonusButton")).onClick += go => { popup.SetActive(true); bonus.InitHourlyBonus(); };
 	}
 
 	static IList FillList(string key, Type listType, GameObject parent)

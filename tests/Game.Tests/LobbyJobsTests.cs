@@ -15,7 +15,12 @@ public class LobbyJobsTests : GameTest
 	public void LeaguesJoinShowsRankingAndCountdown()
 	{
 		BootAndRegister("leaguer");
-		Run("tap m_LeaguesButton", "wait 3");
+		Assert.Null(Engine.FindActive("m_LeaguesButton"));
+		// Leagues open at level 4, which a race's 450 xp gives.
+		NinjumpAPI.RaceEnd("room1", 1, 450, 60f, 0, 0, null, null);
+		Run("wait 1");
+		Engine.LoadScene("MainMenu");
+		Run("wait 2", "tap m_LeaguesButton", "wait 3");
 		Assert.Equal("1", Label("m_PlayersGrid/m_LeagueItemPrefab(Clone)/m_Rank"));
 		Assert.Contains("h : ", Label("LeaguesScript/m_TimeLeft"));
 		Run("tap m_FriendsTab", "wait 2");

@@ -72,7 +72,7 @@ public class MenuJobsTests : GameTest
 	public void SettingsToggleSoundAndBotThenLogoutClearsTheData()
 	{
 		BootAndRegister("settingsninja");
-		Run("tap m_DoneButton", "wait 1", "tap m_SettingsButton", "tap m_SoundButton", "tap m_SoundFxButton", "tap m_BotCheckBox");
+		Run("tap m_SettingsButton", "tap m_SoundButton", "tap m_SoundFxButton", "tap m_BotCheckBox");
 		Assert.Equal("Sound_Off", Engine.FindActive("m_SoundButton").GetComponentInChildren<UISprite>().spriteName);
 		Assert.Equal("SoundFX_Off", Engine.FindActive("m_SoundFxButton").GetComponentInChildren<UISprite>().spriteName);
 		Assert.False(Settings.IsBackgroundMusicOn);
@@ -112,7 +112,9 @@ public class MenuJobsTests : GameTest
 	public void HelpStartsTheTutorialLobbyWithThreeAIRacersThenTheTutorialMap()
 	{
 		Boot();
-		Run("tap m_HelpButton", "wait 1", "tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "wait 5");
+		Run("tap m_HelpButton", "wait 1");
+		Assert.Equal(1, PlayerInteractionEvents.TutorialControlsPopupShownCount);
+		Run("tap MainMenu/GameHelpPrefab(Clone)/m_NextButton", "wait 5");
 		Assert.Equal("LobbyTutorial", Engine.LoadedScene);
 		Assert.Equal(3, GameManager.Instance.m_LobbyPlayers.FindAll(p => p.isAIPlayer).Count);
 		Run("wait 10");
@@ -138,7 +140,7 @@ public class MenuJobsTests : GameTest
 		Run("tap m_FacebookButton", "wait 2", "tap m_LogoutButton", "wait 14");
 		Run("tap m_ReturningPlayerButton", "type m_UsernameInput secondninja", "tap m_UsernameOkButton", "wait 2");
 		// The button still shows the earlier sign-in: the first tap signs out, the second signs in.
-		Run("tap m_DoneButton", "wait 1", "tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");
+		Run("tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");
 		Assert.Equal("FACEBOOK ID IN USE", Label("m_MismatchPopup/m_HeaderText"));
 
 		Run("tap MainMenu/m_MismatchPopup/" + (accept ? "m_PositiveButton" : "m_NegativeButton"), "wait 14");

@@ -109,6 +109,8 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("winner", results.m_PlayerResultItems[0].m_PlayerName.text);
 		Assert.Equal("AI1", results.m_PlayerResultItems[1].m_PlayerName.text);
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
+		// A practice race hides the taunts.
+		Assert.Null(Engine.FindActive("m_GreetingsTauntButton"));
 		Run("tap GameOverScene/m_ShopButton", "wait 2");
 		Assert.Equal("Store", Engine.LoadedScene);
 	}
@@ -179,7 +181,7 @@ public class RaceJobsTests : GameTest
 		string session = null;
 		NinjumpDashAPIClient.PlayerRegister("rival", "rival", "test", "rival", 0, 0, 0, 0, 0, r => session = (string)r["session_id"]);
 		GameOverScene results = FinishOnlineRace(true);
-		Run("tap GameOverScene/m_GreetingsTauntButton", "wait 1");
+		Run("tap m_TauntButtons/m_GreetingsTauntButton", "wait 1");
 		Assert.Equal(1, results.m_PlayerIndex);
 		Assert.Equal(PlayerProfile.TauntGreet.Taunt, Label("m_PlayerSpeechBubbles1/m_Message"));
 		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");

@@ -81,6 +81,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 		UICamera.Tap(first.m_Button);
 		Run("wait 2");
 		Assert.True(first.m_ClaimedText.activeSelf);
+		Assert.False(grid.GetChild(1).GetComponent<DailyRewardItemCharacterScript>().m_Button.activeSelf);
 		Assert.Contains(first.m_RewardItem.CharacterId, NinjumpAPI.Player.UnlockedContent);
 	}
 
@@ -97,6 +98,10 @@ public class RewardsJobsTests : GameTest, IDisposable
 		Assert.Equal("DONE", bonus.m_DoneButtonText.text);
 		Assert.True(bonus.m_TimerContent.activeSelf);
 		Assert.StartsWith("59m", bonus.m_TimerText.text);
+		Run("tap HourlyBonus/m_DoneButton");
+		Assert.Null(Engine.FindActive("HourlyBonus"));
+		Run("tap m_HourlyBonusButton", "wait 1");
+		Assert.True(bonus.m_TimerContent.activeInHierarchy);
 
 		// Within the hour the server gives nothing more.
 		bool claimed = true;

@@ -32,9 +32,17 @@ public class StoreJobsTests : GameTest
 		Assert.Equal(CharacterManager.AllCharacters.Count, ActiveCount("m_MyCharacterPrefab(Clone)"));
 		Assert.Equal("Classic", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
+		// Only the unbought Panda shows its FREE tag.
+		Assert.Equal(1, ActiveCount("m_FreeTag"));
 		Run("tap m_ColorPickers1", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
 		Assert.Equal("Samurai", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("1500", Label("m_CharacterDetails/m_SelectButtonPrice"));
+		// Back leads to the tab selection, then to the menu.
+		Run("tap m_BackButton", "wait 1");
+		Assert.NotNull(Engine.FindActive("m_StoreSelection"));
+		Assert.Null(Engine.FindActive("m_CharacterScreen"));
+		Run("tap m_BackButton", "wait 2");
+		Assert.Equal("MainMenu", Engine.LoadedScene);
 	}
 
 	[Fact]
@@ -104,6 +112,7 @@ public class StoreJobsTests : GameTest
 		OpenStore();
 		Run("tap m_TauntsButton", "wait 1");
 		Assert.Equal("SELECTED", Label("m_TauntPrice"));
+		Assert.Equal(1, ActiveCount("Checked"));
 		Run("tap m_TauntItemPrefab(Clone)[1]");
 		Assert.Equal("50", Label("m_TauntPrice"));
 		Run("tap m_EquipTauntButton", "wait 2");
