@@ -273,6 +273,8 @@ public class GameManager : Photon.MonoBehaviour
 		NinjumpAPI.OnServerUnavailable -= OnServerNotAvailable;
 		PhotonChatManager.OnClientDisconnected -= HandlePhotonChatOnDisconnected;
 		PhotonChatManager.OnClientConnected -= HandlePhotonChatOnConnected;
+		Messenger.RemoveListener<List<PodiumData>>("UpdatePlayerStats", UpdatePlayerStats);
+		Messenger.RemoveListener<GameObject>("StartRace", StartEngine);
 	}
 	#endregion
 

@@ -170,21 +170,21 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
 	}
 
-	// Job 29: second behind the rival (a registered player), the greeting taunt shows in the player's podium slot and
-	// the rival's add-friend button sends it a friend request.
+	// Job 29: second behind the rival (a player registered on this device before, as run/examples/online.txt has it),
+	// the greeting taunt shows in the player's podium slot and the rival's add-friend button sends it a friend request.
 	[Fact]
 	public void OnlineResultsTauntAndAddAFriend()
 	{
-		BootAndRegister("social");
-		string session = null;
-		NinjumpDashAPIClient.PlayerRegister("rival", "rival", "test", "rival", 0, 0, 0, 0, 0, r => session = (string)r["session_id"]);
+		BootAndRegister("rival");
+		Run("tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput social", "tap m_UsernameOkButton", "wait 2");
 		GameOverScene results = FinishOnlineRace(true);
 		Run("tap GameOverScene/m_GreetingsTauntButton", "wait 1");
 		Assert.Equal(1, results.m_PlayerIndex);
 		Assert.Equal(PlayerProfile.TauntGreet.Taunt, Label("m_PlayerSpeechBubbles1/m_Message"));
-		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");
+		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2", "tap GameOverScene/m_HomeButton", "wait 3", "tap m_LogoutButton", "wait 12",
+			"tap m_ReturningPlayerButton", "type m_UsernameInput rival", "tap m_UsernameOkButton", "wait 2");
 		string requests = null;
-		NinjumpDashAPIClient.RequestFriendRequests("rival", session, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
+		NinjumpDashAPIClient.RequestFriendRequests("rival", NinjumpAPI.SessionId, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
 		Run("wait 1");
 		Assert.Contains("\"su\":\"social\"", requests);
 	}
