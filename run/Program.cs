@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static class Scenes
 {
@@ -151,6 +152,10 @@ public static class Commands
 				Engine.Frame();
 			}
 			break;
+		case "remote":
+			Remote(line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries), output);
+			Engine.Frame();
+			break;
 		case "dump":
 			Dump(output);
 			break;
@@ -161,6 +166,34 @@ public static class Commands
 			break;
 		}
 		return true;
+	}
+
+	// A second device's part in the room, one step a command: its player NAME joins, its racer arrives, its map load
+	// and its finish are reported, its client's view update (the values it writes, each a vector X,Y,Z) arrives.
+	static void Remote(string[] words, TextWriter output)
+	{
+		PhotonPlayer remote = PhotonNetwork.otherPlayers.FirstOrDefault(p => p.name == words[2]);
+		if (words[1] == "join" && PhotonNetwork.inRoom)
+			PhotonNetwork.JoinRemotePlayer(words[2], new Hashtable { { "pn", words[2] }, { "cr", words[3] }, { "cl", words[4] } });
+		else if (remote == null)
+			output.WriteLine("no remote player: " + words[2]);
+		// On the InstantiatePlayer RPC its client instantiates its racer.
+		else if (words[1] == "racer")
+			PhotonNetwork.InstantiateForRemote(remote, "GenericNetworkPlayer");
+		// Its client relays NotifyLevelLoadComplete, and WinningPoint's UpdatePlayerPodiumData, to the others.
+		else if (words[1] == "loaded")
+			NetManager.instance.photonView.RPC("NotifyLevelLoadComplete", PhotonNetwork.player, remote.ID);
+		else if (words[1] == "finish")
+			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player,
+				UnityEngine.Object.FindObjectsOfType<PhotonView>().First(v => v.ownerId == remote.ID).viewID, remote.ID, float.Parse(words[3], CultureInfo.InvariantCulture));
+		else if (words[1] == "send")
+			PhotonNetwork.ReceiveViewUpdate(remote, words.Skip(3).Select(v => (object)Vector(v)).ToArray());
+	}
+
+	static Vector3 Vector(string xyz)
+	{
+		float[] v = xyz.Split(',').Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+		return new Vector3(v[0], v[1], v[2]);
 	}
 
 	static GameObject Find(string name, TextWriter output)

@@ -39,6 +39,7 @@ public static class SceneContent
 		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
 		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
 		"MainMenu.m_UpdateNotes", "MainMenu.m_MultiplayerUnlockedPopup", "MainMenu.m_DailyRewardsPanel",
+		"StoreScene.m_CardsLockedButton", "StoreScene.m_OffersLockedButton",
 	};
 
 	// "Script.field" (an object) -> "Script.field" (a script): the object holds that script, as the popup holds its own.
@@ -60,6 +61,13 @@ public static class SceneContent
 		{ "Prefabs/InGameTutorialEndPopup", typeof(InGameTutorialEndPopupScript) },
 		{ "GenericNetworkPlayer", typeof(NetworkedPlayerController) },
 		{ "GenericAINetworkPlayer", typeof(AINetworkedPlayerController) },
+	};
+
+	// Resource path -> the script its prefab's PhotonView observes (what its racer's position updates go through).
+	static readonly Dictionary<string, Type> Observed = new Dictionary<string, Type>
+	{
+		{ "GenericNetworkPlayer", typeof(NetworkRigidbody) },
+		{ "GenericAINetworkPlayer", typeof(NetworkRigidbody) },
 	};
 
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
@@ -106,6 +114,9 @@ public static class SceneContent
 			GameObject go = (GameObject)Resources.Load(prefab.Key, typeof(GameObject));
 			if (go.GetComponents(prefab.Value).Length == 0)
 				go.AddComponent(prefab.Value);
+			Type observed;
+			if (Observed.TryGetValue(prefab.Key, out observed))
+				go.GetComponent<PhotonView>().observed = go.GetComponent(observed);
 		}
 		if (Application.loadedLevelName == "Ninjump_DoubleTutorial")
 			TutorialMap();

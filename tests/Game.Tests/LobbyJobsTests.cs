@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // Jobs 21-24: leagues, race selection, online lobby, online race start (one local client).
 public class LobbyJobsTests : GameTest
@@ -59,20 +58,13 @@ public class LobbyJobsTests : GameTest
 	}
 
 	// Job 24's start, shared with the results tests: a second player joins the registered player's quick room and the
-	// master's Go loads the map. The remote runs no code here: what its client would send arrives through the game's
-	// own RPC methods and, for its racer, as its instantiate reaches this client. Returns the remote's racer.
+	// master's Go loads the map. The remote runs no code here: its client's part comes from the start program's remote
+	// commands - it joins; on the InstantiatePlayer RPC its racer arrives; its map load is reported. Returns its racer.
 	internal static PlayerController StartOnlineRace(string rival)
 	{
-		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3");
-		PhotonPlayer remote = PhotonNetwork.JoinRemotePlayerForTests(rival, new Hashtable
-			{ { "pn", rival }, { "cr", PlayerProfile.CurrentCharacterAtlas }, { "cl", PlayerProfile.CurrentCharacterColor } });
-		Run("tap m_StartGameButton", "wait 18");
-		// On the InstantiatePlayer RPC the remote's client instantiates its racer, which reports it ready on arrival.
-		GameObject rivalRacer = PhotonNetwork.InstantiateForRemoteForTests(remote, "GenericNetworkPlayer");
-		Run("wait 3");
-		// The remote's map loaded: its client relays NotifyLevelLoadComplete with its id to the others.
-		NetManager.instance.NotifyLevelLoadComplete(remote.ID);
-		return rivalRacer.GetComponent<PlayerController>();
+		Run("tap m_PlayButton", "wait 2", "tap m_QuickRaceButton", "wait 3", "remote join " + rival + " Kunoichi 8e24aa",
+			"tap m_StartGameButton", "wait 18", "remote racer " + rival, "wait 3", "remote loaded " + rival);
+		return NetManager.instance.m_PlayerControllerList.Find(p => !p.photonView.isMine);
 	}
 
 	// Job 24: a quick race with a second player in the room runs from the lobby's Go to the race on the map.
@@ -84,13 +76,17 @@ public class LobbyJobsTests : GameTest
 		PlayerController racer = GameManager.Instance.m_IngameHumanPlayer;
 		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine && !rival.photonView.isMine);
 		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(NetManager.instance.GetCurrentLevelNumberFromRoom()).MapName.ToString(), Engine.LoadedScene);
-		Assert.Equal(2, NetManager.instance.m_iLevelLoadCount);
 		float startX = racer.transform.position.x;
 		Run("wait 8");
 		// Both loads counted: the master gave the finish line a view id of its own (scene ids are below 1000).
 		Assert.True(((WinningPoint)Object.FindObjectOfType(typeof(WinningPoint))).photonView.viewID >= PhotonNetwork.MAX_VIEW_IDS);
 		Assert.True(racer.m_bStartEngine);
 		Assert.True(racer.transform.position.x > startX);
+		// The rival's racer follows the position (and speed) its client sends in its view's update.
+		Run("remote send rival 3000,0,0 0,0,0", "wait 1");
+		Assert.Equal(3000f, rival.transform.position.x, 0.1f);
+		Run("remote send rival 5000,0,0 600,0,0", "wait 1");
+		Assert.InRange(rival.transform.position.x, 5500f, 5700f);
 	}
 
 	// Job 23 cards: arriving from the podium's card tutorial the card select popup opens; its OK enters the room, and

@@ -137,13 +137,13 @@ public class RaceJobsTests : GameTest
 	// reports its racer's finish (at 21 s, or 40 s after the player's) with WinningPoint's UpdatePlayerPodiumData RPC.
 	static GameOverScene FinishOnlineRace(bool rivalFirst)
 	{
-		PhotonView rival = LobbyJobsTests.StartOnlineRace("rival").photonView;
+		LobbyJobsTests.StartOnlineRace("rival");
 		Run("wait 30");
 		if (rivalFirst)
-			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 21f);
+			Run("remote finish rival 21");
 		Engine.Trigger(WinningPoint.instance.gameObject, GameManager.Instance.m_IngameHumanPlayer.gameObject);
 		if (!rivalFirst)
-			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 40f);
+			Run("remote finish rival 40");
 		Run("wait 25");
 		return Object.FindObjectOfType<GameOverScene>();
 	}

@@ -1,6 +1,7 @@
 // Stand-in for Photon Unity Networking (PUN 1.x) PhotonNetwork: one local client, no server. Rooms exist only in
-// this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does. Only a
-// test's own call of JoinRemotePlayerForTests puts another (remote) player into the room (InstantiateForRemoteForTests its racer).
+// this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does. A second
+// device's part comes from the start program's commands or a test: JoinRemotePlayer puts another (remote) player into
+// the room, InstantiateForRemote brings its racer, ReceiveViewUpdate delivers what its client writes for its views.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -48,10 +49,12 @@ public class NetworkingPeer
 	}
 }
 
-/// <summary>Kept across scenes: runs the client's pending operations one frame after they were asked for.</summary>
+/// <summary>Kept across scenes: runs the client's pending operations one frame after they were asked for, and the
+/// views' updates at the send rate.</summary>
 public class PhotonHandler : MonoBehaviour
 {
 	private readonly List<Action> m_Pending = new List<Action>();
+	private float m_NextSerialize;
 
 	internal void Later(Action action)
 	{
@@ -65,6 +68,11 @@ public class PhotonHandler : MonoBehaviour
 		foreach (Action action in now)
 		{
 			action();
+		}
+		if (Time.time >= m_NextSerialize)
+		{
+			m_NextSerialize = Time.time + 1f / PhotonNetwork.sendRateOnSerialize;
+			PhotonNetwork.RunViewUpdate();
 		}
 	}
 }
@@ -129,15 +137,45 @@ public static class PhotonNetwork
 		get { return room != null ? room.players.FindAll(p => p != player).ToArray() : new PhotonPlayer[0]; }
 	}
 
-	/// <summary>Test-only (PUN has no such member): a remote player with these properties joins the local room and
+	/// <summary>Not in PUN (a second device's part): a remote player with these properties joins the local room and
 	/// OnPhotonPlayerConnected goes to every script, as PUN raises it. The remote runs no code of its own.</summary>
-	public static PhotonPlayer JoinRemotePlayerForTests(string name, Hashtable properties)
+	public static PhotonPlayer JoinRemotePlayer(string name, Hashtable properties)
 	{
 		PhotonPlayer remote = new PhotonPlayer(++room.lastActorId, name);
 		Room.Merge(remote.customProperties, properties);
 		room.players.Add(remote);
 		Send("OnPhotonPlayerConnected", remote);
 		return remote;
+	}
+
+	/// <summary>Not in PUN (a second device's part): what the remote player's client wrote in its views' update reaches
+	/// this client - each view that player owns reads it with its observed script.</summary>
+	public static void ReceiveViewUpdate(PhotonPlayer remote, params object[] written)
+	{
+		foreach (PhotonView view in new List<PhotonView>(P.Views.Values))
+		{
+			if (view != null && view.ownerId == remote.ID)
+			{
+				view.Serialize(new PhotonStream(false, written), new PhotonMessageInfo(remote, time, view));
+			}
+		}
+	}
+
+	/// <summary>PUN's view update: the observed script of each view this client owns writes its state (sent to the
+	/// others, of which this client has none).</summary>
+	internal static void RunViewUpdate()
+	{
+		if (!inRoom)
+		{
+			return;
+		}
+		foreach (PhotonView view in new List<PhotonView>(P.Views.Values))
+		{
+			if (view != null && view.isMine)
+			{
+				view.Serialize(new PhotonStream(true, null), new PhotonMessageInfo(player, time, view));
+			}
+		}
 	}
 
 	public static int GetPing()
@@ -263,9 +301,9 @@ public static class PhotonNetwork
 		return Instantiate(player, prefabName, position, rotation);
 	}
 
-	/// <summary>Test-only (PUN has no such member): what reaches this client when the remote player's own client
+	/// <summary>Not in PUN (a second device's part): what reaches this client when the remote player's own client
 	/// instantiates the prefab - a copy whose view that player owns, announced with OnPhotonInstantiate from it.</summary>
-	public static GameObject InstantiateForRemoteForTests(PhotonPlayer remote, string prefabName)
+	public static GameObject InstantiateForRemote(PhotonPlayer remote, string prefabName)
 	{
 		return Instantiate(remote, prefabName, Vector3.zero, Quaternion.identity);
 	}
@@ -295,6 +333,8 @@ public static class PhotonNetwork
 		blueprint.m_ViewId = 0;
 		PhotonView view = go.GetComponent<PhotonView>();
 		view.viewID = viewId;
+		// The copy's view observes the copy's own script, as the prefab's view observes the prefab's.
+		view.observed = blueprint.observed == null ? null : go.GetComponent(blueprint.observed.GetType());
 		P.Instantiated.Add(go);
 		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(owner, time, view), SendMessageOptions.DontRequireReceiver);
 		return go;

@@ -1,5 +1,6 @@
 // Stand-in for PUN 1.x's PhotonView, Photon.MonoBehaviour, [RPC], PhotonMessageInfo and PhotonStream: RPCs reach
-// the scripts of the view's own object when their target includes this (the only) client.
+// the scripts of the view's own object when their target includes this (the only) client; the observed script's
+// OnPhotonSerializeView writes or reads the view's updates.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -127,6 +128,16 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
 	{
 		Execute(methodName, targetPlayer == PhotonNetwork.player, parameters);
+	}
+
+	/// <summary>The observed script writes or reads the stream, as PUN calls it on a script that implements it.</summary>
+	internal void Serialize(PhotonStream stream, PhotonMessageInfo info)
+	{
+		MethodInfo method = observed == null ? null : observed.GetType().GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		if (method != null)
+		{
+			method.Invoke(observed, BindingFlags.DoNotWrapExceptions, null, new object[] { stream, info }, null);
+		}
 	}
 
 	private void OnDestroy()
