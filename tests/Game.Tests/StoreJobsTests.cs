@@ -6,12 +6,13 @@ using Xunit;
 // Jobs 12-17: the store, from the main menu's store button (a new player has 500 coins and 15 jade).
 public class StoreJobsTests : GameTest
 {
+	// A race's end on the server gives the xp (200: level 3, where cards and offers open).
 	static void OpenStore(int xp = 0)
 	{
 		BootAndRegister("storeninja");
 		if (xp > 0)
-			LocalStorage.Instance.SetInt("current_xp", xp);
-		Run("tap m_StoreButton", "wait 3");
+			NinjumpAPI.RaceEnd("room1", 1, xp, 60f, 0, 0, null, null);
+		Run("wait 1", "tap m_StoreButton", "wait 3");
 	}
 
 	static string Label(string path)
@@ -70,6 +71,8 @@ public class StoreJobsTests : GameTest
 		Run("tap m_CardsButton", "wait 1", "tap m_CardPack3CoinsButton", "wait 6");
 		Assert.Equal(200, PlayerProfile.Coins);
 		Assert.Equal(3, Engine.Objects.Where(g => g.name == "m_CardCount" && g.activeInHierarchy).Sum(g => int.Parse(g.GetComponent<UILabel>().text)));
+		// The pack draws from the cards level 3 unlocks.
+		Assert.All(NinjumpAPI.Player.Cards.Keys, id => Assert.Equal(3, CardManager.GetCardById(id).UnlockLevel));
 	}
 
 	[Fact]
