@@ -53,6 +53,7 @@ public static class SceneContent
 		"HUDManager.m_DoubleShurikenPower", "HUDManager.m_RocketPower", "HUDManager.m_DoubleRocketPower", "HUDManager.m_ShieldPower",
 		"HUDManager.m_DoubleShieldPower", "HUDManager.m_PortalPower", "HUDManager.m_DoublePortalPower", "HUDManager.m_TimeFreezePower",
 		"HUDManager.m_MegaTrapPower", "HUDManager.m_TrapPower",
+		"StoreScene.m_CardsLockedButton", "StoreScene.m_OffersLockedButton",
 	};
 
 	// "Script.field": fields the scene leaves empty (the code sets them).
@@ -121,6 +122,13 @@ public static class SceneContent
 		{ "GenericAINetworkPlayer", typeof(AINetworkedPlayerController) },
 	};
 
+	// Resource path -> the script its prefab's PhotonView observes (what its racer's position updates go through).
+	static readonly Dictionary<string, Type> Observed = new Dictionary<string, Type>
+	{
+		{ "GenericNetworkPlayer", typeof(NetworkRigidbody) },
+		{ "GenericAINetworkPlayer", typeof(NetworkRigidbody) },
+	};
+
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
 
 	public static void Fill()
@@ -183,6 +191,9 @@ public static class SceneContent
 			GameObject go = (GameObject)Resources.Load(prefab.Key, typeof(GameObject));
 			if (go.GetComponents(prefab.Value).Length == 0)
 				go.AddComponent(prefab.Value);
+			Type observed;
+			if (Observed.TryGetValue(prefab.Key, out observed))
+				go.GetComponent<PhotonView>().observed = go.GetComponent(observed);
 		}
 		if (Application.loadedLevelName == "Ninjump_DoubleTutorial")
 			TutorialMap();

@@ -141,13 +141,13 @@ public class RaceJobsTests : GameTest
 	// reports its racer's finish (at 21 s, or 40 s after the player's) with WinningPoint's UpdatePlayerPodiumData RPC.
 	static GameOverScene FinishOnlineRace(bool rivalFirst)
 	{
-		PhotonView rival = LobbyJobsTests.StartOnlineRace("rival").photonView;
+		LobbyJobsTests.StartOnlineRace("rival");
 		Run("wait 30");
 		if (rivalFirst)
-			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 21f);
+			Run("remote finish rival 21");
 		Engine.Trigger(WinningPoint.instance.gameObject, GameManager.Instance.m_IngameHumanPlayer.gameObject);
 		if (!rivalFirst)
-			WinningPoint.instance.photonView.RPC("UpdatePlayerPodiumData", PhotonNetwork.player, rival.viewID, rival.owner.ID, 40f);
+			Run("remote finish rival 40");
 		Run("wait 25");
 		return Object.FindObjectOfType<GameOverScene>();
 	}
@@ -174,21 +174,21 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
 	}
 
-	// Job 29: second behind the rival (a registered player), the greeting taunt shows in the player's podium slot and
-	// the rival's add-friend button sends it a friend request.
+	// Job 29: second behind the rival (a player registered on this device before, as run/examples/online.txt has it),
+	// the greeting taunt shows in the player's podium slot and the rival's add-friend button sends it a friend request.
 	[Fact]
 	public void OnlineResultsTauntAndAddAFriend()
 	{
-		BootAndRegister("social");
-		string session = null;
-		NinjumpDashAPIClient.PlayerRegister("rival", "rival", "test", "rival", 0, 0, 0, 0, 0, r => session = (string)r["session_id"]);
+		BootAndRegister("rival");
+		Run("tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput social", "tap m_UsernameOkButton", "wait 2");
 		GameOverScene results = FinishOnlineRace(true);
 		Run("tap m_TauntButtons/m_GreetingsTauntButton", "wait 1");
 		Assert.Equal(1, results.m_PlayerIndex);
 		Assert.Equal(PlayerProfile.TauntGreet.Taunt, Label("m_PlayerSpeechBubbles1/m_Message"));
-		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2");
+		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2", "tap GameOverScene/m_HomeButton", "wait 3", "tap m_LogoutButton", "wait 12",
+			"tap m_ReturningPlayerButton", "type m_UsernameInput rival", "tap m_UsernameOkButton", "wait 2");
 		string requests = null;
-		NinjumpDashAPIClient.RequestFriendRequests("rival", session, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
+		NinjumpDashAPIClient.RequestFriendRequests("rival", NinjumpAPI.SessionId, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));
 		Run("wait 1");
 		Assert.Contains("\"su\":\"social\"", requests);
 	}
