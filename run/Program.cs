@@ -39,6 +39,8 @@ public static class Scenes
 			Register(scene.Key, scene.Value);
 		foreach (string map in Maps)
 			Engine.RegisterScene(map, () => BuildMap(map));
+		// The scripts only a scene's own objects hold: each scene's root scripts (below) and the race selection's carousel.
+		Engine.SceneScripts.Add(typeof(CharacterSelectCarouselControl));
 	}
 
 	static void Register(string scene, string[] roots)
@@ -50,6 +52,7 @@ public static class Scenes
 			Console.WriteLine("scene " + scene + " left out: missing " + string.Join(", ", scripts.Where((s, i) => types[i] == null)));
 			return;
 		}
+		Engine.SceneScripts.UnionWith(types);
 		Engine.RegisterScene(scene, () =>
 		{
 			foreach (string root in roots)

@@ -20,6 +20,9 @@ namespace UnityEngine.Headless
 		static List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
 		internal static string s_LoadedScene = "";
 		internal static int s_LoadedIndex = -1;
+		// Scripts that only their scene's own objects hold (the start program names them): a placeholder asked for one
+		// answers null, as Unity does for a script the object does not hold.
+		public static readonly HashSet<Type> SceneScripts = new HashSet<Type>();
 
 		internal sealed class InvokeEntry { public MonoBehaviour Target; public string Method; public double Time; public float Repeat; }
 

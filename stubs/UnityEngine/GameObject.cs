@@ -72,7 +72,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			Component c = Own(type);
-			if (c == null && m_Placeholder) c = Engine.AddBlank(this, type);
+			if (c == null && m_Placeholder && !Engine.SceneScripts.Contains(type)) c = Engine.AddBlank(this, type);
 			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }

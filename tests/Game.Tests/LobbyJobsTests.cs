@@ -28,6 +28,10 @@ public class LobbyJobsTests : GameTest
 		BootAndRegister("selector");
 		Run("tap m_PlayButton", "wait 2", "tap m_NextCharacterButton", "wait 1");
 		Assert.Equal("Kunoichi", Label("m_CharacterSelectionControl/m_ButtonMessage"));
+		// Panda's button links Facebook; the popup closes on Panda unlocked, ready to select.
+		Run("tap m_NextCharacterButton", "tap m_NextCharacterButton", "tap m_NextCharacterButton", "wait 1",
+			"tap m_CharacterSelectionControl/m_BuyButton", "tap m_FBConnect/m_ConnectButton", "wait 2", "tap m_FBConnect/m_ConnectButton");
+		Assert.Equal("SELECT", Label("m_CharacterSelectionControl/m_ActionLabel"));
 		Run("tap m_PracticeButton", "tap m_Map1", "wait 3");
 		Assert.Equal("Ninjump_SlopesOfAkita", Engine.LoadedScene);
 	}
