@@ -67,7 +67,7 @@ public class Character
 	[XmlAttribute] public int CurrencyValue;
 
 	/// <summary>
-	/// Skeleton slots that take the costume colour; null when the character has no colours.
+	/// Skeleton slots that take the costume colour; null when the character's colour cannot be chosen.
 	/// </summary>
 	[XmlArray("Attachments"), XmlArrayItem("Slot")] public string[] ColorableAttachments;
 
@@ -83,9 +83,12 @@ public class Character
 		get { return GameElementManager.IsUnlocked(Id, "purchased_" + Id); }
 	}
 
+	/// <summary>
+	/// The colour can be chosen: the character has colourable slots (Monk and Panda have only their default colour).
+	/// </summary>
 	public bool HasColors
 	{
-		get { return Colors.Count > 0; }
+		get { return ColorableAttachments != null; }
 	}
 
 	public List<string> AvailableColors

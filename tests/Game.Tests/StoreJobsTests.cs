@@ -35,6 +35,9 @@ public class StoreJobsTests : GameTest
 		Run("tap m_ColorPickers1", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
 		Assert.Equal("Samurai", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("1500", Label("m_CharacterDetails/m_SelectButtonPrice"));
+		// Each colourable character fills the four swatches: Kunoichi's last colour costs 5 jade.
+		Run("tap m_MyCharacterPrefab(Clone)[1]", "wait 1", "tap m_ColorPickers3");
+		Assert.Equal("5", Label("m_CharacterDetails/m_SelectButtonPrice"));
 	}
 
 	[Fact]
@@ -47,6 +50,18 @@ public class StoreJobsTests : GameTest
 		Assert.Equal(300, PlayerProfile.Coins);
 		Assert.Equal("e53935", PlayerProfile.CurrentCharacterColor);
 		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
+	}
+
+	// Jobs 5 and 13: linking Facebook from Panda's button; the popup closes on Panda unlocked.
+	[Fact]
+	public void Job13_LinkingFacebookUnlocksPandaToEquip()
+	{
+		OpenStore();
+		Run("tap m_CostumesButton", "wait 2", "tap m_MyCharacterPrefab(Clone)[4]", "wait 1", "tap m_CharacterSelectButton",
+			"tap m_FBConnect/m_ConnectButton", "wait 2", "tap m_FBConnect/m_ConnectButton");
+		Assert.Equal("SELECT", Label("m_CharacterDetails/m_SelectButtonText"));
+		Run("tap m_CharacterSelectButton", "wait 2");
+		Assert.Equal("Panda", PlayerProfile.CurrentCharacterName);
 	}
 
 	[Fact]
