@@ -44,11 +44,12 @@ public static class PlayerProfile
 	}
 
 	/// <summary>
-	/// Records the username the player registered or signed in as.
+	/// Records the username the player registered or signed in as, lowercased as NinjumpAPI sends it and the server
+	/// stores it.
 	/// </summary>
 	public static void SetUserDetails(string username)
 	{
-		JuneKeyChain.SetStringInKeyChain("username", username);
+		JuneKeyChain.SetStringInKeyChain("username", username.ToLower());
 	}
 
 	/// <summary>

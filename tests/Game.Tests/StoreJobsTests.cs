@@ -6,9 +6,9 @@ using Xunit;
 // Jobs 12-17: the store, from the main menu's store button (a new player has 500 coins and 15 jade).
 public class StoreJobsTests : GameTest
 {
-	static void OpenStore(int xp = 0)
+	static void OpenStore(int xp = 0, string username = "storeninja")
 	{
-		BootAndRegister("storeninja");
+		BootAndRegister(username);
 		if (xp > 0)
 			LocalStorage.Instance.SetInt("current_xp", xp);
 		Run("tap m_StoreButton", "wait 3");
@@ -52,11 +52,11 @@ public class StoreJobsTests : GameTest
 		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
 	}
 
-	// Jobs 5 and 13: linking Facebook from Panda's button; the popup closes on Panda unlocked.
+	// Jobs 5 and 13: a player who typed capitals links Facebook from Panda's button; the popup closes on Panda unlocked.
 	[Fact]
 	public void Job13_LinkingFacebookUnlocksPandaToEquip()
 	{
-		OpenStore();
+		OpenStore(0, "StoreNinja");
 		Run("tap m_CostumesButton", "wait 2", "tap m_MyCharacterPrefab(Clone)[4]", "wait 1", "tap m_CharacterSelectButton",
 			"tap m_FBConnect/m_ConnectButton", "wait 2", "tap m_FBConnect/m_ConnectButton");
 		Assert.Equal("SELECT", Label("m_CharacterDetails/m_SelectButtonText"));
