@@ -558,11 +558,14 @@ public class NinjumpAPI
 	/// </summary>
 	public static void Logout()
 	{
-		// Only the in-memory session, player and friends are dropped. League, offers and rewards
-		// are kept.
+		// The in-memory session, player, friends, league, offers and daily rewards are dropped, so the
+		// next player is shown none of them. The hourly reward is kept: each use fetches it again.
 		_SessionId = null;
 		_Player = null;
 		_Friends = null;
+		League = null;
+		Offers = null;
+		DailyRewards = null;
 		_SessionReceivedTime = DateTime.MinValue;
 	}
 

@@ -15,11 +15,18 @@ public class LobbyJobsTests : GameTest
 	public void LeaguesJoinShowsRankingAndCountdown()
 	{
 		BootAndRegister("leaguer");
-		Run("tap m_LeaguesButton", "wait 3");
+		Run("tap m_DailyRewardsPanel/m_Button", "wait 3", "tap m_DailyRewardsPanel/m_Button", "tap m_LeaguesButton", "wait 3");
 		Assert.Equal("1", Label("m_PlayersGrid/m_LeagueItemPrefab(Clone)/m_Rank"));
 		Assert.Contains("h : ", Label("LeaguesScript/m_TimeLeft"));
 		Run("tap m_FriendsTab", "wait 2");
 		Assert.Equal("Leaguer", Label("m_PlayersGrid/m_LeaderboardFriendItemPrefab(Clone)/Name"));
+
+		// After a logout the next player gets their own calendar and joins a league: the earlier player's row, then theirs.
+		Run("tap m_BackButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14", "tap m_ReturningPlayerButton",
+			"type m_UsernameInput second", "tap m_UsernameOkButton", "wait 2");
+		Assert.Equal("Day 1 Reward", Label("m_DailyRewardsPanel/m_Title"));
+		Run("tap m_LeaguesButton", "wait 4");
+		Assert.Equal("Second", Engine.FindActive("m_LeagueItemPrefab(Clone)[1]").transform.Find("m_PlayerName").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

@@ -143,5 +143,11 @@ public class StoreJobsTests : GameTest
 		Run("tap m_SpecialOfferItemPrefab(Clone)", "wait 1", "tap m_SpecialOfferBuyButton", "wait 3");
 		Assert.Equal(10, PlayerProfile.Jades);
 		Assert.Equal(6, NinjumpAPI.Player.Cards.Values.Sum());
+
+		// After a logout the next player is offered both.
+		Run("tap m_BackButton", "wait 1", "tap m_BackButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14");
+		OpenStore(200, "nextninja");
+		Run("tap m_SpecialOfferButton", "wait 2");
+		Assert.Equal(2, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
 	}
 }
