@@ -24,6 +24,16 @@ public class LobbyJobsTests : GameTest
 		Assert.Contains("h : ", Label("LeaguesScript/m_TimeLeft"));
 		Run("tap m_FriendsTab", "wait 2");
 		Assert.Equal("Leaguer", Label("m_PlayersGrid/m_LeaderboardFriendItemPrefab(Clone)/Name"));
+
+		// After a logout the next player gets their own calendar and joins a league: the earlier player's row, then theirs.
+		Run("tap m_BackButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14", "tap m_ReturningPlayerButton",
+			"type m_UsernameInput second", "tap m_UsernameOkButton", "wait 2");
+		Assert.Equal("Day 1 Reward", Label("m_DailyRewardsPanel/m_Title"));
+		NinjumpAPI.RaceEnd("room2", 1, 450, 60f, 0, 0, null, null);
+		Run("wait 1");
+		Engine.LoadScene("MainMenu");
+		Run("wait 2", "tap m_LeaguesButton", "wait 4");
+		Assert.Equal("Second", Engine.FindActive("m_LeagueItemPrefab(Clone)[1]").transform.Find("m_PlayerName").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -34,6 +44,10 @@ public class LobbyJobsTests : GameTest
 		Assert.Equal("Kunoichi", Label("m_CharacterSelectionControl/m_ButtonMessage"));
 		Run("drag m_CharacterSelectionControl -300 0", "wait 1");
 		Assert.Equal("Samurai", Label("m_CharacterSelectionControl/m_ButtonMessage"));
+		// Panda's button links Facebook; the popup closes on Panda unlocked, ready to select.
+		Run("tap m_NextCharacterButton", "tap m_NextCharacterButton", "wait 1",
+			"tap m_CharacterSelectionControl/m_BuyButton", "tap m_FBConnect/m_ConnectButton", "wait 2", "tap m_FBConnect/m_ConnectButton");
+		Assert.Equal("SELECT", Label("m_CharacterSelectionControl/m_ActionLabel"));
 		Run("tap m_PracticeButton", "tap m_Map1", "wait 3");
 		Assert.Equal("Ninjump_SlopesOfAkita", Engine.LoadedScene);
 	}

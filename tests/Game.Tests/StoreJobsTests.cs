@@ -7,9 +7,9 @@ using Xunit;
 public class StoreJobsTests : GameTest
 {
 	// A race's end on the server gives the xp (200: level 3, where cards and offers open).
-	static void OpenStore(int xp = 0)
+	static void OpenStore(int xp = 0, string username = "storeninja")
 	{
-		BootAndRegister("storeninja");
+		BootAndRegister(username);
 		if (xp > 0)
 			NinjumpAPI.RaceEnd("room1", 1, xp, 60f, 0, 0, null, null);
 		Run("wait 1", "tap m_StoreButton", "wait 3");
@@ -38,6 +38,9 @@ public class StoreJobsTests : GameTest
 		Run("tap m_ColorPickers1", "tap m_MyCharacterPrefab(Clone)[2]", "wait 1");
 		Assert.Equal("Samurai", Label("m_CharacterDetails/m_CharacterName"));
 		Assert.Equal("1500", Label("m_CharacterDetails/m_SelectButtonPrice"));
+		// Each colourable character fills the four swatches: Kunoichi's last colour costs 5 jade.
+		Run("tap m_MyCharacterPrefab(Clone)[1]", "wait 1", "tap m_ColorPickers3");
+		Assert.Equal("5", Label("m_CharacterDetails/m_SelectButtonPrice"));
 		// Back leads to the tab selection, then to the menu.
 		Run("tap m_BackButton", "wait 1");
 		Assert.NotNull(Engine.FindActive("m_StoreSelection"));
@@ -56,6 +59,18 @@ public class StoreJobsTests : GameTest
 		Assert.Equal(300, PlayerProfile.Coins);
 		Assert.Equal("e53935", PlayerProfile.CurrentCharacterColor);
 		Assert.Equal("SELECTED", Label("m_CharacterDetails/m_SelectButtonText"));
+	}
+
+	// Jobs 5 and 13: a player who typed capitals links Facebook from Panda's button; the popup closes on Panda unlocked.
+	[Fact]
+	public void Job13_LinkingFacebookUnlocksPandaToEquip()
+	{
+		OpenStore(0, "StoreNinja");
+		Run("tap m_CostumesButton", "wait 2", "tap m_MyCharacterPrefab(Clone)[4]", "wait 1", "tap m_CharacterSelectButton",
+			"tap m_FBConnect/m_ConnectButton", "wait 2", "tap m_FBConnect/m_ConnectButton");
+		Assert.Equal("SELECT", Label("m_CharacterDetails/m_SelectButtonText"));
+		Run("tap m_CharacterSelectButton", "wait 2");
+		Assert.Equal("Panda", PlayerProfile.CurrentCharacterName);
 	}
 
 	[Fact]
@@ -140,5 +155,11 @@ public class StoreJobsTests : GameTest
 		Run("tap m_SpecialOfferItemPrefab(Clone)", "wait 1", "tap m_SpecialOfferBuyButton", "wait 3");
 		Assert.Equal(10, PlayerProfile.Jades);
 		Assert.Equal(6, NinjumpAPI.Player.Cards.Values.Sum());
+
+		// After a logout the next player is offered both.
+		Run("tap m_BackButton", "wait 1", "tap m_BackButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14");
+		OpenStore(200, "nextninja");
+		Run("tap m_SpecialOfferButton", "wait 2");
+		Assert.Equal(2, ActiveCount("m_SpecialOfferItemPrefab(Clone)"));
 	}
 }
