@@ -38,17 +38,27 @@ public static class SceneContent
 	{
 		"NetworkController.m_CardSelectPopup", "NetworkController.m_NoFriendsTutorial", "NetworkController.m_FBIntroPopup",
 		"NetworkController.m_MapSelection", "RaceSelectionSceneScript.m_MapSelection",
+		"NetworkController.m_Popup", "NetworkController.m_CoinsTradePopup", "NetworkController.PurchaseLoading",
+		"RaceSelectionSceneScript.m_Popup", "RaceSelectionSceneScript.m_CoinsTradePopup", "RaceSelectionSceneScript.PurchaseLoading",
 		"MainMenu.m_UpdateNotes", "MainMenu.m_MultiplayerUnlockedPopup", "MainMenu.m_DailyRewardsPanel",
 		"MainMenu.m_FriendsCenter",
 		"MainMenu.m_SettingsGroup", "MainMenu.m_Credits", "MainMenu.m_FBConnectedPopup", "MainMenu.m_MismatchPopup",
 		"MainMenu.m_SharePopup", "MainMenu.m_WatchVideoLoading", "MainMenu.m_LeaguesButton",
+		"MainMenu.m_Popup", "MainMenu.PurchaseLoading", "MainMenu.m_PowersIntro",
+		"DailyRewardsScript.m_CoinsTradePopup", "DailyRewardsScript.PurchaseLoading", "DailyRewardsScript.m_CharacterPanel",
+		"DailyRewardsScript.m_BoxPanel",
 		"DailyRewardItemCharacterScript.m_ClaimedText",
 		"StoreScene.m_SpecialOfferLoadingPanel", "StoreScene.PurchaseLoading", "StoreScene.m_CoinsTradePopup", "StoreScene.m_Popup",
 		"StoreScene.m_SpecialOfferSuccessPanel", "StoreScene.m_CardDetails", "StoreScene.m_NoOffersScreen", "StoreScene.m_FBConnect",
+		"StoreScene.m_CostumesButtonBadge",
 		"StoreUIMyCharacter.m_FreeTag", "TauntInfoPrefab.Checked", "CharacterSelectCarouselControl.m_FBConnect",
 		"GameOverScene.m_SharePopup", "GameOverScene.m_WatchVideoButton_Small", "GameOverScene.m_WatchVideoButton_Big",
 		"GameOverScene.m_WatchVideoPracticeButton_Small", "GameOverScene.m_WatchVideoPracticeButton_Big",
 		"GameOverScene.m_AddFriendsButton1", "GameOverScene.m_AddFriendsButton2", "GameOverScene.m_AddFriendsButton3", "GameOverScene.m_AddFriendsButton4",
+		"GameOverScene.m_LeagueIntroPopup", "GameOverScene.m_JoinLeaguePopup", "GameOverScene.m_ProfileEditPanel", "GameOverScene.m_CardPackPanel",
+		"GameOverScene.m_SenseiTutorial", "GameOverScene.m_BoostCards", "GameOverScene.m_BuyCards", "GameOverScene.m_SingleCardUnlock",
+		"GameOverScene.PurchaseLoading", "GameOverScene.m_SpecialOffersButton_Small", "GameOverScene.m_SpecialOffersButton_Big",
+		"GameOverScene.m_ChangeProfilePicButton", "GameOverScene.m_Popup", "GameOverScene.m_CoinsTradePopup",
 		"HUDManager.m_PauseMenu", "HUDManager.m_SpeedPower", "HUDManager.m_DoubleSpeedPower", "HUDManager.m_ShurikenPower",
 		"HUDManager.m_DoubleShurikenPower", "HUDManager.m_RocketPower", "HUDManager.m_DoubleRocketPower", "HUDManager.m_ShieldPower",
 		"HUDManager.m_DoubleShieldPower", "HUDManager.m_PortalPower", "HUDManager.m_DoublePortalPower", "HUDManager.m_TimeFreezePower",
@@ -67,9 +77,22 @@ public static class SceneContent
 		{ "DailyRewardsScript.m_DRCharacterPrefab", typeof(DailyRewardItemCharacterScript) },
 	};
 
-	// "Script.field" -> "Script.field": the object is a child of that one (the results' taunt buttons sit in their group).
+	// "Script.field" -> "Script.field": the object is a child of that one (the results' taunt buttons sit in their group,
+	// the menu's settings buttons in the settings group, the race's Home and Resume in the pause menu).
 	static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
 	{
+		{ "MainMenu.m_SoundButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_SoundFxButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_DoneButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_GameCenterButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_PrivacyPolicy", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_CreditsButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_RemoveAdsButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_RestorePurchasesButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_EmailSupportButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_LogoutButton", "MainMenu.m_SettingsGroup" },
+		{ "HUDManager.m_HomeButton", "HUDManager.m_PauseMenu" },
+		{ "HUDManager.m_ResumeButton", "HUDManager.m_PauseMenu" },
 		{ "GameOverScene.m_GreetingsTauntButton", "GameOverScene.m_TauntButtons" },
 		{ "GameOverScene.m_SaveFaceTauntButton", "GameOverScene.m_TauntButtons" },
 		{ "GameOverScene.m_InsultTauntButton", "GameOverScene.m_TauntButtons" },
@@ -83,9 +106,11 @@ public static class SceneContent
 	};
 
 	// "Script.field" (a script) -> "Script.field" (an object): the script's object sits inside that object (the friends list
-	// and the race invites inside the friends centre).
+	// and the race invites inside the friends centre, the Facebook button and the bot box inside the settings group).
 	static readonly Dictionary<string, string> Inside = new Dictionary<string, string>
 	{
+		{ "MainMenu.m_FacebookButton", "MainMenu.m_SettingsGroup" },
+		{ "MainMenu.m_BotCheckBox", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_FriendsPanel", "MainMenu.m_FriendsCenter" },
 		{ "MainMenu.m_GameInvitesPopup", "MainMenu.m_FriendsCenter" },
 	};

@@ -12,7 +12,7 @@ public class FriendsJobsTests : GameTest
 	// Logs out through settings, then registers or (same device) logs back in through the username popup.
 	static void SwitchTo(string name)
 	{
-		Run("tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput " + name, "tap m_UsernameOkButton", "wait 2");
+		Run("tap m_SettingsButton", "tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput " + name, "tap m_UsernameOkButton", "wait 2");
 		Assert.Equal(name, PlayerProfile.Username);
 	}
 

@@ -91,11 +91,11 @@ public class MenuJobsTests : GameTest
 	public void FacebookAndGooglePlayLinkToThePlayerOnTheServer()
 	{
 		BootAndRegister("linkninja");
-		Run("tap m_FacebookButton", "wait 2");
+		Run("tap m_SettingsButton", "tap m_FacebookButton", "wait 2");
 		Assert.Equal("Your Facebook account is now linked.", Label("m_AccountLinkedMessage"));
 		Assert.True(GameHubManager.Facebook.IsLinked);
 
-		Run("tap m_AccountLinkedOkButton", "tap m_GameCenterButton", "wait 2");
+		Run("tap m_AccountLinkedOkButton", "tap m_SettingsButton", "tap m_GameCenterButton", "wait 2");
 		Assert.Equal("Your Google Play account is now linked.", Label("m_AccountLinkedMessage"));
 		Assert.True(GameHubManager.GooglePlay.IsLinked);
 		Player owner = null;
@@ -125,7 +125,7 @@ public class MenuJobsTests : GameTest
 	public void SignInWithoutASessionShowsTheNoConnectionPopup()
 	{
 		Boot();
-		Run("tap m_FacebookButton");
+		Run("tap m_SettingsButton", "tap m_FacebookButton");
 		Assert.Equal("No Connection", Label("MainMenu/m_Popup/m_HeaderText"));
 		Assert.False(GameHubManager.Facebook.IsLoggedIn);
 	}
@@ -137,7 +137,7 @@ public class MenuJobsTests : GameTest
 	public void FacebookLinkedToAnotherPlayerShowsTheMismatchPopup(bool accept)
 	{
 		BootAndRegister("firstninja");
-		Run("tap m_FacebookButton", "wait 2", "tap m_LogoutButton", "wait 14");
+		Run("tap m_SettingsButton", "tap m_FacebookButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14");
 		Run("tap m_ReturningPlayerButton", "type m_UsernameInput secondninja", "tap m_UsernameOkButton", "wait 2");
 		// The button still shows the earlier sign-in: the first tap signs out, the second signs in.
 		Run("tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");

@@ -76,6 +76,7 @@ public class RaceJobsTests : GameTest
 		Assert.Equal(paused, GameTimer.instance.GetCurrentRaceTime());
 		Run("tap m_ResumeButton", "wait 1");
 		Assert.True(GameTimer.instance.GetCurrentRaceTime() > paused + 0.5f);
+		Assert.Null(Engine.FindActive("m_HomeButton"));
 		Run("tap m_PauseButton", "tap m_HomeButton", "wait 2");
 		Assert.Equal("RaceSelection", Engine.LoadedScene);
 		Assert.Equal(1f, Time.timeScale);
@@ -170,7 +171,10 @@ public class RaceJobsTests : GameTest
 		Assert.Equal("6", results.m_TrophiesLabel.text);
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
 		// The unlock's OK goes on to the league: its first race explains the medals.
+		Assert.NotNull(Engine.FindActive("GameOverScene/m_SingleCardUnlock"));
 		Run("tap GameOverScene/m_SingleCardOkButton", "wait 1");
+		Assert.Null(Engine.FindActive("GameOverScene/m_SingleCardUnlock"));
+		Assert.NotNull(Engine.FindActive("GameOverScene/m_SenseiTutorial"));
 		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
 	}
 
@@ -180,12 +184,12 @@ public class RaceJobsTests : GameTest
 	public void OnlineResultsTauntAndAddAFriend()
 	{
 		BootAndRegister("rival");
-		Run("tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput social", "tap m_UsernameOkButton", "wait 2");
+		Run("tap m_SettingsButton", "tap m_LogoutButton", "wait 12", "tap m_ReturningPlayerButton", "type m_UsernameInput social", "tap m_UsernameOkButton", "wait 2");
 		GameOverScene results = FinishOnlineRace(true);
 		Run("tap m_TauntButtons/m_GreetingsTauntButton", "wait 1");
 		Assert.Equal(1, results.m_PlayerIndex);
 		Assert.Equal(PlayerProfile.TauntGreet.Taunt, Label("m_PlayerSpeechBubbles1/m_Message"));
-		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2", "tap GameOverScene/m_HomeButton", "wait 3", "tap m_LogoutButton", "wait 12",
+		Run("tap GameOverScene/m_AddFriendsButton1", "wait 2", "tap GameOverScene/m_HomeButton", "wait 3", "tap m_SettingsButton", "tap m_LogoutButton", "wait 12",
 			"tap m_ReturningPlayerButton", "type m_UsernameInput rival", "tap m_UsernameOkButton", "wait 2");
 		string requests = null;
 		NinjumpDashAPIClient.RequestFriendRequests("rival", NinjumpAPI.SessionId, r => requests = SimpleJson.SimpleJson.SerializeObject(r["requests"]));

@@ -75,6 +75,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 		Assert.Equal("View", Label("m_DailyRewardsPanel/m_Button"));
 
 		Run("tap m_DailyRewardsPanel/m_Button", "wait 2");
+		Assert.NotNull(Engine.FindActive("m_DailyRewardsPanel/m_CharacterPanel"));
 		Transform grid = Engine.FindActive("m_DailyRewardsPanel/m_CharactersGrid").transform;
 		Assert.Equal(3, grid.childCount);
 		DailyRewardItemCharacterScript first = grid.GetChild(0).GetComponent<DailyRewardItemCharacterScript>();
@@ -133,7 +134,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 	public void RemoveAdsUnpaidKeepsAdsAndPaidTurnsThemOff()
 	{
 		BootAndRegister("adsninja");
-		Run("tap m_RemoveAdsButton", "wait 1", "tap m_RemoveAdsButton", "wait 2", "tap m_RestorePurchasesButton");
+		Run("tap m_SettingsButton", "tap m_RemoveAdsButton", "wait 1", "tap m_RemoveAdsButton", "wait 2", "tap m_RestorePurchasesButton");
 		Assert.Contains(m_Log, (line) => line.Contains("remove_ads cancelled"));
 		Assert.Contains(m_Log, (line) => line.Contains("ShowAlert Restore Purchases"));
 		Assert.False(Settings.IsAdDisabled);
