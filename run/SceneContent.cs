@@ -55,7 +55,7 @@ public static class SceneContent
 		"GameOverScene.m_SharePopup", "GameOverScene.m_WatchVideoButton_Small", "GameOverScene.m_WatchVideoButton_Big",
 		"GameOverScene.m_WatchVideoPracticeButton_Small", "GameOverScene.m_WatchVideoPracticeButton_Big",
 		"GameOverScene.m_AddFriendsButton1", "GameOverScene.m_AddFriendsButton2", "GameOverScene.m_AddFriendsButton3", "GameOverScene.m_AddFriendsButton4",
-		"GameOverScene.m_LeagueIntroPopup", "GameOverScene.m_JoinLeaguePopup", "GameOverScene.m_ProfileEditPanel", "GameOverScene.m_CardPackPanel",
+		"GameOverScene.m_LeagueIntroPopup", "GameOverScene.m_JoinLeaguePopup", "GameOverScene.m_JoinLeagueLoader", "GameOverScene.m_ProfileEditPanel", "GameOverScene.m_CardPackPanel",
 		"GameOverScene.m_SenseiTutorial", "GameOverScene.m_BoostCards", "GameOverScene.m_BuyCards", "GameOverScene.m_SingleCardUnlock",
 		"GameOverScene.PurchaseLoading", "GameOverScene.m_SpecialOffersButton_Small", "GameOverScene.m_SpecialOffersButton_Big",
 		"GameOverScene.m_ChangeProfilePicButton", "GameOverScene.m_Popup", "GameOverScene.m_CoinsTradePopup",
@@ -78,9 +78,20 @@ public static class SceneContent
 	};
 
 	// "Script.field" -> "Script.field": the object is a child of that one (the results' taunt buttons sit in their group,
-	// the menu's settings buttons in the settings group, the race's Home and Resume in the pause menu).
+	// the menu's settings buttons in the settings group, the race's Home and Resume in the pause menu, a popup's own
+	// buttons in the popup).
 	static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
 	{
+		{ "GameOverScene.m_SingleCardOkButton", "GameOverScene.m_SingleCardUnlock" },
+		{ "GameOverScene.m_LeagueIntroButton", "GameOverScene.m_LeagueIntroPopup" },
+		{ "GameOverScene.m_JoinLeagueButton", "GameOverScene.m_JoinLeaguePopup" },
+		{ "GameOverScene.m_JoinLeagueLoader", "GameOverScene.m_JoinLeaguePopup" },
+		{ "GameOverScene.m_ProfileEditConnectButton", "GameOverScene.m_ProfileEditPanel" },
+		{ "GameOverScene.m_ProfileEditCloseButton", "GameOverScene.m_ProfileEditPanel" },
+		{ "GameOverScene.m_CardPackBuyButton", "GameOverScene.m_CardPackPanel" },
+		{ "GameOverScene.m_CardPackCloseButton", "GameOverScene.m_CardPackPanel" },
+		{ "DailyRewardsScript.m_BoxButton", "DailyRewardsScript.m_BoxPanel" },
+		{ "DailyRewardsScript.m_CharacterCloseButton", "DailyRewardsScript.m_CharacterPanel" },
 		{ "MainMenu.m_SoundButton", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_SoundFxButton", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_DoneButton", "MainMenu.m_SettingsGroup" },

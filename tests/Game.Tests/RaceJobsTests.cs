@@ -172,7 +172,7 @@ public class RaceJobsTests : GameTest
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);
 		// The unlock's OK goes on to the league: its first race explains the medals.
 		Assert.NotNull(Engine.FindActive("GameOverScene/m_SingleCardUnlock"));
-		Run("tap GameOverScene/m_SingleCardOkButton", "wait 1");
+		Run("tap GameOverScene/m_SingleCardUnlock/m_SingleCardOkButton", "wait 1");
 		Assert.Null(Engine.FindActive("GameOverScene/m_SingleCardUnlock"));
 		Assert.NotNull(Engine.FindActive("GameOverScene/m_SenseiTutorial"));
 		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
