@@ -587,6 +587,8 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		m_InGamePlayers.Clear();
 		PopulatePlatforms();
+		if(FindObjectOfType(typeof(MessengerHelper)) == null)
+			Messenger.AssignMessengerHelper(new GameObject("MessengerHelper"));
 	}
 	
 	private void PopulatePlatforms()

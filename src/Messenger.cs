@@ -13,10 +13,12 @@ public static class Messenger
 	static List<string> m_PermanentMessages = new List<string>();
 
 	/// <summary>
-	/// The scene's helper needs no keeping here: when it goes with its scene, its OnDisable runs Cleanup.
+	/// Makes helper the scene's MessengerHelper: when it goes with its scene, its OnDisable runs Cleanup.
 	/// </summary>
 	public static void AssignMessengerHelper(GameObject helper)
 	{
+		if(helper.GetComponent<MessengerHelper>() == null)
+			helper.AddComponent<MessengerHelper>();
 	}
 
 	/// <summary>

@@ -53,11 +53,13 @@ public static class PlayerProfile
 	}
 
 	/// <summary>
-	/// Signs out and wipes every local value, leaving a new profile.
+	/// Signs out of the game, Facebook and Google Play and wipes every local value, leaving a new profile.
 	/// </summary>
 	public static void LogoutAndClearAll()
 	{
 		NinjumpAPI.Logout();
+		GameHubManager.Facebook.Logout();
+		GameHubManager.GooglePlay.Logout();
 		Storage.DeleteAll();
 		Initialize();
 	}

@@ -11,7 +11,7 @@ namespace UnityEngine.Headless
 		internal static List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> s_Coroutines = new List<Coroutine>();
 		internal static List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-		static List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
+		static List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
 		static Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		internal static List<string> s_SceneOrder = new List<string>();
 		static bool s_InFrame;
@@ -61,6 +61,16 @@ namespace UnityEngine.Headless
 			return op;
 		}
 
+		// Input that Unity sends inside a frame (NGUI's taps): a level it asks for is built after it returns.
+		public static void DuringFrame(Action input)
+		{
+			bool inFrame = s_InFrame;
+			s_InFrame = true;
+			try { input(); }
+			finally { s_InFrame = inFrame; }
+			if (!inFrame) ProcessPendingScene();
+		}
+
 		static void ProcessPendingScene()
 		{
 			while (s_PendingScene != null)
@@ -70,10 +80,12 @@ namespace UnityEngine.Headless
 				s_PendingScene = null;
 				List<AsyncOperation> ops = new List<AsyncOperation>(s_PendingOps);
 				s_PendingOps.Clear();
+				// As at the end of Unity's frame, what Destroy has queued goes before the next level is built.
+				DestroyDue();
 				foreach (GameObject root in Roots()) if (!root.m_Keep) DestroyNow(root);
 				s_LoadedScene = name;
 				s_LoadedIndex = s_SceneOrder.IndexOf(name);
-				// A load asked for outside a frame (a tap) is built at once: the builder's own objects are still the scene's.
+				// A load asked for outside a frame is built at once: the builder's own objects are still the scene's.
 				int depth = Messages.s_Depth;
 				s_Building = true;
 				Messages.s_Depth = 0;
@@ -85,6 +97,17 @@ namespace UnityEngine.Headless
 					if (root.m_Keep && !first)
 						foreach (GameObject g in Subtree(root))
 							Messages.SendTo(g, "OnLevelWasLoaded", s_LoadedIndex);
+			}
+		}
+
+		static void DestroyDue()
+		{
+			for (int pass = 0; pass < 8; pass++)
+			{
+				List<KeyValuePair<Object, double>> due = s_DestroyQueue.FindAll(e => e.Value <= Time.s_Time + 1e-6);
+				if (due.Count == 0) break;
+				s_DestroyQueue.RemoveAll(e => e.Value <= Time.s_Time + 1e-6);
+				foreach (KeyValuePair<Object, double> e in due) DestroyNow(e.Key);
 			}
 		}
 
@@ -110,13 +133,7 @@ namespace UnityEngine.Headless
 				StepCoroutines(false);
 				Each("LateUpdate");
 				StepCoroutines(true);
-				for (int pass = 0; pass < 8; pass++)
-				{
-					List<KeyValuePair<Object, float>> due = s_DestroyQueue.FindAll(e => e.Value <= Time.s_Time + 1e-6);
-					if (due.Count == 0) break;
-					s_DestroyQueue.RemoveAll(e => e.Value <= Time.s_Time + 1e-6);
-					foreach (KeyValuePair<Object, float> e in due) DestroyNow(e.Key);
-				}
+				DestroyDue();
 				PlayerPrefs.Flush();
 			}
 			finally { s_InFrame = false; }
@@ -302,7 +319,7 @@ namespace UnityEngine.Headless
 			else if (mb.m_OnEnabled) { mb.m_OnEnabled = false; Messages.Magic(mb, "OnDisable"); }
 		}
 
-		internal static void QueueDestroy(Object obj, float t) { s_DestroyQueue.Add(new KeyValuePair<Object, float>(obj, (float)(Time.s_Time + t))); }
+		internal static void QueueDestroy(Object obj, float t) { s_DestroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t)); }
 
 		internal static void DestroyNow(Object o)
 		{

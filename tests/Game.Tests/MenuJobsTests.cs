@@ -139,8 +139,8 @@ public class MenuJobsTests : GameTest
 		BootAndRegister("firstninja");
 		Run("tap m_SettingsButton", "tap m_FacebookButton", "wait 2", "tap m_SettingsButton", "tap m_LogoutButton", "wait 14");
 		Run("tap m_ReturningPlayerButton", "type m_UsernameInput secondninja", "tap m_UsernameOkButton", "wait 2");
-		// The button still shows the earlier sign-in: the first tap signs out, the second signs in.
-		Run("tap m_SettingsButton", "tap m_FacebookButton", "tap m_FacebookButton", "wait 1");
+		// The logout signed out of Facebook too: the first tap signs in.
+		Run("tap m_SettingsButton", "tap m_FacebookButton", "wait 1");
 		Assert.Equal("FACEBOOK ID IN USE", Label("m_MismatchPopup/m_HeaderText"));
 
 		Run("tap MainMenu/m_MismatchPopup/" + (accept ? "m_PositiveButton" : "m_NegativeButton"), "wait 14");

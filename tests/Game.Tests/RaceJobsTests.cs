@@ -155,12 +155,15 @@ public class RaceJobsTests : GameTest
 
 	// Job 28: from 460 xp (level 4, leagues open) a win's 40 xp counts up from the server's race end to level 5, whose
 	// card unlock pops up; level 4's medals for 1st show as medals and trophies; the coins total is the player's.
+	// An earlier practice race's results are gone and count nothing.
 	[Fact]
 	public void OnlineResultsCountXPAndLevelUp()
 	{
 		BootAndRegister("climber");
 		NinjumpAPI.RaceEnd("room1", 1, 450, 60f, 0, 0, null, null);
-		Run("wait 1");
+		StartPractice("m_Map1");
+		FinishRace();
+		Run("wait 5", "tap GameOverScene/m_HomeButton", "wait 3");
 		GameOverScene results = FinishOnlineRace(false);
 		Assert.Equal(500, PlayerProfile.XP);
 		Assert.All(results.m_XPLabels, label => Assert.Equal("8 xp", label.text));
@@ -176,6 +179,17 @@ public class RaceJobsTests : GameTest
 		Assert.Null(Engine.FindActive("GameOverScene/m_SingleCardUnlock"));
 		Assert.NotNull(Engine.FindActive("GameOverScene/m_SenseiTutorial"));
 		Assert.Equal("When you're in a league you also\nwin medals.", results.m_SenseiTutorialMessage.text);
+	}
+
+	// Job 28: Race again from an online podium goes back to the lobby, where the next race starts.
+	[Fact]
+	public void OnlineRaceAgainStartsTheNextRace()
+	{
+		BootAndRegister("again");
+		FinishOnlineRace(false);
+		Run("tap GameOverScene/m_MultiplayerReplayButton", "wait 3", "remote join rival Kunoichi 8e24aa", "tap m_StartGameButton", "wait 18",
+			"remote racer rival", "wait 3", "remote loaded rival", "wait 8");
+		Assert.True(GameManager.Instance.m_IngameHumanPlayer.m_bStartEngine);
 	}
 
 	// Job 29: second behind the rival (a player registered on this device before, as run/examples/online.txt has it),

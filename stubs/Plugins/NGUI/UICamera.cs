@@ -18,7 +18,7 @@ public class UICamera : MonoBehaviour
 	// no input.
 	public static void Tap(GameObject go)
 	{
-		if (Touches(go)) go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		if (Touches(go)) UnityEngine.Headless.Engine.DuringFrame(() => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
 	}
 
 	static bool Touches(GameObject go)
