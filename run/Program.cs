@@ -191,8 +191,8 @@ public static class Commands
 		return true;
 	}
 
-	// A second device's part in the room, one step a command: its player NAME joins, its racer arrives, its map load
-	// and its finish are reported, its client's view update (the values it writes, each a vector X,Y,Z) arrives.
+	// A second device's part in the room, one step a command: its player NAME joins or leaves, its racer arrives, its map
+	// load and its finish are reported, its client's view update (the values it writes, each a vector X,Y,Z) arrives.
 	static void Remote(string[] words, TextWriter output)
 	{
 		PhotonPlayer remote = PhotonNetwork.otherPlayers.FirstOrDefault(p => p.name == words[2]);
@@ -200,6 +200,8 @@ public static class Commands
 			PhotonNetwork.JoinRemotePlayer(words[2], new Hashtable { { "pn", words[2] }, { "cr", words[3] }, { "cl", words[4] } });
 		else if (remote == null)
 			output.WriteLine("no remote player: " + words[2]);
+		else if (words[1] == "leave")
+			PhotonNetwork.LeaveRemotePlayer(remote);
 		// On the InstantiatePlayer RPC its client instantiates its racer.
 		else if (words[1] == "racer")
 			PhotonNetwork.InstantiateForRemote(remote, "GenericNetworkPlayer");

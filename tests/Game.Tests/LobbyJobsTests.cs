@@ -63,6 +63,12 @@ public class LobbyJobsTests : GameTest
 		Assert.NotEqual("", Label("m_ConnectedPlayerNames0/m_SpeechBubble/m_Message"));
 		Run("wait 12");
 		Assert.Equal(1, PhotonNetwork.room.customProperties["ba"]);
+		// A second player who joins and leaves again goes from the podium, and the wait goes on.
+		Run("remote join rival Kunoichi 8e24aa", "wait 1");
+		Assert.Equal("rival", Label("m_ConnectedPlayerNames1/m_PlayerName"));
+		Run("remote leave rival", "wait 1");
+		Assert.Null(Engine.FindActive("m_ConnectedPlayerNames1/m_PlayerName"));
+		Assert.Equal("Waiting for players to join...", Label("NetworkController/m_Status"));
 		Run("tap NetworkController/m_BackButton", "wait 2");
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.Equal("RaceSelection", Engine.LoadedScene);
@@ -108,6 +114,10 @@ public class LobbyJobsTests : GameTest
 		Assert.Equal(3000f, rival.transform.position.x, 0.1f);
 		Run("remote send rival 5000,0,0 600,0,0", "wait 1");
 		Assert.InRange(rival.transform.position.x, 5500f, 5700f);
+		// The rival's client leaves mid-race: the race's own code ends it for the one left.
+		Run("remote leave rival", "wait 1");
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal("Game ended because all other players were disconnected!", Label("HUDManager/m_PopUpWindow/m_BodyText"));
 	}
 
 	// Job 23 cards: arriving from the podium's card tutorial the card select popup opens; its OK enters the room, and

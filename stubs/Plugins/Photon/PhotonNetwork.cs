@@ -1,7 +1,8 @@
 // Stand-in for Photon Unity Networking (PUN 1.x) PhotonNetwork: one local client, no server. Rooms exist only in
 // this process; callbacks go by name to every script on a later frame, as PUN's SendMonoMessage does. A second
 // device's part comes from the start program's commands or a test: JoinRemotePlayer puts another (remote) player into
-// the room, InstantiateForRemote brings its racer, ReceiveViewUpdate delivers what its client writes for its views.
+// the room, LeaveRemotePlayer takes it out, InstantiateForRemote brings its racer, ReceiveViewUpdate delivers what its
+// client writes for its views. No command plays a remote player once this client has left its room: they leave with it.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -146,6 +147,24 @@ public static class PhotonNetwork
 		room.players.Add(remote);
 		Send("OnPhotonPlayerConnected", remote);
 		return remote;
+	}
+
+	/// <summary>Not in PUN (a second device's part): the remote player's client leaves the room. As PUN takes the leave,
+	/// a new master (the lowest actor left) is sent with OnMasterClientSwitched first, the player's instantiated objects
+	/// go (autoCleanUpPlayerObjects), then the player is removed and OnPhotonPlayerDisconnected goes to every script.</summary>
+	public static void LeaveRemotePlayer(PhotonPlayer remote)
+	{
+		if (room.masterClient == remote)
+		{
+			room.masterClient = room.players.Find(p => p != remote);
+			Send("OnMasterClientSwitched", room.masterClient);
+		}
+		foreach (GameObject go in P.Instantiated.FindAll(g => g != null && g.GetComponent<PhotonView>().ownerId == remote.ID))
+		{
+			Destroy(go);
+		}
+		room.players.Remove(remote);
+		Send("OnPhotonPlayerDisconnected", remote);
 	}
 
 	/// <summary>Not in PUN (a second device's part): what the remote player's client wrote in its views' update reaches
@@ -472,13 +491,8 @@ public static class PhotonNetwork
 
 	private static void LeaveCurrentRoom()
 	{
-		Room left = P.CurrentRoom;
-		left.players.Remove(player);
-		left.masterClient = left.players.Count > 0 ? left.players[0] : null;
-		if (left.players.Count == 0)
-		{
-			P.Rooms.Remove(left);
-		}
+		// The remote players leave with this client (no command plays them after it), so the room goes as an empty one does.
+		P.Rooms.Remove(P.CurrentRoom);
 		P.CurrentRoom = null;
 		player.ID = -1;
 		// autoCleanUpPlayerObjects: what was instantiated in the room (by this client or reached it) goes with it.
