@@ -32,6 +32,9 @@ public static class Scenes
 	// Where a map's finish line stands; the racers start at x 0.
 	public const float FinishX = 16000f;
 
+	// The height a map's jumper throws a runner to: above a double jump's.
+	public const float JumperForce = 600f;
+
 	static readonly Type[] GameTypes = typeof(MapNames).Assembly.GetTypes();
 
 	public static void Register()
@@ -113,7 +116,7 @@ public static class Scenes
 			}
 			GameObject jumper = new GameObject("Jumper");
 			jumper.transform.position = new Vector3(10000, 0, 0);
-			jumper.AddComponent<ShootUp>();
+			jumper.AddComponent<ShootUp>().m_fShootForce = JumperForce;
 		}
 		SceneContent.Fill();
 	}

@@ -158,12 +158,19 @@ public static class SceneContent
 		{ "GenericAINetworkPlayer", typeof(AINetworkedPlayerController) },
 	};
 
+	// Resource path -> the tag its prefab holds: another device's racer is a "Ghost" (SetPlayer retags the local one).
+	static readonly Dictionary<string, string> PrefabTags = new Dictionary<string, string> { { "GenericNetworkPlayer", "Ghost" } };
+
 	// Resource path -> the script its prefab's PhotonView observes (what its racer's position updates go through).
 	static readonly Dictionary<string, Type> Observed = new Dictionary<string, Type>
 	{
 		{ "GenericNetworkPlayer", typeof(NetworkRigidbody) },
 		{ "GenericAINetworkPlayer", typeof(NetworkRigidbody) },
 	};
+
+	// The scripts on each UI scene's root: the root holds a UIPanel at depth 0, as an NGUI UI root does, and the other
+	// panels the scene holds, the scroll views' own, lie above it.
+	static readonly Type[] UIRoots = { typeof(SplashScript), typeof(MainMenu), typeof(StoreScene), typeof(RaceSelectionSceneScript), typeof(NetworkController), typeof(LobbyTutorial), typeof(LeaguesScript), typeof(GameOverScene), typeof(Loading), typeof(HUDManager) };
 
 	const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public;
 
@@ -222,11 +229,15 @@ public static class SceneContent
 		}
 		HourlyBonus();
 		StoreCostumes();
+		Panels();
 		foreach (KeyValuePair<string, Type> prefab in Prefabs)
 		{
 			GameObject go = (GameObject)Resources.Load(prefab.Key, typeof(GameObject));
 			if (go.GetComponents(prefab.Value).Length == 0)
 				go.AddComponent(prefab.Value);
+			string tag;
+			if (PrefabTags.TryGetValue(prefab.Key, out tag))
+				go.tag = tag;
 			Type observed;
 			if (Observed.TryGetValue(prefab.Key, out observed))
 				go.GetComponent<PhotonView>().observed = go.GetComponent(observed);
@@ -270,7 +281,9 @@ public static class SceneContent
 			zone.AddComponent<TutorialStepTrigger>().m_TutorialType = zones[i];
 		}
 		new GameObject("PowerBox").AddComponent<PowerUps>().transform.position = new Vector3(8500, 0, 0);
-		new GameObject("Jumper").AddComponent<ShootUp>().transform.position = new Vector3(11500, 0, 0);
+		ShootUp jumper = new GameObject("Jumper").AddComponent<ShootUp>();
+		jumper.transform.position = new Vector3(11500, 0, 0);
+		jumper.m_fShootForce = Scenes.JumperForce;
 	}
 
 	// A notice prefab, kept outside the scene as Resources keeps a prefab (its placeholder in the scene goes).
@@ -321,6 +334,20 @@ public static class SceneContent
 		store.m_CharacterItemsGrid.transform.parent = store.m_CharacterDragablePanel.transform;
 		UnityEngine.Object.DestroyImmediate(store.m_CharacterClippedPanel.gameObject);
 		store.m_CharacterClippedPanel = store.m_CharacterDragablePanel.GetComponent<UIPanel>();
+	}
+
+	// The scene's panels: the scroll views' at depth 1, the UI root's at depth 0.
+	static void Panels()
+	{
+		foreach (GameObject go in UnityEngine.Headless.Engine.Objects)
+			foreach (UIPanel panel in go.GetComponents<UIPanel>())
+				panel.depth = 1;
+		foreach (Type root in UIRoots)
+		{
+			Component script = (Component)UnityEngine.Object.FindObjectOfType(root);
+			if (script != null)
+				script.gameObject.AddComponent<UIPanel>();
+		}
 	}
 
 	static IList FillList(string key, Type listType, GameObject parent)

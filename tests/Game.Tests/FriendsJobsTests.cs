@@ -114,8 +114,8 @@ public class FriendsJobsTests : GameTest
 		Run("wait 16");
 	}
 
-	// Job 32: the request poll shows the friend-request banner with its sender; the friends centre, listing the request,
-	// takes the banner away.
+	// Job 32: the request poll shows the friend-request banner with its sender, and it stays when the daily rewards popup
+	// open at login closes; the friends centre, listing the request, takes the banner away.
 	[Fact]
 	public void FriendRequestBanner()
 	{
@@ -124,7 +124,7 @@ public class FriendsJobsTests : GameTest
 		NinjumpAPI.AddFriendRequest("alice", null);
 		Run("wait 1");
 		SwitchTo("alice");
-		Run("wait 16");
+		Run("wait 16", "tap m_DailyRewardsPanel/m_Button", "wait 3", "tap m_DailyRewardsPanel/m_Button");
 		Assert.Equal("bob", Label("m_FriendRequestPrefab(Clone)/m_PlayerName"));
 		OpenFriendsCenter();
 		Assert.Null(Engine.FindActive("m_FriendRequestPrefab(Clone)"));

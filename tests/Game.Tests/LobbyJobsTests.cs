@@ -95,7 +95,7 @@ public class LobbyJobsTests : GameTest
 		BootAndRegister("master");
 		PlayerController rival = StartOnlineRace("rival");
 		PlayerController racer = GameManager.Instance.m_IngameHumanPlayer;
-		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine && !rival.photonView.isMine);
+		Assert.True(racer is NetworkedPlayerController && racer.photonView.isMine && !rival.photonView.isMine && rival.CompareTag("Ghost"));
 		Assert.Equal(LevelManager.GetLevelInfoByLevelNumber(NetManager.instance.GetCurrentLevelNumberFromRoom()).MapName.ToString(), Engine.LoadedScene);
 		float startX = racer.transform.position.x;
 		Run("wait 8");

@@ -57,6 +57,9 @@ public class RaceJobsTests : GameTest
 		Assert.Null(HUDManager.Instance.m_ActivePowerIcon);
 		Assert.Equal("1", Label("HUDManager/m_PlayerRank"));
 		Assert.Equal("st", Label("HUDManager/m_PlayerRankSuperScript"));
+		// The jumper throws the runner above a double jump.
+		Run("trigger Jumper " + Runner, "wait 0.5");
+		Assert.True(runner.transform.position.y > 520f);
 
 		FinishRace();
 		Assert.Equal("WinningScreen", Engine.LoadedScene);
