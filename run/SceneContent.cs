@@ -64,24 +64,55 @@ public static class SceneContent
 		"HUDManager.m_DoubleShieldPower", "HUDManager.m_PortalPower", "HUDManager.m_DoublePortalPower", "HUDManager.m_TimeFreezePower",
 		"HUDManager.m_MegaTrapPower", "HUDManager.m_TrapPower",
 		"StoreScene.m_CardsLockedButton", "StoreScene.m_OffersLockedButton",
+		"MainMenu.m_SotreButtonBadge", "GameOverScene.m_LeagueRank", "GameOverScene.m_LevelUpParticle",
+		"LeagueItemPrefab.m_SelectedIcon", "LeagueItemPrefab.m_YouIcon", "LeaderboardFriendItemPrefab.m_SelectedIcon",
+		"LeaderboardFriendItemPrefab.m_YouIcon", "WinningLeagueItemPrefab.m_YouIcon",
+		"StoreScene.m_SpecialOfferImage", "StoreScene.m_SpecialOfferImageOverlay", "StoreScene.m_SpecialOfferBuyButton",
+		"StoreScene.m_SpecialOfferCancelButton", "StoreScene.m_SpecialOfferTitle", "StoreScene.m_SpecialOfferTitleBG",
+		"StoreScene.m_SpecialOfferCharacterPanel",
 	};
 
-	// "Script.field": fields the scene leaves empty (the code sets them).
-	static readonly HashSet<string> Empty = new HashSet<string> { "MainMenu.m_HelpScript" };
+	// "Script.field": fields the scene leaves empty (the code sets them; a row's list, by PopulateItem).
+	static readonly HashSet<string> Empty = new HashSet<string>
+	{
+		"MainMenu.m_HelpScript", "FriendsPlayItemPrefab.m_FriendsPanel", "FriendRequestItemPrefab.m_FriendsPanel",
+		"GameInvitePrefab.m_GameInviteList",
+	};
 
-	// "Script.field" (a prefab) -> the script the prefab holds, its parts as Hidden says.
+	// "Script.field" (a prefab, or an object) -> the script the prefab holds, its parts as Hidden and Empty say (the
+	// privacy button holds its tween).
 	static readonly Dictionary<string, Type> PrefabScripts = new Dictionary<string, Type>
 	{
 		{ "StoreScene.m_MyCharacterPrefab", typeof(StoreUIMyCharacter) },
 		{ "StoreScene.m_TauntItemPrefab", typeof(TauntInfoPrefab) },
 		{ "DailyRewardsScript.m_DRCharacterPrefab", typeof(DailyRewardItemCharacterScript) },
+		{ "LeaguesScript.m_LeagueItemPrefab", typeof(LeagueItemPrefab) },
+		{ "LeaguesScript.m_LeaderboardFriendItemPrefab", typeof(LeaderboardFriendItemPrefab) },
+		{ "GameOverScene.m_WinningLeagueItemPrefab", typeof(WinningLeagueItemPrefab) },
+		{ "FriendsEditPopupScript.m_FriendItemPrefab", typeof(FriendsPlayItemPrefab) },
+		{ "FriendsEditPopupScript.m_FriendRequestItemPrefab", typeof(FriendRequestItemPrefab) },
+		{ "GameInvitesPopupScript.m_GameInviteItemPrefab", typeof(GameInvitePrefab) },
+		{ "MainMenu.m_PrivacyPolicy", typeof(TweenAlpha) },
 	};
 
-	// "Script.field" -> "Script.field": the object is a child of that one (the results' taunt buttons sit in their group,
-	// the menu's settings buttons in the settings group, the race's Home and Resume in the pause menu, a popup's own
-	// buttons in the popup).
+	// "Script.field" -> "Script.field": the object (for a list, each item) is a child of that one (the results' taunt
+	// buttons sit in their group, the menu's settings buttons in the settings group, the race's Home and Resume in the
+	// pause menu, a popup's own buttons and pictures in the popup, the colour swatches in their row).
 	static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
 	{
+		{ "StoreScene.m_ColorPickers", "StoreScene.m_ColorSelection" },
+		{ "CharacterSelectCarouselControl.m_ColorPickers", "CharacterSelectCarouselControl.m_ColorSelection" },
+		{ "MainMenu.m_RateButton", "MainMenu.m_SharePopup" },
+		{ "MainMenu.m_ShareCloseButton", "MainMenu.m_SharePopup" },
+		{ "MainMenu.m_ShareFBButton", "MainMenu.m_SharePopup" },
+		{ "MainMenu.m_ShareTwitterButton", "MainMenu.m_SharePopup" },
+		{ "MainMenu.m_ShareSMSButton", "MainMenu.m_SharePopup" },
+		{ "MainMenu.m_ShareEmailButton", "MainMenu.m_SharePopup" },
+		{ "GameOverScene.m_RateButton", "GameOverScene.m_SharePopup" },
+		{ "GameOverScene.m_ShareCloseButton", "GameOverScene.m_SharePopup" },
+		{ "MainMenu.m_FBConnectPopupOkButton", "MainMenu.m_FBConnectedPopup" },
+		{ "MainMenu.m_FBConnectedPopupWithPanda", "MainMenu.m_FBConnectedPopup" },
+		{ "MainMenu.m_FBConnectedPopupWithoutPanda", "MainMenu.m_FBConnectedPopup" },
 		{ "GameOverScene.m_SingleCardOkButton", "GameOverScene.m_SingleCardUnlock" },
 		{ "GameOverScene.m_LeagueIntroButton", "GameOverScene.m_LeagueIntroPopup" },
 		{ "GameOverScene.m_JoinLeagueButton", "GameOverScene.m_JoinLeaguePopup" },
@@ -117,9 +148,13 @@ public static class SceneContent
 	};
 
 	// "Script.field" (a script) -> "Script.field" (an object): the script's object sits inside that object (the friends list
-	// and the race invites inside the friends centre, the Facebook button and the bot box inside the settings group).
+	// and the race invites inside the friends centre, the Facebook button and the bot box inside the settings group, the
+	// hourly bonus's labels inside their parts).
 	static readonly Dictionary<string, string> Inside = new Dictionary<string, string>
 	{
+		{ "HourlyBonusScript.m_RewardText", "HourlyBonusScript.m_RewardContent" },
+		{ "HourlyBonusScript.m_TimerText", "HourlyBonusScript.m_TimerContent" },
+		{ "HourlyBonusScript.m_DoneButtonText", "HourlyBonusScript.m_DoneButton" },
 		{ "MainMenu.m_FacebookButton", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_BotCheckBox", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_FriendsPanel", "MainMenu.m_FriendsCenter" },
@@ -177,24 +212,18 @@ public static class SceneContent
 				string key = script.GetType().Name + "." + field.Name;
 				if (Values.ContainsKey(key))
 					field.SetValue(script, Values[key]);
-				if (Empty.Contains(key))
-				{
-					UnityEngine.Object.DestroyImmediate(((Component)field.GetValue(script)).gameObject);
-					field.SetValue(script, null);
-				}
-				string parent;
-				if (Parents.TryGetValue(key, out parent))
-					((GameObject)field.GetValue(script)).transform.parent = ((GameObject)script.GetType().GetField(parent.Substring(parent.IndexOf('.') + 1)).GetValue(script)).transform;
+				if (Parents.ContainsKey(key) && field.GetValue(script) is GameObject)
+					((GameObject)field.GetValue(script)).transform.parent = Parent(script, key).transform;
 				object target = field.GetValue(script);
 				foreach (KeyValuePair<string, object> value in Values)
 					if (target != null && value.Key.StartsWith(script.GetType().Name + "." + field.Name + "."))
 						target.GetType().GetField(value.Key.Substring(value.Key.LastIndexOf('.') + 1)).SetValue(target, value.Value);
 				IList list = field.GetValue(script) as IList;
 				if (list != null && list.Count == 0 && !field.FieldType.IsArray)
-					field.SetValue(script, FillList(script.GetType().Name + "." + field.Name, field.FieldType, script.gameObject));
+					field.SetValue(script, FillList(script.GetType().Name + "." + field.Name, field.FieldType, Parent(script, key)));
 				if (list != null && list.Count == 0 && field.FieldType.IsArray)
 				{
-					IList items = FillList(script.GetType().Name + "." + field.Name, typeof(List<>).MakeGenericType(field.FieldType.GetElementType()), script.gameObject);
+					IList items = FillList(script.GetType().Name + "." + field.Name, typeof(List<>).MakeGenericType(field.FieldType.GetElementType()), Parent(script, key));
 					Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Count);
 					items.CopyTo(array, 0);
 					field.SetValue(script, array);
@@ -207,17 +236,17 @@ public static class SceneContent
 					held.SetValue(script, ((GameObject)field.GetValue(script)).AddComponent(held.FieldType));
 					Hide((Component)held.GetValue(script));
 				}
-				string inside;
-				if (field.GetValue(script) is Component && Inside.TryGetValue(script.GetType().Name + "." + field.Name, out inside))
-					((Component)field.GetValue(script)).transform.parent = ((GameObject)script.GetType().GetField(inside.Substring(inside.IndexOf('.') + 1)).GetValue(script)).transform;
 				Type notice;
 				if (field.GetValue(script) is GameObject && Notices.TryGetValue(script.GetType().Name + "." + field.Name, out notice))
 					field.SetValue(script, Notice((GameObject)field.GetValue(script), field.Name, notice));
-				// m_Map1..m_Map8: the map buttons, labelled with their level number.
+				// m_Map1..m_Map8: the map buttons in the map selection, labelled with their level number.
 				GameObject button = field.GetValue(script) as GameObject;
 				int map;
 				if (button != null && field.Name.StartsWith("m_Map") && int.TryParse(field.Name.Substring(5), out map))
+				{
+					button.transform.parent = ((GameObject)script.GetType().GetField("m_MapSelection").GetValue(script)).transform;
 					Child(button, "Label").AddComponent<UILabel>().text = map.ToString();
+				}
 			}
 		}
 		HourlyBonus();
@@ -235,7 +264,8 @@ public static class SceneContent
 			TutorialMap();
 	}
 
-	// Hides what Hidden names among a script's fields; a prefab named in PrefabScripts gets its script, parts hidden.
+	// Hides what Hidden names among a script's fields, empties what Empty names and puts what Inside names in its object;
+	// a prefab named in PrefabScripts gets its script, parts likewise.
 	static void Hide(Component script)
 	{
 		foreach (FieldInfo field in script.GetType().GetFields(Fields))
@@ -248,7 +278,22 @@ public static class SceneContent
 				Hide(go.AddComponent(prefab));
 			if (go != null && Hidden.Contains(key))
 				go.SetActive(false);
+			if (go != null && Empty.Contains(key))
+			{
+				UnityEngine.Object.DestroyImmediate(go);
+				field.SetValue(script, null);
+			}
+			string inside;
+			if (component != null && Inside.TryGetValue(key, out inside))
+				component.transform.parent = ((GameObject)script.GetType().GetField(inside.Substring(inside.IndexOf('.') + 1)).GetValue(script)).transform;
 		}
+	}
+
+	// The object a script's field's object sits in: the one Parents names, else the script's own.
+	static GameObject Parent(Component script, string key)
+	{
+		string parent;
+		return Parents.TryGetValue(key, out parent) ? (GameObject)script.GetType().GetField(parent.Substring(parent.IndexOf('.') + 1)).GetValue(script) : script.gameObject;
 	}
 
 	// The tutorial map: its lessons in order; along the track the zones that start the triggered ones (an AI's super run,
@@ -305,6 +350,7 @@ public static class SceneContent
 		GameObject popup = Child(menu.gameObject, "HourlyBonus");
 		popup.SetActive(false);
 		HourlyBonusScript bonus = popup.AddComponent<HourlyBonusScript>();
+		Hide(bonus);
 		UnityEngine.Object.DestroyImmediate(bonus.m_Target.gameObject);
 		bonus.m_Target = menu;
 		UnityEngine.Object.DestroyImmediate(bonus.m_HourlyBonusPopup);

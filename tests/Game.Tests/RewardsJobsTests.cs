@@ -98,6 +98,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 		Assert.Equal(550, PlayerProfile.Coins);
 		Assert.Equal("DONE", bonus.m_DoneButtonText.text);
 		Assert.True(bonus.m_TimerContent.activeSelf);
+		Assert.False(bonus.m_RewardText.gameObject.activeInHierarchy);
 		Assert.StartsWith("59m", bonus.m_TimerText.text);
 		Run("tap HourlyBonus/m_DoneButton");
 		Assert.Null(Engine.FindActive("HourlyBonus"));
@@ -162,6 +163,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 	public void ShareAndRateRequestsAreLogged()
 	{
 		BootAndRegister("shareninja");
+		Assert.Null(Engine.FindActive("m_RateButton"));
 		Run("tap m_ShareButton", "tap m_RateButton", "tap m_ShareTwitterButton");
 		Assert.Contains("[NativeShare] OpenStoreRatingPage", m_Log);
 		Assert.Contains(m_Log, (line) => line.StartsWith("[NativeShare] twitter") && line.Contains("shareninja"));

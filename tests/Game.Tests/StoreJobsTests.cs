@@ -41,6 +41,9 @@ public class StoreJobsTests : GameTest
 		// Each colourable character fills the four swatches: Kunoichi's last colour costs 5 jade.
 		Run("tap m_MyCharacterPrefab(Clone)[1]", "wait 1", "tap m_ColorPickers3");
 		Assert.Equal("5", Label("m_CharacterDetails/m_SelectButtonPrice"));
+		// Monk has no colours: his row hides with its swatches.
+		Run("tap m_MyCharacterPrefab(Clone)[3]", "wait 1");
+		Assert.Equal(0, ActiveCount("m_ColorPickers0"));
 		// Back leads to the tab selection, then to the menu.
 		Run("tap m_BackButton", "wait 1");
 		Assert.NotNull(Engine.FindActive("m_StoreSelection"));
