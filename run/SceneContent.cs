@@ -251,7 +251,7 @@ public static class SceneContent
 				int map;
 				if (button != null && field.Name.StartsWith("m_Map") && int.TryParse(field.Name.Substring(5), out map))
 				{
-					button.transform.parent = ((GameObject)script.GetType().GetField("m_MapSelection").GetValue(script)).transform;
+					button.transform.parent = Sibling(script, "m_MapSelection").transform;
 					Child(button, "Label").AddComponent<UILabel>().text = map.ToString();
 				}
 			}
@@ -296,7 +296,7 @@ public static class SceneContent
 			}
 			string inside;
 			if (component != null && Inside.TryGetValue(key, out inside))
-				component.transform.parent = ((GameObject)script.GetType().GetField(inside.Substring(inside.IndexOf('.') + 1)).GetValue(script)).transform;
+				component.transform.parent = Sibling(script, inside).transform;
 		}
 	}
 
@@ -304,7 +304,13 @@ public static class SceneContent
 	static GameObject Parent(Component script, string key)
 	{
 		string parent;
-		return Parents.TryGetValue(key, out parent) ? (GameObject)script.GetType().GetField(parent.Substring(parent.IndexOf('.') + 1)).GetValue(script) : script.gameObject;
+		return Parents.TryGetValue(key, out parent) ? Sibling(script, parent) : script.gameObject;
+	}
+
+	// The object in the script's field named by "Script.field" (or "field").
+	static GameObject Sibling(Component script, string key)
+	{
+		return (GameObject)script.GetType().GetField(key.Substring(key.IndexOf('.') + 1)).GetValue(script);
 	}
 
 	// The tutorial map: its lessons in order; along the track the zones that start the triggered ones (an AI's super run,
