@@ -70,6 +70,8 @@ public static class SceneContent
 		"StoreScene.m_SpecialOfferImage", "StoreScene.m_SpecialOfferImageOverlay", "StoreScene.m_SpecialOfferBuyButton",
 		"StoreScene.m_SpecialOfferCancelButton", "StoreScene.m_SpecialOfferTitle", "StoreScene.m_SpecialOfferTitleBG",
 		"StoreScene.m_SpecialOfferCharacterPanel",
+		"CoinsHudScript.m_Popup", "GameOverScene.m_TutorialCompletetionSection", "GameOverScene.m_SinglePlayerResults",
+		"GameOverScene.m_SenseiMessageRaceOnline", "GameOverScene.m_RaceOnlineLabel", "GameOverScene.m_RaceEndCallToActionWidget",
 	};
 
 	// "Script.field": fields the scene leaves empty (the code sets them; a row's list, by PopulateItem).
@@ -97,7 +99,8 @@ public static class SceneContent
 
 	// "Script.field" -> "Script.field": the object (for a list, each item) is a child of that one (the results' taunt
 	// buttons sit in their group, the menu's settings buttons in the settings group, the race's Home and Resume in the
-	// pause menu, a popup's own buttons and pictures in the popup, the colour swatches in their row).
+	// pause menu, a popup's own buttons and pictures in the popup, the colour swatches in their row, the store's parts in
+	// their screen: a hidden screen hides them).
 	static readonly Dictionary<string, string> Parents = new Dictionary<string, string>
 	{
 		{ "StoreScene.m_ColorPickers", "StoreScene.m_ColorSelection" },
@@ -139,6 +142,85 @@ public static class SceneContent
 		{ "GameOverScene.m_SaveFaceTauntButton", "GameOverScene.m_TauntButtons" },
 		{ "GameOverScene.m_InsultTauntButton", "GameOverScene.m_TauntButtons" },
 		{ "GameOverScene.m_FarewellTauntButton", "GameOverScene.m_TauntButtons" },
+		{ "StoreScene.m_JadesButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CoinsButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CostumesButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CardsButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_TauntsButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_SpecialOfferButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CardsLockedButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_OffersLockedButton", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CostumesButtonBadge", "StoreScene.m_StoreSelection" },
+		{ "StoreScene.m_CharacterItemsList", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CharacterNameAndButton", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CharacterSelectButton", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_ColorSelection", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CardItemsList", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPacks", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardsAnimation", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPack3CoinsButton", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPack6CoinsButton", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPack9CoinsButton", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPack6RareMessage", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardPack9RareMessage", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardDetails", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_PackOf3", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_PackOf6", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_PackOf9", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_MyCardsButton", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CoinItemsGrid", "StoreScene.m_CoinsScreen" },
+		{ "StoreScene.m_CoinItems", "StoreScene.m_CoinsScreen" },
+		{ "StoreScene.m_JadeItemsGrid", "StoreScene.m_JadesScreen" },
+		{ "StoreScene.m_JadeItems", "StoreScene.m_JadesScreen" },
+		{ "StoreScene.m_ManualTauntPacks", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_AutoTauntPacks", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_EquipTauntButton", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntsScrollContent", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_CharacterAndTauntContent", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_ManualTabButton", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_AutoTabButton", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_ManualTauntPacksContent", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_AutoTauntPacksContent", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntPackArrow", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_MyCards", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_MyCardDetails", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_MyCardLabelDetails", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_MyCardsBuyButton", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_SpecialOfferImageOverlay", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferBuyButton", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferCancelButton", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferTitleBG", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferCharacterPanel", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferLoadingPanel", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferSuccessPanel", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_NoOffersScreen", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferSuccessCharacter", "StoreScene.m_SpecialOfferSuccessPanel" },
+		{ "StoreScene.m_SpecialOfferSuccessButton", "StoreScene.m_SpecialOfferSuccessPanel" },
+		{ "StoreScene.m_SpecialOfferCard1", "StoreScene.m_SpecialOfferSuccessPanel" },
+		{ "StoreScene.m_SpecialOfferCard2", "StoreScene.m_SpecialOfferSuccessPanel" },
+		{ "MainMenu.m_CreditsCloseButton", "MainMenu.m_Credits" },
+		{ "MainMenu.m_FriendsCenterCloseButton", "MainMenu.m_FriendsCenter" },
+		{ "MainMenu.m_MultiplayerUnlockedOkButton", "MainMenu.m_MultiplayerUnlockedPopup" },
+		{ "MainMenu.m_PowersIntroNextButton", "MainMenu.m_PowersIntro" },
+		{ "MainMenu.m_UpdateNotesOkButton", "MainMenu.m_UpdateNotes" },
+		{ "DailyRewardsScript.m_CharacterLoader", "DailyRewardsScript.m_CharacterPanel" },
+		{ "NetworkController.m_MapCloseButton", "NetworkController.m_MapSelection" },
+		{ "NetworkController.m_MapSelectionContent", "NetworkController.m_MapSelection" },
+		{ "RaceSelectionSceneScript.m_MapCloseButton", "RaceSelectionSceneScript.m_MapSelection" },
+		{ "RaceSelectionSceneScript.m_MapSelectionContent", "RaceSelectionSceneScript.m_MapSelection" },
+		{ "NetworkController.m_CardSelectOkButton", "NetworkController.m_CardSelectPopup" },
+		{ "NetworkController.m_FBIntroLoginButton", "NetworkController.m_FBIntroPopup" },
+		{ "NetworkController.m_FBIntroCloseButton", "NetworkController.m_FBIntroPopup" },
+		{ "NetworkController.m_NoFriendsTutorialOkButton", "NetworkController.m_NoFriendsTutorial" },
+		{ "GameOverScene.m_SenseiTutorialContent", "GameOverScene.m_SenseiTutorial" },
+		{ "GameOverScene.m_SenseiTutorialHideButton", "GameOverScene.m_SenseiTutorial" },
+		{ "GameOverScene.m_BoostCardsContent", "GameOverScene.m_BoostCards" },
+		{ "GameOverScene.m_BoostCardsOkButton", "GameOverScene.m_BoostCards" },
+		{ "GameOverScene.m_BuyCardsContent", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BuyCardsStep1", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BuyCardsStep2", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BuyCardsOkButton", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_SingleCardUnlockContent", "GameOverScene.m_SingleCardUnlock" },
 	};
 
 	// "Script.field" (an object) -> "Script.field" (a script): the object holds that script, as the popup holds its own.
@@ -149,7 +231,8 @@ public static class SceneContent
 
 	// "Script.field" (a script) -> "Script.field" (an object): the script's object sits inside that object (the friends list
 	// and the race invites inside the friends centre, the Facebook button and the bot box inside the settings group, the
-	// hourly bonus's labels inside their parts).
+	// hourly bonus's labels inside their parts, a screen's or popup's labels, pictures and lists inside it, each loading
+	// label inside its loading popup).
 	static readonly Dictionary<string, string> Inside = new Dictionary<string, string>
 	{
 		{ "HourlyBonusScript.m_RewardText", "HourlyBonusScript.m_RewardContent" },
@@ -159,6 +242,67 @@ public static class SceneContent
 		{ "MainMenu.m_BotCheckBox", "MainMenu.m_SettingsGroup" },
 		{ "MainMenu.m_FriendsPanel", "MainMenu.m_FriendsCenter" },
 		{ "MainMenu.m_GameInvitesPopup", "MainMenu.m_FriendsCenter" },
+		{ "StoreScene.m_CardsLockedButtonText", "StoreScene.m_CardsLockedButton" },
+		{ "StoreScene.m_OffersLockedButtonText", "StoreScene.m_OffersLockedButton" },
+		{ "StoreScene.m_CharacterDragablePanel", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CharacterDetails", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CharacterGlowAndShadow", "StoreScene.m_CharacterScreen" },
+		{ "StoreScene.m_CardItemsGrid", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardClippedPanel", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardDragablePanel", "StoreScene.m_CardsScreen" },
+		{ "StoreScene.m_CardDetailsTexture", "StoreScene.m_CardDetails" },
+		{ "StoreScene.m_TauntPacksScroll", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntPacksPanel", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntPacksGrid", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntsScroll", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntsPanel", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntsGrid", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntsCharacter", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_Speech", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntPriceIcon", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_TauntPrice", "StoreScene.m_TauntsScreen" },
+		{ "StoreScene.m_MyCard", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_MyCardLabel", "StoreScene.m_MyCardsScreen" },
+		{ "StoreScene.m_SpecialOfferImage", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferTitle", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOffersScrollView", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOffersGrid", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOffersScrollPanel", "StoreScene.m_SpecialOffersScreen" },
+		{ "StoreScene.m_SpecialOfferSuccessMessage", "StoreScene.m_SpecialOfferSuccessPanel" },
+		{ "StoreScene.m_SpecialOfferLoading", "StoreScene.m_SpecialOfferLoadingPanel" },
+		{ "StoreScene.m_SpecialOfferCharacter", "StoreScene.m_SpecialOfferCharacterPanel" },
+		{ "StoreScene.m_SpecialOfferPrice", "StoreScene.m_SpecialOfferBuyButton" },
+		{ "StoreScene.m_SpecialOfferPriceIcon", "StoreScene.m_SpecialOfferBuyButton" },
+		{ "MainMenu.PurchaseLoadingLabel", "MainMenu.PurchaseLoading" },
+		{ "StoreScene.PurchaseLoadingLabel", "StoreScene.PurchaseLoading" },
+		{ "NetworkController.PurchaseLoadingLabel", "NetworkController.PurchaseLoading" },
+		{ "RaceSelectionSceneScript.PurchaseLoadingLabel", "RaceSelectionSceneScript.PurchaseLoading" },
+		{ "GameOverScene.PurchaseLoadingLabel", "GameOverScene.PurchaseLoading" },
+		{ "DailyRewardsScript.PurchaseLoadingLabel", "DailyRewardsScript.PurchaseLoading" },
+		{ "MainMenu.m_CreditsScroll", "MainMenu.m_Credits" },
+		{ "MainMenu.m_MultiplayerUnlockedName", "MainMenu.m_MultiplayerUnlockedPopup" },
+		{ "DailyRewardsScript.m_CharactersScrollView", "DailyRewardsScript.m_CharacterPanel" },
+		{ "DailyRewardsScript.m_CharactersGrid", "DailyRewardsScript.m_CharacterPanel" },
+		{ "GameOverScene.m_SenseiTutorialMessage", "GameOverScene.m_SenseiTutorial" },
+		{ "GameOverScene.m_BoostCard1", "GameOverScene.m_BoostCards" },
+		{ "GameOverScene.m_BoostCard2", "GameOverScene.m_BoostCards" },
+		{ "GameOverScene.m_BoostCard3", "GameOverScene.m_BoostCards" },
+		{ "GameOverScene.m_BCCard1", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCCard2", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCCard3", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCCard1Count", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCCard2Count", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCCard3Count", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_BCSenseiMessage", "GameOverScene.m_BuyCards" },
+		{ "GameOverScene.m_SCCard", "GameOverScene.m_SingleCardUnlock" },
+		{ "GameOverScene.m_SCCount", "GameOverScene.m_SingleCardUnlock" },
+		{ "GameOverScene.m_SCDescription", "GameOverScene.m_SingleCardUnlock" },
+		{ "GameOverScene.m_SCTitle", "GameOverScene.m_SingleCardUnlock" },
+		{ "GameOverScene.m_TutorialCompletetionMessage", "GameOverScene.m_TutorialCompletetionSection" },
+		{ "GameOverScene.m_AddFriendsButton1Icon", "GameOverScene.m_AddFriendsButton1" },
+		{ "GameOverScene.m_AddFriendsButton2Icon", "GameOverScene.m_AddFriendsButton2" },
+		{ "GameOverScene.m_AddFriendsButton3Icon", "GameOverScene.m_AddFriendsButton3" },
+		{ "GameOverScene.m_AddFriendsButton4Icon", "GameOverScene.m_AddFriendsButton4" },
 	};
 
 	// "Script.field" -> the script the notice prefab holds: the banners are prefabs, not scene objects, tagged "MainPrefab",
@@ -219,8 +363,6 @@ public static class SceneContent
 				string key = script.GetType().Name + "." + field.Name;
 				if (Values.ContainsKey(key))
 					field.SetValue(script, Values[key]);
-				if (Parents.ContainsKey(key) && field.GetValue(script) is GameObject)
-					((GameObject)field.GetValue(script)).transform.parent = Parent(script, key).transform;
 				object target = field.GetValue(script);
 				foreach (KeyValuePair<string, object> value in Values)
 					if (target != null && value.Key.StartsWith(script.GetType().Name + "." + field.Name + "."))
@@ -275,8 +417,8 @@ public static class SceneContent
 			TutorialMap();
 	}
 
-	// Hides what Hidden names among a script's fields, empties what Empty names and puts what Inside names in its object;
-	// a prefab named in PrefabScripts gets its script, parts likewise.
+	// Hides what Hidden names among a script's fields, empties what Empty names and puts what Inside and Parents name in
+	// their objects; a prefab named in PrefabScripts gets its script, parts likewise.
 	static void Hide(Component script)
 	{
 		foreach (FieldInfo field in script.GetType().GetFields(Fields))
@@ -295,8 +437,8 @@ public static class SceneContent
 				field.SetValue(script, null);
 			}
 			string inside;
-			if (component != null && Inside.TryGetValue(key, out inside))
-				component.transform.parent = Sibling(script, inside).transform;
+			if (go != null && (Inside.TryGetValue(key, out inside) || Parents.TryGetValue(key, out inside)))
+				go.transform.parent = Sibling(script, inside).transform;
 		}
 	}
 

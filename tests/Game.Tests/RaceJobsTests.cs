@@ -172,7 +172,7 @@ public class RaceJobsTests : GameTest
 		Assert.All(results.m_XPLabels, label => Assert.Equal("8 xp", label.text));
 		Assert.Equal("5", results.m_Level.text);
 		Assert.True(results.IsUserLeveledUp);
-		Assert.Equal("Punch Box", Label("GameOverScene/m_SCTitle"));
+		Assert.Equal("Punch Box", Label("GameOverScene/m_SingleCardUnlock/m_SCTitle"));
 		Assert.Equal("6", results.m_MedalsLabel.text);
 		Assert.Equal("6", results.m_TrophiesLabel.text);
 		Assert.Equal(PlayerProfile.Coins.ToString(), results.m_TotalCoins.text);

@@ -76,7 +76,7 @@ public class RewardsJobsTests : GameTest, IDisposable
 
 		Run("tap m_DailyRewardsPanel/m_Button", "wait 2");
 		Assert.NotNull(Engine.FindActive("m_DailyRewardsPanel/m_CharacterPanel"));
-		Transform grid = Engine.FindActive("m_DailyRewardsPanel/m_CharactersGrid").transform;
+		Transform grid = Engine.FindActive("m_DailyRewardsPanel/m_CharacterPanel/m_CharactersGrid").transform;
 		Assert.Equal(3, grid.childCount);
 		DailyRewardItemCharacterScript first = grid.GetChild(0).GetComponent<DailyRewardItemCharacterScript>();
 		UICamera.Tap(first.m_Button);
