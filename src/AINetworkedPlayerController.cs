@@ -92,7 +92,6 @@ public class AINetworkedPlayerController : TinyAI {
 				
 				if(m_CurrentPower.m_PowerType != PowerUpType.None)
 				{
-					aiVariables.m_bPowerUsed = false;
 					
 					if(m_CurrentPower.m_PowerType == PowerUpType.SuperRun)
 					{
@@ -166,6 +165,10 @@ public class AINetworkedPlayerController : TinyAI {
 							aiVariables.m_bPowerUsed = true;
 						}
 					}
+				}
+				else
+				{
+					aiVariables.m_bPowerUsed = false;
 				}
 				
 				AiCalculate();
