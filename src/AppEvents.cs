@@ -25,7 +25,7 @@ public class AppEvents {
 
 	static string INSERT_STMT_STD_COLUMNS { 
 		get {
-			return string.Format("{0},{1},{2},{3},{4},{5}", 
+			return string.Format("{0},{1},{2},{3},{4},{5},{6}", 
 				COLUMNS.player_character, COLUMNS.player_name, COLUMNS.player_trophies, 
 				COLUMNS.player_coins, COLUMNS.player_gems, COLUMNS.current_level_number, 
 				COLUMNS.time_in_game);
@@ -35,7 +35,7 @@ public class AppEvents {
 	static string INSERT_STMT_STD_COLUMN_VALUES {
 		get {
 			// Text values are quoted and escaped; numbers are written bare.
-			return string.Format("'{0}','{1}',{2},{3},{4},{5}",
+			return string.Format("'{0}','{1}',{2},{3},{4},{5},{6}",
 				EscapeSql (PlayerProfile.CurrentCharacterName), EscapeSql (PlayerProfile.PlayerName), PlayerProfile.Trophies, 
 				PlayerProfile.Coins, PlayerProfile.Medals, PlayerLevelManager.CurrentPlayerLevel.Level,
 				Convert.ToInt64((System.DateTime.Now - GameManager.LAST_ON_FOCUS_TIMESTAMP).TotalSeconds));
