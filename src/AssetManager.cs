@@ -40,10 +40,10 @@ public class AssetManager : MonoBehaviour
 		
 		for (int i = 0; i < m_FrontCharacterSkeletons.Count; i++)
 		{
-			data = m_FrontCharacterSkeletons[i];
 			// Matching ignores case, so "Hero" finds an asset named heroFrontSkeletonData.
-			if (data.name.ToLower() == dataName.ToLower())
+			if (m_FrontCharacterSkeletons[i].name.ToLower() == dataName.ToLower())
 			{
+				data = m_FrontCharacterSkeletons[i];
 				break;
 			}
 		}
