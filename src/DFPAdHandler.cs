@@ -23,6 +23,8 @@ public class DFPAdHandler : MonoBehaviour {
 
     float next_interstital_window;
 
+    private static Action gameCloseCallback;
+
     public InterstitialAd AndroidAdsService {
         get;
         private set;
@@ -59,8 +61,10 @@ public class DFPAdHandler : MonoBehaviour {
         if (null == callback)
             callback = ShowInterstitialCallBack;
 
-        // False only after an exception; play then resumes at once without an ad.
-        if (isNewService) {
+        // False after an exception, or while the ad is not loaded yet; play then resumes at once
+        // without an ad.
+        if (isNewService && Instance.AndroidAdsService.IsLoaded()) {
+            gameCloseCallback = callback;
             Instance.ShowInterstitial(GAME_INTERSTITIAL, 5.0f, callback);
         } else {
             callback();
@@ -136,9 +140,13 @@ public class DFPAdHandler : MonoBehaviour {
 				Instance.AndroidAdsService = null;
 				CreateAndroidAdService();
 
-                // Play resumes through this caller callback, not through the one given to
-                // ShowInterstitial.
-                if (null != callback)
+                // Play resumes through the callback of the latest shown game ad, else this caller
+                // callback, not through the one given to ShowInterstitial.
+                Action pending = gameCloseCallback;
+                gameCloseCallback = null;
+                if (null != pending)
+                    pending();
+                else if (null != callback)
                     callback();
                 else
 				    ShowInterstitialCallBack();

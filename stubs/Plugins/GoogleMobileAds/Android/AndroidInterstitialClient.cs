@@ -31,6 +31,11 @@ namespace GoogleMobileAds.Android
 			m_Loaded = true;
 		}
 
+		public bool IsLoaded()
+		{
+			return m_Loaded && !m_Destroyed;
+		}
+
 		public void ShowInterstitial()
 		{
 			if (!m_Loaded || m_Destroyed)

@@ -21,6 +21,11 @@ namespace GoogleMobileAds.Api
 			m_Client.LoadAd(request);
 		}
 
+		public bool IsLoaded()
+		{
+			return m_Client.IsLoaded();
+		}
+
 		public void Show()
 		{
 			m_Client.ShowInterstitial();

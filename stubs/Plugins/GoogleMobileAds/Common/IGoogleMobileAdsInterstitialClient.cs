@@ -7,6 +7,7 @@ namespace GoogleMobileAds.Common
 	{
 		void CreateInterstitialAd(string adUnitId);
 		void LoadAd(AdRequest request);
+		bool IsLoaded();
 		void ShowInterstitial();
 		void DestroyInterstitial();
 	}
