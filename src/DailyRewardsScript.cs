@@ -174,9 +174,8 @@ public class DailyRewardsScript : MonoBehaviour
                         
                         print("Claiming Reward for day: " + numberOfDays);
 
-                        // The list holds the 20 cells in calendar order only when PopulateCalendar
-                        // has run once. Running it again appends another 20 cells, and this index
-                        // still points at the first set.
+                        // The list holds the 20 cells in calendar order. Each PopulateCalendar run
+                        // replaces the previous set, so this index points at the visible cells.
                         GameObject clickedItem = m_DailyRewardsItems[numberOfDays];
                         DailyRewardItemPrefab clickedItemScript = clickedItem.GetComponent<DailyRewardItemPrefab>();
 
@@ -208,10 +207,10 @@ public class DailyRewardsScript : MonoBehaviour
                             int prevQuantity = 0;
 
                             // Consecutive items of the same reward type are merged into one slot,
-                            // and a slot is written only when the type changes. For example, coin
-                            // 10, coin 5, then jade 3 fills slot 0 with "15" coins at the moment
-                            // the jade item is reached; an empty end item writes the last group.
-                            foreach (var boxItem in new List<DailyRewardClaimedItem>(items) { new DailyRewardClaimedItem(new Dictionary<string, object>()) })
+                            // and a slot is written when the type changes or the items end. For
+                            // example, coin 10, coin 5, then jade 3 fills slot 0 with "15" coins
+                            // when the jade item is reached, and slot 1 with "3" after the loop.
+                            foreach (var boxItem in items)
                             {
                                 print("BoxItem: " + boxItem.RewardType);
                                 if (prevRewardType != boxItem.RewardType)
@@ -251,6 +250,19 @@ public class DailyRewardsScript : MonoBehaviour
                                     // Same type as the running group: the quantity adds to it
                                     // instead of taking a new slot.
                                     prevQuantity += boxItem.Quantity;
+                                }
+                            }
+
+                            if (!string.IsNullOrEmpty(prevRewardType) && index < 3)
+                            {
+                                rewardSprites[index].spriteName = GetRewardSprite(prevRewardType);
+                                rewardSprites[index].MakePixelPerfect();
+                                rewardSprites[index].gameObject.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
+                                rewardLabels[index].text = prevQuantity.ToString();
+
+                                if ((null != m_Target) && (prevRewardType == "coin" || prevRewardType == "jade"))
+                                {
+                                    m_Target.AddAddCurrencyWithAnimation(prevRewardType, prevQuantity);
                                 }
                             }
                         }
@@ -353,6 +365,12 @@ public class DailyRewardsScript : MonoBehaviour
         if (null != rewards)
         {
             // populate the cells
+            foreach (GameObject oldItem in m_DailyRewardsItems)
+            {
+                Destroy(oldItem);
+            }
+            m_DailyRewardsItems.Clear();
+
             int counter = 1;
 
             for (int row = 0; row < 4; row++)
