@@ -31,6 +31,7 @@ public class FriendRequestItemPrefab : MonoBehaviour
 	
 	public void PopulateItem( Request request, FriendsEditPopupScript target )
 	{
+		if( request != RequestObject ){ m_DownloadedTexture = null; }
 		RequestObject = request;
 		m_FriendsPanel = target;
 
