@@ -29,9 +29,10 @@ public class FriendRequestPrefab : MonoBehaviour
 	
 	public void PopulateItem( Request request )
 	{
+		if( RequestObject != request ) { m_DownloadedTexture = null; }
 		RequestObject = request;
 
-		// A texture already downloaded is reused instead of being downloaded again.
+		// A texture already downloaded for the same request is reused instead of being downloaded again.
 		if( null != m_DownloadedTexture )
         {
             OnImageLoaded(m_DownloadedTexture);
