@@ -43,7 +43,10 @@ public class FriendsPlayItemPrefab : MonoBehaviour
         UIEventListener.Get(DeleteButton).onClick += DeleteButtonOnTap;
         UIEventListener.Get(DeleteConfirmButton).onClick += DeleteConfirmButtonOnTap;
         UIEventListener.Get(DeleteCancelButton).onClick += DeleteCancelButtonOnTap;
-        UIEventListener.Get(gameObject).onClick += PlayButtonOnTap;
+        if (!m_IsEditable)
+        {
+            UIEventListener.Get(gameObject).onClick += PlayButtonOnTap;
+        }
         m_CurrentInviteStatus = JuneFriendStatus.None;
 
         m_MessageSendingTweenPosAnim = InviteSendingStatus.GetComponent<TweenPosition>();
