@@ -2594,6 +2594,7 @@ public class GameEvents
     {
         var parameterNames = EventParameters.ContainsKey(eventFormat) ? EventParameters[eventFormat] : null;
         var fullEventName = string.Format(eventFormat, eventFormatParameter);
+        AddMissingParameters(parameterNames, parameterDictionary);
 
         LogEvent(fullEventName, parameterDictionary, sendToKochava);
     }
