@@ -132,8 +132,8 @@ public class GameManager : Photon.MonoBehaviour
 			{
 				_PlayerSortedByRank = new List<PlayerController>(m_InGamePlayers);
 			}
-			// The cached list copies m_InGamePlayers only on first access. Players added later are
-			// not included, and only the ordering is recomputed on each read: the smallest
+			// The cached list copies m_InGamePlayers on first access after a level load or a player
+			// registration, and only the ordering is recomputed on each read: the smallest
 			// distance to the winning point comes first.
 			_PlayerSortedByRank.Sort((p1, p2) => p1.DistanceFromWinningPoint.CompareTo(p2.DistanceFromWinningPoint));
 			return _PlayerSortedByRank;
@@ -586,6 +586,7 @@ public class GameManager : Photon.MonoBehaviour
 	private void OnLevelWasLoaded(int levelNo)
 	{
 		m_InGamePlayers.Clear();
+		_PlayerSortedByRank = null;
 		PopulatePlatforms();
 		if(FindObjectOfType(typeof(MessengerHelper)) == null)
 			Messenger.AssignMessengerHelper(new GameObject("MessengerHelper"));
@@ -643,6 +644,7 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		PlayerController playerController = go.GetComponent<PlayerController>();		
 		m_InGamePlayers.Add(playerController);	
+		_PlayerSortedByRank = null;
 		m_IngameHumanPlayer = playerController;
 	}
 	
@@ -650,6 +652,7 @@ public class GameManager : Photon.MonoBehaviour
 	{
 		PlayerController playerController = go.GetComponent<PlayerController>();		
 		m_InGamePlayers.Add(playerController);	
+		_PlayerSortedByRank = null;
 	}
 
 	void UpdatePlayerStats(List<PodiumData> list)
