@@ -1133,10 +1133,12 @@ public class GameOverScene : Photon.MonoBehaviour
 
 		// If no gift matches the unlocked card, 2 is shown as the card count.
 		int count = 2;
-		foreach (var gift in GameManager.Instance.m_RaceEndGifts) {
-			if (gift.Key == cardId) {
-				count = gift.Value;
-				break;
+		if (GameManager.Instance.m_RaceEndGifts != null) {
+			foreach (var gift in GameManager.Instance.m_RaceEndGifts) {
+				if (gift.Key == cardId) {
+					count = gift.Value;
+					break;
+				}
 			}
 		}
 
@@ -1402,6 +1404,7 @@ public class GameOverScene : Photon.MonoBehaviour
 		m_LeagueTitle.text = string.Format("{0} LEAGUE", league.Type.ToUpper());
 
 		LeaguePlayer ownerPlayer = league.Players[(Rank-1)];
+		int oldRank = Rank;
 
 		List<LeaguePlayer> orderedList = new List<LeaguePlayer>(league.Players);
 		// Moves the owner from the old rank to the new one in the copied list.
@@ -1409,9 +1412,9 @@ public class GameOverScene : Photon.MonoBehaviour
 		orderedList.Insert((NewRank-1), ownerPlayer);
 
 		for(int i=0; i<orderedList.Count; i++) {
-			// Rows are built from league.Players, not orderedList. PopulatePlayer sets Rank to the
+			// Rows are built from orderedList. PopulatePlayer sets Rank to the
 			// index where the owner row lands.
-			LeaguePlayer player = league.Players[i];
+			LeaguePlayer player = orderedList[i];
 			GameObject item = Instantiate(m_WinningLeagueItemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			item.transform.parent = m_PlayersGrid.transform;
 			item.transform.localPosition = Vector3.zero;
@@ -1432,7 +1435,7 @@ public class GameOverScene : Photon.MonoBehaviour
 			if (ShowFirstTimeLeagueMessage) {
 				m_LeagueSensei.SetActive(true);
 				m_LeagueSenseiMessage.text = "Your rank in a league is\ndetermined by your medals.";
-			} else if (NewRank < Rank) {
+			} else if (NewRank < oldRank) {
 				m_LeagueSensei.SetActive(true);
 				m_LeagueSenseiMessage.text = "Well done!! You just moved\nup the ranks.";
 			} else if (PlayerProfile.ShowLeagueFirstRaceMessage) {
@@ -2196,7 +2199,7 @@ public class GameOverScene : Photon.MonoBehaviour
 
 			if ((GameManager.Instance.m_RaceEndGifts != null && GameManager.Instance.m_RaceEndGifts.Count > 0) ||
 				(GameManager.Instance.m_RaceEndUnlockedItems != null && GameManager.Instance.m_RaceEndUnlockedItems.Count > 0)) {
-				Util.Log("[GameOver] - Rewards Available - Gifts: " + GameManager.Instance.m_RaceEndGifts.Count + " UnlockedItems: " + GameManager.Instance.m_RaceEndUnlockedItems.Count);
+				Util.Log("[GameOver] - Rewards Available - Gifts: " + (GameManager.Instance.m_RaceEndGifts != null ? GameManager.Instance.m_RaceEndGifts.Count : 0) + " UnlockedItems: " + (GameManager.Instance.m_RaceEndUnlockedItems != null ? GameManager.Instance.m_RaceEndUnlockedItems.Count : 0));
 				// Determine if Cards were unlocked
 				int unlockCardCount = GetUnlockCardCount();
 				if (GameManager.Instance.m_RaceEndUnlockedItems != null && GameManager.Instance.m_RaceEndUnlockedItems.Count > 0) {
@@ -2215,7 +2218,7 @@ public class GameOverScene : Photon.MonoBehaviour
 					Invoke("ShowSingleCardUnlock", TotalRewardsTime);
 				} else {
 					Util.Log("[GameOver] - No Cards Unlocked IsShowLeague: " + IsShowLeague);
-					if (IsUserLeveledUp) {
+					if (IsUserLeveledUp && GameManager.Instance.m_RaceEndGifts != null) {
 						int awesomeButtonVisibleForRewards = 0;
 						Dictionary<string, int> rewards = new Dictionary<string, int>();
 
@@ -2293,8 +2296,8 @@ public class GameOverScene : Photon.MonoBehaviour
 		}
 
 	    GameManager.Instance.m_GameStats = null;
-	    // Runs after the timed Invokes set up above. Flags set in this call can therefore start
-	    // the same popup twice, once now and once after TotalRewardsTime.
+	    // Runs after the timed Invokes set up above. Each target cancels its own pending
+	    // Invoke when called here, so the popup starts once.
 	    if (IsShowSingleCardUnlocked) {
 			// show single card unlock
 			ShowSingleCardUnlock();
@@ -2368,6 +2371,7 @@ public class GameOverScene : Photon.MonoBehaviour
 
 	void ShowButtons()
 	{
+		CancelInvoke("ShowButtons");
 		if (m_IsTutorialComplete) {
 		    m_HomeButton.SetActive(true);
 		    m_ShopButton.SetActive(true);
