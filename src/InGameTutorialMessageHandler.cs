@@ -289,6 +289,7 @@ public class InGameTutorialMessageHandler : MonoBehaviour {
 			}
 			
 			CancelInvoke("ShowNextTutorialStep");
+			CancelInvoke("HideTutorialMessage");
 			m_CurrentStep.m_WaitForTrigger = false;
 			ShowMessage(m_CurrentStep.m_Message,m_CurrentStep.m_TutorialType);
 			if(m_CurrentStep.m_TutorialType == InGameTutorialType.TUTORIAL_TYPE_COLLECT_POWER){
