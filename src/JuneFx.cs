@@ -172,14 +172,14 @@ public class JuneFX {
 		{
 			yield return new WaitForSeconds(delay);
 
-			scaleUp.PlayForward();
-			rotate.PlayForward();
-			position.PlayForward();
-			rotate2.PlayForward();
-			rotate3.PlayForward();
-			rotate4.PlayForward();
-			scaleDown.PlayForward();
-			position2.PlayForward();
+			scaleUp.ResetToBeginning(); scaleUp.PlayForward();
+			rotate.ResetToBeginning(); rotate.PlayForward();
+			position.ResetToBeginning(); position.PlayForward();
+			rotate2.ResetToBeginning(); rotate2.PlayForward();
+			rotate3.ResetToBeginning(); rotate3.PlayForward();
+			rotate4.ResetToBeginning(); rotate4.PlayForward();
+			scaleDown.ResetToBeginning(); scaleDown.PlayForward();
+			position2.ResetToBeginning(); position2.PlayForward();
 		}
 	}
 	
