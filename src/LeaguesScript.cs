@@ -317,11 +317,11 @@ public class LeaguesScript : MonoBehaviour
         {
             TimeSpan remainingTime = m_League.TimeRemaining;
 
-            // Only Hours is checked, not TotalHours, so a league with more than a day left shows
-            // just the leftover hours of the last day. For example, 1 day 2h 5m shows "2h : 5m".
-            if ( 0 < remainingTime.Hours)
+            // TotalHours is checked, so a league with more than a day left shows all its hours.
+            // For example, 1 day 2h 5m shows "26h : 5m".
+            if ( 1 <= remainingTime.TotalHours)
             {
-                m_TimeLeft.text = string.Format("{0}h : {1}m", remainingTime.Hours, remainingTime.Minutes);
+                m_TimeLeft.text = string.Format("{0}h : {1}m", (int)remainingTime.TotalHours, remainingTime.Minutes);
             }
             else if( remainingTime.Minutes == 0 && remainingTime.Seconds == 0
                 || (0 > remainingTime.Minutes || 0 > remainingTime.Seconds))
@@ -341,6 +341,7 @@ public class LeaguesScript : MonoBehaviour
 
     void LeagueNotCreatedPopupCallback()
     {
+        LeagueNotCreatedPopupShown = false;
         ShowLoading("Loading...");
         // Once retries run out, the player is taken out of the scene.
         OnBackButtonClicked(null);
@@ -348,6 +349,7 @@ public class LeaguesScript : MonoBehaviour
 
     void LeagueNotFoundPopupCallback()
     {
+        LeagueNotFoundPopupShown = false;
         ShowLoading("Loading...");
         // A retry goes through the join path, which sends another create request and raises the
         // try count.
@@ -946,8 +948,7 @@ public class LeaguesScript : MonoBehaviour
             LeagueItemPrefab prefab = go.GetComponent<LeagueItemPrefab>();
 
             // The league row is matched by its shown name, which is title-cased.
-            // GetLeaguePlayerByName compares it with Username ignoring case, so it only finds a
-            // match when the display name and username are the same apart from case.
+            // GetLeaguePlayerByName compares it with each player's title-cased display name.
             string playerName = prefab.m_PlayerName.text;
 
             LeaguePlayer leaguePlayer = GetLeaguePlayerByName(playerName);
@@ -1071,7 +1072,7 @@ public class LeaguesScript : MonoBehaviour
         {
             LeaguePlayer player = m_League.Players[n];
 
-            if (player.Username.ToLower() == playerName.ToLower())
+            if (Util.ToTitleCase(player.PlayerStat.Name) == playerName)
             {
                 return player;
             }
