@@ -1735,10 +1735,11 @@ public class MainMenu : MonoBehaviour {
 	private void CheckContentUnlocked () {
 		string[] cardsAlreadyUnlocked = PlayerProfile.CardsUnlocked;
 		foreach( CardInfo card in CardManager.AllCards ) {
-			if( card.UnlockLevel <= PlayerLevelManager.CurrentPlayerLevel.Level ) {
+			if( card.UnlockLevel <= PlayerLevelManager.CurrentPlayerLevel.Level && Array.IndexOf( cardsAlreadyUnlocked, card.Id ) < 0 ) {
 				Util.AddElementToArray<string>( ref cardsAlreadyUnlocked, card.Id );
 			}
 		}
+		PlayerProfile.CardsUnlocked = cardsAlreadyUnlocked;
 	}
 	#endregion
 	

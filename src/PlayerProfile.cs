@@ -282,6 +282,7 @@ public static class PlayerProfile
 	public static string[] CardsUnlocked
 	{
 		get { return NinjumpAPI.Player != null && NinjumpAPI.Player.CardsUnlocked != null ? NinjumpAPI.Player.CardsUnlocked.ToArray() : new string[0]; }
+		set { if (NinjumpAPI.Player != null) NinjumpAPI.Player.CardsUnlocked = new List<string>(value); }
 	}
 
 	public static int TotalCardsOwnedCount
