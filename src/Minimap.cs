@@ -68,7 +68,7 @@ public class Minimap : MonoBehaviour
 			m_PlayerPositions.Clear();
 			for (int i = 0; i < m_PlayersList.Count; i++)
 			{
-				if(m_PlayersList[i] == null || i >= m_OriginalPlayerList.Count || m_OriginalPlayerList[i] == null) continue;
+				if(m_PlayersList[i] == null || i >= m_OriginalPlayerList.Count || m_OriginalPlayerList[i] == null || i >= m_OriginalDistances.Count) continue;
 				Vector3 playerPos = m_PlayersList[i].transform.position;
 
 				// Distance is measured only along world x, so the course is assumed to run along
@@ -121,7 +121,7 @@ public class Minimap : MonoBehaviour
 			// Rank is the 1-based position in the sorted list.
 			m_PlayerPositions[i].Second.m_iPlayerCurrentRank = i + 1;
 
-			if(m_PlayerPositions[i].Second.tag == "Player" || m_PlayerPositions[i].Second.tag == "AIPlayer")
+			if(m_PlayerPositions[i].Second.tag == "Player")
 			{
 				// Finished racers keep their last reported rank on the display.
 				if(m_PlayerPositions[i].Second.FinishedRace == false)
@@ -273,8 +273,7 @@ public class Minimap : MonoBehaviour
 	{
 		foreach (PlayerController every in m_PlayersList)
 		{
-			if(every != null)
-				m_OriginalDistances.Add (m_WinningPoint.position.x - every.transform.position.x);
+			m_OriginalDistances.Add (every != null ? m_WinningPoint.position.x - every.transform.position.x : 0.0f);
 		}
 	}
 
