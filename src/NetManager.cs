@@ -72,11 +72,13 @@ public class NetManager : Photon.MonoBehaviour {
 		{
 			if (_PlayerSortedByRank == null)
 			{
-				_PlayerSortedByRank = new List<PlayerController>(this.m_PlayerControllerList);
+				_PlayerSortedByRank = new List<PlayerController>();
 			}
+			_PlayerSortedByRank.Clear();
+			_PlayerSortedByRank.AddRange(this.m_PlayerControllerList);
 
 			// Re-sorted on every read by ascending distance to the winning point, so index 0 is
-			// the leader. The copy is taken from the controller list only on the first read.
+			// the leader. The copy is refreshed from the controller list on every read.
 			_PlayerSortedByRank.Sort((p1, p2) => p1.DistanceFromWinningPoint.CompareTo(p2.DistanceFromWinningPoint));
 			return _PlayerSortedByRank;
 	      }
@@ -275,6 +277,7 @@ public class NetManager : Photon.MonoBehaviour {
 			for(int i = 0; i < m_PlayerControllerList.Count; i++)
 			{
 				PlayerController pc = m_PlayerControllerList[i];
+				if (pc == null) continue;
 				
 				if(pc.photonView.isMine)
 				{
@@ -434,7 +437,8 @@ public class NetManager : Photon.MonoBehaviour {
 		}
 
 		int levelNumber = GetCurrentLevelNumberFromRoom();
-		m_NetworkController.m_PlayerInstantiationStarted = true;
+		if(null != m_NetworkController)
+			m_NetworkController.m_PlayerInstantiationStarted = true;
 		GameManager.Instance.m_CurrentGamePlayLevelNumber = levelNumber;
 		m_iLevelLoadCount	= 0;
 		m_iCurrentGameState = MultiplayerGameState.InstantiatingPlayers;
