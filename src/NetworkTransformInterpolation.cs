@@ -103,7 +103,7 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
 
     public static readonly float sendingPeriod = 100;
 
-    private double interpolationBackTime = 100;
+    private double interpolationBackTime = 0.1;
     private double extrapolatePeriod = 100;
     private readonly int averagePingCount = 10;
     private double averagePing;
@@ -264,7 +264,7 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
         if (statesCount > 4)
         {
             pathCurr = 0;
-            extrapolatePeriod = (double)sendingPeriod * 1.7;
+            extrapolatePeriod = (double)sendingPeriod * 1.7 / 1000.0;
             ExtrapolatePosition(0, extrapolatePeriod);
         }
     }
@@ -317,8 +317,8 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
         NetworkTransformState old = buffer[i3];
 
         // Start is lastTime shifted back by interpolationBackTime, and SetTime adds it again, so
-        // the segment begins at the last rendered moment. With sendingPeriod 100 and duration 170,
-        // the end lies 170 after the newest sample plus the back time.
+        // the segment begins at the last rendered moment. With sendingPeriod 100 ms and duration 0.17 s,
+        // the end lies 0.17 s after the newest sample plus the back time.
         path[pathId].SetTime(lastTime - interpolationBackTime, next.timestamp + duration, interpolationBackTime);
         // Ratio of prediction span to the last sample spacing; equal timestamps make this
         // infinite.
@@ -442,6 +442,7 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
     {
         // Picks a back time at or above the average ping, from fixed steps; anything at 600 or
         // more uses 1100.
+        double averagePing = this.averagePing * 1000.0;
         if (averagePing < 40)
         {
             interpolationBackTime = 40;
@@ -474,6 +475,7 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
         {
             interpolationBackTime = 1100;
         }
+        interpolationBackTime /= 1000.0;
     }
 
     Color[] trajColor = new Color[10];
