@@ -1013,6 +1013,7 @@ public class NinjumpAPI
 		if(!IsSessionValid)
 		{
 			callback(false);
+			return;
 		}
 		
 		NinjumpDashAPIClient.SessionCheck(
@@ -1662,15 +1663,15 @@ public class NinjumpAPI
 
 		if(!string.IsNullOrEmpty(name))
 		{
-			// Proceeds with the alias-based name only when the server's reply is true. Otherwise
-			// it falls back to a server-generated random name.
+			// Proceeds with the alias-based name only when the server reports it is not taken.
+			// Otherwise it falls back to a server-generated random name.
 			CheckIfUsernameExists(name, (status) =>
 			{
-				if(status && callback != null)
+				if(!status && callback != null)
 				{
 					callback(name);
 				}
-				else if(!status && callback != null)
+				else if(status && callback != null)
 				{
 					GetRandomUsername(callback);
 				}
@@ -2889,7 +2890,7 @@ public class NinjumpAPI
 					
 					if(dict.ContainsKey("gv"))
 					{
-						quantity = (int)dict["gv"];
+						quantity = Convert.ToInt32(dict["gv"]);
 					}
 
 					if(status && !string.IsNullOrEmpty(gameElementOrCurrencyAwarded))
