@@ -32,12 +32,13 @@ public class SpaceShip : MonoBehaviour {
 		}
 
 
-		// Once m_TakeOffTime seconds have passed since m_fSavedTime, LevelComplete is broadcast on
-		// every frame while this flag stays set.
+		// Once m_TakeOffTime seconds have passed since m_fSavedTime, this flag is cleared and
+		// LevelComplete is broadcast once.
 		if (m_bTakeOffMode) {
 			if (Time.time - m_fSavedTime < m_TakeOffTime) {
 				transform.Translate (Vector3.up * 300.0f * Time.deltaTime);
 			} else {
+				m_bTakeOffMode = false;
 				Messenger.Broadcast<GameObject> ("LevelComplete", gameObject);
 			}
 		}
