@@ -164,7 +164,7 @@ public class TrapBase : Photon.MonoBehaviour
 			if(incoming.tag == "Player") {
 				// A shield hit count above zero picks the golden shield wording.
 				string shield = (controller._ShieldHits > 0 ? "golden shield" : "my Shield");
-				string msg = string.Format("Ha Ha! Saved by {0} \n^c000C{1}", shield, m_PlayerFiredThisPower.m_PlayerInfo.m_sPlayerName);
+				string msg = string.Format("Ha Ha! Saved by {0} \n^c000C{1}", shield, (m_PlayerFiredThisPower != null ? m_PlayerFiredThisPower.m_PlayerInfo.m_sPlayerName : m_PlayerName));
 				controller.ShowSpeechBubble(msg);
 			}
 		}
@@ -196,7 +196,7 @@ public class TrapBase : Photon.MonoBehaviour
 			{
 				TauntInfo taunt = PlayerProfile.TauntGettingHit;
 				if(taunt != null)
-					controller.ShowSpeechBubble(taunt.GetCustomTaunt(m_PlayerFiredThisPower.m_PlayerInfo.m_sPlayerName));
+					controller.ShowSpeechBubble(taunt.GetCustomTaunt(m_PlayerFiredThisPower != null ? m_PlayerFiredThisPower.m_PlayerInfo.m_sPlayerName : m_PlayerName));
 			}
 
 			// Only real or AI racers get the knockback force; ghosts only see the message and
