@@ -67,6 +67,8 @@ public class Tutorial
 	public static int Race1XP {
 		get {
 			int xp = LocalStorage.Instance.GetIntOrDefault ("r1xp");
+			if (xp != 0)
+				return xp;
 			if(PlayerInteractionEvents.TutorialInitCount > 0)
 				return 70;
 			
