@@ -20,6 +20,7 @@ public class WaitingPopoverScript : MonoBehaviour
 		m_WaitingMessage.text = message;
 
 		// A timeout of zero or less keeps the popover up until Hide is called.
+		CancelInvoke ("Hide");
 		if (timeout > 0.0f)
 		{
 			Invoke ("Hide", timeout);
