@@ -51,6 +51,10 @@ public class GameInvitePrefab : MonoBehaviour
     public void PopulateItem(Request request, GameInvitesPopupScript target)
     {
         m_GameInviteList = target;
+        if (RequestObject != request)
+        {
+            m_DownloadedTexture = null;
+        }
         RequestObject = request;
         RequestObject.OnRequestDismissed += HandleOnRequestDismissed;
             
