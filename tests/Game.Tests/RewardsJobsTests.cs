@@ -182,14 +182,19 @@ public class RewardsJobsTests : GameTest, IDisposable
 		{
 			db.Open();
 			SqliteCommand query = db.CreateCommand();
-			query.CommandText = "SELECT event_type, event_data, player_name, player_coins FROM events";
+			query.CommandText = "SELECT event_type, event_data, player_name, player_coins, time_in_game FROM events";
 			using (SqliteDataReader row = query.ExecuteReader())
 			{
 				Assert.True(row.Read());
 				Assert.Equal(new object[] { "CoinPurchase", "O'Neil pack", "eventninja", 500L },
 					new object[] { row.GetString(0), row.GetString(1), row.GetString(2), row.GetInt64(3) });
+				Assert.False(row.IsDBNull(4));
 			}
 		}
+
+		// A store success event carries the player details listed for its name format.
+		Run("tap m_StoreButton", "wait 3", "tap m_CoinsButton", "wait 1", "tap m_CoinItems0", "wait 2");
+		Assert.Contains(m_Log, (line) => line.StartsWith("[Flurry Event]Store-Coins500-Success") && line.Contains("Uname:eventninja"));
 	}
 
 	[Fact]
@@ -200,8 +205,11 @@ public class RewardsJobsTests : GameTest, IDisposable
 		AdHandler.ShowGameInterstitial(() => resumed = true);
 		Run("wait 2");
 		Assert.True(resumed);
-		// A new ad is loaded for the next time.
+		// A new ad is loaded for the next time, and play resumes after it too.
 		Assert.NotNull(DFPAdHandler.Instance.AndroidAdsService);
-
+		resumed = false;
+		AdHandler.ShowGameInterstitial(() => resumed = true);
+		Run("wait 2");
+		Assert.True(resumed);
 	}
 }
