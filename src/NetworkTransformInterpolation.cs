@@ -440,8 +440,8 @@ public class NetworkTransformInterpolation : Photon.MonoBehaviour
 
     private void UpdateValues()
     {
-        // Picks a back time at or above the average ping, from fixed steps; anything at 600 or
-        // more uses 1100.
+        // Picks a back time at or above the average ping, from fixed steps in milliseconds;
+        // anything at 600 or more uses 1100. It is kept in seconds, as PhotonNetwork.time is.
         double averagePing = this.averagePing * 1000.0;
         if (averagePing < 40)
         {
