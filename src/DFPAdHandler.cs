@@ -140,8 +140,8 @@ public class DFPAdHandler : MonoBehaviour {
 				Instance.AndroidAdsService = null;
 				CreateAndroidAdService();
 
-                // Play resumes through the callback of the latest shown game ad, else this caller
-                // callback, not through the one given to ShowInterstitial.
+                // Play resumes through the callback of the latest shown game ad, else through this
+                // caller callback.
                 Action pending = gameCloseCallback;
                 gameCloseCallback = null;
                 if (null != pending)
