@@ -150,16 +150,16 @@ public class AlertPopupScript : MonoBehaviour
     /// </summary>
     public void OnPositiveButtonTap(GameObject go)
     {
-        // The callback runs before closing, so it may reopen or re-Show this popup and the close
-        // can still follow.
-        if (m_Callback != null)
-        {
-            m_Callback(true);
-        }
-
+        // Closing comes before the callback, so a callback that Shows this popup again leaves it
+        // open.
         if (m_CloseOnTap)
         {
             ClosePopup();
+        }
+
+        if (m_Callback != null)
+        {
+            m_Callback(true);
         }
     }
 
@@ -168,14 +168,14 @@ public class AlertPopupScript : MonoBehaviour
     /// </summary>
     public void OnNegativeButtonTap(GameObject go)
     {
-        if (m_Callback != null)
-        {
-            m_Callback(false);
-        }
-
         if (m_CloseOnTap)
         {
             ClosePopup();
+        }
+
+        if (m_Callback != null)
+        {
+            m_Callback(false);
         }
     }
 

@@ -379,15 +379,14 @@ public class FriendsPlayItemPrefab : MonoBehaviour
     }
 
     /// <summary>
-    /// Once a status other than None is stored it is returned unchanged, so the flag only matters
-    /// for the first update.
+    /// An online friend keeps a stored Racing status; otherwise the flag gives Online or Offline.
     /// </summary>
     PlayerFriendStatus GetOnlineStatusFromBool(bool isOnline)
     {
-        if (isOnline && m_CurrentOnlineStatus == PlayerFriendStatus.None)
+        if (isOnline && m_CurrentOnlineStatus != PlayerFriendStatus.Racing)
             return PlayerFriendStatus.Online;
 
-        if (m_CurrentOnlineStatus != PlayerFriendStatus.None)
+        if (isOnline)
             return m_CurrentOnlineStatus;
 
         return PlayerFriendStatus.Offline;

@@ -222,11 +222,11 @@ public class HUDManager :Photon.MonoBehaviour
 	
 	private void BackButtonPressed ()
 	{
-		// With the disconnect popup up, back leaves the race. The code below still runs
-		// afterwards.
+		// With the disconnect popup up, back leaves the race and does nothing more.
 		if (DisconnectPopupShown)
 		{
 			DisconnectedPopupCallback(true);
+			return;
 		}
 		
 		// Race types "q" and "f" toggle the pause menu by its visibility. Other races toggle by
@@ -793,11 +793,11 @@ public class HUDManager :Photon.MonoBehaviour
 	}
 
 	#region iOS HomeButton
-	void OnApplicationFocus(bool pause)
+	void OnApplicationFocus(bool focus)
 	{
 		// Only in Single Player mode, show the pause menu. In multiplayer lifecycle related messages
 		// will come from PhotonNetworkingMessages.cs
-		if (pause && GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
+		if (!focus && GameManager.Instance.m_GameMode == GameMode.SinglePlayer)
 		{
 			PauseButtonClicked(gameObject);
 		}

@@ -109,6 +109,10 @@ public class FriendsJobsTests : GameTest
 		SwitchTo("bob");
 		Run("tap m_PlayButton", "wait 3", "tap m_FBRaceButton", "wait 8", "tap 2_alice", "wait 2", "tap 2_alice", "wait 2");
 		Assert.Equal("Invite Sent", Label("2_alice/ProcessingMessage"));
+		// alice, offline, joins the room from another device: her row shows her online and in the lobby.
+		Run("remote join alice Kunoichi 8e24aa", "wait 2");
+		Assert.Equal("online_icon", Engine.FindActive("0_alice/OnlineStatus").GetComponent<UISprite>().spriteName);
+		Assert.Equal("In Lobby", Label("0_alice/ProcessingMessage"));
 		Run("tap m_BackButton", "wait 3", "tap m_BackButton", "wait 3");
 		SwitchTo("alice");
 		Run("wait 16");

@@ -118,6 +118,10 @@ public class LobbyJobsTests : GameTest
 		Run("remote leave rival", "wait 1");
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.Equal("Game ended because all other players were disconnected!", Label("HUDManager/m_PopUpWindow/m_BodyText"));
+		// Back leaves the race for race selection and pauses nothing there.
+		Run("key Escape", "wait 3");
+		Assert.Equal("RaceSelection", Engine.LoadedScene);
+		Assert.False(AudioListener.pause);
 	}
 
 	// Job 23 cards: arriving from the podium's card tutorial the card select popup opens; its OK enters the room, and

@@ -80,6 +80,12 @@ public class RaceJobsTests : GameTest
 		Run("tap m_ResumeButton", "wait 1");
 		Assert.True(GameTimer.instance.GetCurrentRaceTime() > paused + 0.5f);
 		Assert.Null(Engine.FindActive("m_HomeButton"));
+		// Coming back to the app leaves the race running; leaving it pauses.
+		HUDManager.Instance.gameObject.SendMessage("OnApplicationFocus", true);
+		Assert.Null(Engine.FindActive("m_HomeButton"));
+		HUDManager.Instance.gameObject.SendMessage("OnApplicationFocus", false);
+		Assert.Equal(0f, Time.timeScale);
+		Run("tap m_ResumeButton", "wait 1");
 		Run("tap m_PauseButton", "tap m_HomeButton", "wait 2");
 		Assert.Equal("RaceSelection", Engine.LoadedScene);
 		Assert.Equal(1f, Time.timeScale);
